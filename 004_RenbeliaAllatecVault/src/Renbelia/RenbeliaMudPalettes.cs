@@ -1,0 +1,374 @@
+using MudBlazor;
+
+namespace Renbelia;
+
+/// <summary>
+/// Six selectable themes, reached only through the two lookups below. Each theme's light and dark
+/// palettes hold the same colours, so MudBlazor's dark-mode switch does not change its look. A dark
+/// look is a separate ThemeType instead.
+/// </summary>
+public static class RenbeliaMudPalettes
+{
+
+  /// <summary>
+  /// Every ThemeType value needs an entry here and in theme_lookup. If one is missing, the
+  /// dictionary indexer throws KeyNotFoundException.
+  /// </summary>
+  static Dictionary<ThemeType, string> display_name_lookup = new()
+  {
+    { ThemeType.allatec, "Allatec Default" },
+    { ThemeType.allatec_dark, "Allatec Dark" },
+    { ThemeType.banano, "Banano" },
+    { ThemeType.banano_dark, "Banano Dark" },
+    { ThemeType.grayscale, "Grayscale" },
+    { ThemeType.grayscale_dark, "Grayscale Dark" },
+  };
+
+  /// <summary>
+  /// Filled once when the type initialises, so each entry keeps the single MudTheme built at that
+  /// moment.
+  /// </summary>
+  static Dictionary<ThemeType, MudTheme> theme_lookup = new()
+  {
+    { ThemeType.allatec, Allatec},
+    { ThemeType.allatec_dark, AllatecDark},
+    { ThemeType.banano, Banano},
+    { ThemeType.banano_dark, BananoDark},
+    { ThemeType.grayscale, Grayscale},
+    { ThemeType.grayscale_dark, GrayscaleDark},
+  };
+
+  public enum ThemeType
+  {
+    allatec,
+    allatec_dark,
+    banano,
+    banano_dark,
+    grayscale,
+    grayscale_dark,
+  }
+  public enum NewColors
+  {
+    Logo1,
+    Logo2,
+    Logo3
+  }
+  public enum BrightnessModifiers
+  {
+    light,
+    dark
+  }
+  /// <summary>
+  /// Throws KeyNotFoundException for a value with no display name.
+  /// </summary>
+  public static string GetThemeDisplayName(ThemeType theme)
+  {
+    return display_name_lookup[theme];
+  }
+  /// <summary>
+  /// Replaces only the two palettes of the given theme; its other settings stay as they were. The
+  /// palettes are assigned, not cloned here, so the target shares them with the cached lookup
+  /// entry.
+  /// </summary>
+  public static void SetFromSettings(this MudTheme theme, ThemeType theme_t)
+  {
+    MudTheme t = GetThemeFromEnum(theme_t);
+    theme.Palette = t.Palette;
+    theme.PaletteDark = t.PaletteDark;
+  }
+  private static MudTheme GetThemeFromEnum(ThemeType theme)
+  {
+    return theme_lookup[theme];
+  }
+  /// <summary>
+  /// The same light palette serves both modes. Each read of AllatecPalette builds a separate Palette
+  /// object with equal values.
+  /// </summary>
+  static MudTheme Allatec
+  {
+    get
+    {
+      return new()
+      {
+        Palette = AllatecPalette,
+        PaletteDark = AllatecPalette,
+      };
+    }
+  }
+  static Palette AllatecPalette
+  {
+    get
+    {
+      // Starting from a new theme's light palette keeps MudBlazor's default for every colour not
+      // set below.
+      Palette p = new MudTheme().Palette;
+
+      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
+      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
+
+      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
+      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight20;
+      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
+      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark10;
+      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecCoralDark20;
+      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrangeDark10;
+
+      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
+      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
+      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BrightWhite;
+
+      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
+      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+
+      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecGreen;
+
+      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
+      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark10;
+      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight10;
+
+
+      return p;
+    }
+  }
+  /// <summary>
+  /// The same dark palette serves both modes, so this theme stays dark whichever mode MudBlazor is
+  /// in.
+  /// </summary>
+  static MudTheme AllatecDark
+  {
+    get
+    {
+      return new()
+      {
+        Palette = AllatecPaletteDark,
+        PaletteDark = AllatecPaletteDark,
+      };
+    }
+  }
+  static Palette AllatecPaletteDark
+  {
+    get
+    {
+      // Starts from MudBlazor's dark defaults, so unset colours match its own dark mode.
+      Palette p = new MudTheme().PaletteDark;
+
+      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight30;
+
+      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
+      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight20;
+      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
+      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight30;
+      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecRedLight10;
+      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrange;
+
+      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
+      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
+      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
+
+      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
+      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+
+      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecGreenLight10;
+
+      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
+      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark10;
+      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight10;
+
+
+      return p;
+    }
+  }
+  /// <summary>
+  /// Light Banano palette used for both modes.
+  /// </summary>
+  static MudTheme Banano
+  {
+    get
+    {
+      return new()
+      {
+        Palette = BananoPalette,
+        PaletteDark = BananoPalette,
+      };
+    }
+  }
+  static Palette BananoPalette
+  {
+    get
+    {
+      Palette p = new MudTheme().Palette;
+
+      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
+      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenDark20;
+
+      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreen;
+      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellow;
+      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellow;
+      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
+      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecCoralDark10;
+      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrangeDark10;
+
+      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
+      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
+      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BrightWhite;
+
+      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenDark20;
+      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+
+      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreen;
+
+      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenDark20;
+      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellowDark10;
+      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellowLight10;
+      // Only this palette sets Dark; the others keep the value of their base palette.
+      p.Dark = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenDark30;
+
+      return p;
+    }
+  }
+  /// <summary>
+  /// Dark Banano palette used for both modes.
+  /// </summary>
+  static MudTheme BananoDark
+  {
+    get
+    {
+      return new()
+      {
+        Palette = BananoPaletteDark,
+        PaletteDark = BananoPaletteDark,
+      };
+    }
+  }
+  static Palette BananoPaletteDark
+  {
+    get
+    {
+      Palette p = new MudTheme().PaletteDark;
+
+      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellowLight10;
+
+      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreen;
+      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenLight10;
+      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellow;
+      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
+      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecCoralDark10;
+      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrange;
+
+      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
+      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
+      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray10;
+
+      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
+      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellow;
+
+      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreen;
+
+      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
+      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellowDark10;
+      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellowLight10;
+
+
+      return p;
+    }
+  }
+  /// <summary>
+  /// Grey palette used for both modes.
+  /// </summary>
+  static MudTheme Grayscale
+  {
+    get
+    {
+      return new()
+      {
+        Palette = GrayscalePalette,
+        PaletteDark = GrayscalePalette,
+      };
+    }
+  }
+  static Palette GrayscalePalette
+  {
+    get
+    {
+      // Every colour not overridden below is the greyed form of the matching Allatec colour. The
+      // overrides come after the conversion, so the conversion never touches them.
+      Palette p = AllatecPalette.ToGreyscale();
+
+      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
+      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray;
+      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+
+      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
+      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray10;
+
+      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
+      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
+      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
+      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray10;
+      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
+      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray10;
+
+      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
+      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
+      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
+      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
+
+      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
+
+      return p;
+    }
+  }
+  /// <summary>
+  /// Dark grey palette used for both modes.
+  /// </summary>
+  static MudTheme GrayscaleDark
+  {
+    get
+    {
+      return new()
+      {
+        Palette = GrayscalePaletteDark,
+        PaletteDark = GrayscalePaletteDark,
+      };
+    }
+  }
+  static Palette GrayscalePaletteDark
+  {
+    get
+    {
+      // Greyed from the Allatec dark palette, so colours not set below come from that palette.
+      Palette p = AllatecPaletteDark.ToGreyscale();
+
+      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
+      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
+      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
+
+      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
+      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
+
+      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray10;
+      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray;
+      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
+      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
+      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray10;
+      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray10;
+
+      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
+      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
+      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
+      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
+
+      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray10;
+
+      // Only this palette sets the action colours; the others keep those of their base palette.
+      p.ActionDisabled = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
+      p.ActionDefault = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
+
+      return p;
+    }
+  }
+}

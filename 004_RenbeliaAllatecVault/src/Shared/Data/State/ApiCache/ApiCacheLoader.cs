@@ -1,0 +1,39 @@
+using BetterLists;
+
+namespace Renbelia.Allatec.Vault.Shared.Data.State.ApiCache
+{
+    public static class ApiCacheLoader
+    {
+        public const string SETTINGS_FILE_NAME = "api_cache";
+
+        /// <summary>
+        /// Saves without a password, unlike the recovery jobs file.
+        /// </summary>
+        public static void Save(ApiCacheState state, string folder, EncryptionIterationLevel iterations)
+        {
+            var file = folder + "\\" + SETTINGS_FILE_NAME;
+
+            EncryptedJson.Save(state, file, iterations);
+        }
+
+        /// <summary>
+        /// When encryption does not match, returns an empty cache instead of failing, so the cache
+        /// simply refills.
+        /// </summary>
+        public static LoadResponse<ApiCacheState> Load(string folder)
+        {
+            var file = folder + "\\" + SETTINGS_FILE_NAME;
+
+            var test = EncryptedJson.TryLoad<ApiCacheState>(file);
+
+            // Means it resets to empty settings when encryption is different
+            if (test.Response == LoadResponse.LoadResponseType.EncryptionMismatch)
+            {
+                test.Result = new ApiCacheState();
+                test.Response = LoadResponse.LoadResponseType.EmptyStateCreated;
+            }
+
+            return test;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using BetterLists;
+
+namespace Renbelia.Allatec.Vault.Shared.Data.State.Bip39Recovery
+{
+    public static class Bip39RecoveryJobsLoader
+    {
+        public const string SETTINGS_FILE_NAME = "bip39_recovery_jobs";
+
+        /// <summary>
+        /// The file is always named SETTINGS_FILE_NAME inside folder, joined with a backslash.
+        /// </summary>
+        public static void Save(string folder, Bip39RecoveryJobs state, EncryptionIterationLevel iterations, string password=null)
+        {
+            var file = folder + "\\" + SETTINGS_FILE_NAME;
+
+            EncryptedJson.Save(state, file, iterations, password);
+        }
+
+        /// <summary>
+        /// Returns the stored jobs, but swaps in an empty collection when the file's encryption
+        /// does not match password.
+        /// </summary>
+        public static LoadResponse<Bip39RecoveryJobs> Load(string folder, string password=null)
+        {
+            var file = folder + "\\" + SETTINGS_FILE_NAME;
+
+            var test = EncryptedJson.TryLoad<Bip39RecoveryJobs>(file, password);
+
+            // Means it resets to empty settings when encryption is different
+            if (test.Response == LoadResponse.LoadResponseType.EncryptionMismatch)
+            {
+                // Any jobs saved under other encryption are dropped here, and are overwritten on
+                // the next Save.
+                test.Result = new Bip39RecoveryJobs();
+                test.Response = LoadResponse.LoadResponseType.EmptyStateCreated;
+            }
+
+            return test;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using BetterLists;
+
+namespace Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints
+{
+	public static class RestorePointsLoader
+	{
+		public const string RESTORE_POINTS_FILE_NAME = "restore_points";
+
+		/// <summary>
+		/// The file sits directly in folder with a backslash separator, so the path is Windows
+		/// style.
+		/// </summary>
+		public static void Save(RestorePointsState settings, string folder, EncryptionIterationLevel iterations)
+		{
+			var bytes = EncryptedJson.Save(settings, folder + $"\\{RESTORE_POINTS_FILE_NAME}", iterations);
+		}
+
+		/// <summary>
+		/// An empty file counts as success with a new, uninitialized state; callers must Initialize
+		/// it before adding points.
+		/// </summary>
+		public static LoadResponse<RestorePointsState> Load(string folder)
+		{
+			var response = EncryptedJson.TryLoad<RestorePointsState>(folder + $"\\{RESTORE_POINTS_FILE_NAME}");
+
+			if (response.Response == LoadResponse.LoadResponseType.Empty)
+			{
+				response.Result = new();
+				response.Response = LoadResponse.LoadResponseType.Empty_But_Success;
+			}
+
+			return response;
+		}
+
+	}
+}
