@@ -90,6 +90,7 @@ namespace Bip39Fast.RecoveryJobs
             this.recovery = null;
             if (result is not null)
 			{
+                this.FinalizeResult(result);
                 this.Settings.StoreResults(result);
 			}
 			return result;

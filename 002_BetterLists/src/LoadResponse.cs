@@ -47,6 +47,18 @@ namespace BetterLists
             /// The list is already loaded.
             /// </summary>
             already_loaded,
+            FileNotFound = doesnt_exist,
+            not_found = doesnt_exist,
+            None = doesnt_exist,
+            Empty = doesnt_exist,
+            NewFile = created_new,
+            newly_generated = created_new,
+            Initialized = created_new,
+            EmptyStateCreated = created_new,
+            Empty_But_Success = created_new,
+            EncryptionMismatch = failed_to_decrypt,
+            UnknownImportType = failed_to_parse,
+            Unknown_Failure = failed_to_parse,
         }
 
         /// <summary>
@@ -124,7 +136,7 @@ namespace BetterLists
         /// <param name="response"></param>
         /// <param name="file"></param>
         /// <param name="ex"></param>
-        public LoadResponse(LoadResponseType response, string file, Exception ex = null)
+        public LoadResponse(LoadResponseType response, string file = null, Exception ex = null)
             : base(response, file, ex)
         {
             // Result is left at default(T); only code that produces the typed outcome assigns it.

@@ -20,7 +20,8 @@ namespace BetterLists
         public enum ModeType
         {
             send,
-            recieve
+            recieve,
+            upload_download = recieve
         }
 
         public readonly int port;

@@ -1,0 +1,25 @@
+// Stand-in for the Nano.Net library, which no registry here serves: only the members this
+// program calls. Keys and addresses are computed for real (Blake2b from a served package,
+// Ed25519 over Blake2b-512 in Ed25519.cs).
+namespace Nano.Net
+{
+    public class Account
+    {
+        public string Prefix { get; }
+        public byte[] PrivateKey { get; }
+        public byte[] PublicKey { get; }
+        public string Address { get; }
+
+        public Account(string seed, uint index, string prefix = "nano") : this(seed.HexStringToByteArray(), index, prefix) { }
+
+        public Account(byte[] seed, uint index, string prefix = "nano") : this(Utils.DerivePrivateKey(seed, Utils.GetIndexBytes(index)), prefix) { }
+
+        public Account(byte[] private_key, string prefix = "nano")
+        {
+            Prefix = prefix;
+            PrivateKey = private_key;
+            PublicKey = Utils.PublicKeyFromPrivateKey(private_key);
+            Address = Utils.AddressFromPublicKey(PublicKey, prefix);
+        }
+    }
+}
