@@ -20,7 +20,7 @@ namespace Bip39Fast.RecoveryCore
         {
             var language = program.Count > 0 ? program[0].Language : Bip39Language.English;
             var ordered = words.Select(w => OrderByCloseness(w, language)).ToArray();
-            using var candidates = this.Enumerate(words.Length, ordered, program).GetEnumerator();
+            using var candidates = this.Enumerate(words, ordered, program).GetEnumerator();
             var sync = new object();
             Bip39RecoveryResultArgs result = null;
             ulong skipped = 0;
@@ -52,19 +52,23 @@ namespace Bip39Fast.RecoveryCore
             return result;
         }
 
-        private IEnumerable<(int[] Mnemonic, uint Index)> Enumerate(int n, int[][] ordered, IReadOnlyList<Bip39BruteForceRecoveryProgram.Step> program)
+        private IEnumerable<(int[] Mnemonic, uint Index)> Enumerate(string[] words, int[][] ordered, IReadOnlyList<Bip39BruteForceRecoveryProgram.Step> program)
         {
+            int n = words.Length;
             int last = n - 1;
             int checksum_bits = n * 11 / 33;
             // the last word's candidates with distinct entropy bits, closest first
             var last_variants = ordered[last].GroupBy(x => x >> checksum_bits).Select(x => x.First()).ToArray();
+            bool last_known = Words.Contains(words[last], program[0].Language);
             foreach (var step in program)
             {
                 step.StatusCallback?.Invoke(this, step.Starting);
                 foreach (var block in step.Blocks)
                 {
-                    var choices = Enumerable.Range(0, n).Select(i => !block.Contains(i) ? new[] { ordered[i][0] } : i == last ? last_variants : ordered[i]).ToArray();
-                    bool check_checksum = !block.Contains(last);
+                    // an unknown last word is never taken as its closest match: its checksum bits
+                    // can't be trusted
+                    bool check_checksum = last_known && !block.Contains(last);
+                    var choices = Enumerable.Range(0, n).Select(i => i == last && !check_checksum ? last_variants : !block.Contains(i) ? new[] { ordered[i][0] } : ordered[i]).ToArray();
                     var position = new int[n];
                     while (true)
                     {

@@ -6,10 +6,11 @@ namespace Bip39Fast.RecoveryCore
 {
     /// <summary>
     /// The ordered search of a recovery. Words that are empty or not in the word list are
-    /// unknown; the others are taken as entered unless a step varies them. Steps, in order:
-    /// the unknown words by next closest fuzzy match, every single word substituted, the words
-    /// the user marked unsure swept at growing depth, then the account indices (only when the
-    /// index is not sure). Each step reports a starting and a completing status.
+    /// unknown; the others are taken as entered unless a step varies them, and the unknown ones
+    /// as their closest match. Steps, in order: the unknown words by next closest fuzzy match,
+    /// every single known word substituted, the words the user marked unsure swept at growing
+    /// depth, then the unknown words again at the other account indices (only when the index is
+    /// not sure). Each step reports a starting and a completing status.
     /// </summary>
     public class Bip39BruteForceRecoveryProgram
     {
@@ -73,10 +74,10 @@ namespace Bip39Fast.RecoveryCore
             var index = new[] { account_index ?? 0 };
 
             program.steps.Add(new Step(CurrentMethodType.next_closest_fuzzy_match, 1, new[] { unknown }, index, n, language, status_callback));
-            program.steps.Add(new Step(CurrentMethodType.single_word_substitution, 1, known.Select(x => unknown.Append(x).ToArray()).ToList(), index, n, language, status_callback));
+            program.steps.Add(new Step(CurrentMethodType.single_word_substitution, 1, known.Select(x => new[] { x }).ToList(), index, n, language, status_callback));
             for (int depth = 1; depth <= unsure.Length; depth++)
             {
-                program.steps.Add(new Step(CurrentMethodType.user_defined_unsure_words_sweep, depth, Combinations(unsure, depth).Select(x => unknown.Concat(x).ToArray()).ToList(), index, n, language, status_callback));
+                program.steps.Add(new Step(CurrentMethodType.user_defined_unsure_words_sweep, depth, Combinations(unsure, depth).ToList(), index, n, language, status_callback));
             }
             if (index_confidence != Bip39RecoveryWord.ConfidenceLevel.sure)
             {

@@ -84,10 +84,10 @@ namespace Bip39Fast.RecoveryJobs
             this.job.Settings.TotalDurationCallback += this.TotalDurationCallback_;
             // destroy task object
             this.task?.Dispose(); this.task = null;
-            // The program is built only when absent, so a loaded job keeps the program rebuilt
-            // during deserialization; the default-program builder needs Language and
-            // AccountIndexConfidence to be non-null.
-            if (this.job.Settings.Program is null) { this.job.Settings.Program = Bip39BruteForceRecoveryProgram.CreateStandardProgram(this.job.Settings.CorruptMnemonic, this.job.Settings.Language!.Value, this.job.Settings.AccountIndex, this.job.Settings.AccountIndexConfidence!.Value, this.StatusCallback_); }
+            // The program is built again, the way it was created (standard when absent), so that
+            // its status callbacks reach this manager's tracker, also for a job loaded from a save;
+            // the builder needs Language and AccountIndexConfidence to be non-null.
+            this.job.Settings.Program = Bip39BruteForceRecoveryProgram.FromProgramCreationType(this.job.Settings.Program?.ProgramCreation ?? Bip39BruteForceRecoveryProgram.ProgramCreationType.standard, this.job.Settings.CorruptMnemonic, this.job.Settings.Language!.Value, this.StatusCallback_, this.job.Settings.AccountIndex, this.job.Settings.AccountIndexConfidence!.Value);
             // Reset then Begin.
             this.job.tracker.Reset(job);
             this.task = Task.Run(this.job.Run);

@@ -71,8 +71,8 @@ namespace Bip39Fast.RecoveryJobs
         private void InitializeProgram(StreamingContext c)
         {
             if (this.program_creation is not Bip39BruteForceRecoveryProgram.ProgramCreationType creation) { return; }
-            // The rebuilt program gets no status callback, so Manager.Start keeps it unchanged and
-            // status updates never reach the tracker for reloaded jobs.
+            // The rebuilt program gets no status callback; Manager.Start builds it again with its
+            // own.
             this.Program = Bip39BruteForceRecoveryProgram.FromProgramCreationType(creation, this.CorruptMnemonic, this.Language!.Value, null, this.AccountIndex, this.AccountIndexConfidence!.Value);
         }
     }
