@@ -1,7 +1,21 @@
 using System.Runtime.Serialization;
 
-namespace Bip39Fast.RecoveryCore
+namespace Bip39Fast
 {
+    /// <summary>
+    /// The BIP39 word lists a mnemonic may be written in.
+    /// </summary>
+    public enum Bip39Language
+    {
+        English,
+        Japanese,
+        Spanish,
+        ChineseSimplified,
+        ChineseTraditional,
+        French,
+        PortugueseBrazil,
+        Czech
+    }
     /// <summary>
     /// One word of a damaged mnemonic as the user entered it, with how sure they are of it.
     /// </summary>

@@ -22,22 +22,21 @@ namespace Bip39Fast.RecoveryCore
         NewLogin,
         Questionnaire
     }
+    public static class ItemType
+    {
+        /// <summary>
+        /// The ticker of the network an item type belongs to.
+        /// </summary>
+        public static string GetItemAcronym(VaultItemType type) => type switch
+        {
+            VaultItemType.Banano or VaultItemType.Banano_Address => "BAN",
+            VaultItemType.Nano or VaultItemType.Nano_Address or VaultItemType.NanoSeed => "XNO",
+            VaultItemType.Ethereum => "ETH",
+            _ => type.ToString(),
+        };
+    }
     public enum ComputeModeType
     {
         cpu
-    }
-    /// <summary>
-    /// The BIP39 word lists a mnemonic may be written in.
-    /// </summary>
-    public enum Bip39Language
-    {
-        English,
-        Japanese,
-        Spanish,
-        ChineseSimplified,
-        ChineseTraditional,
-        French,
-        PortugueseBrazil,
-        Czech
     }
 }

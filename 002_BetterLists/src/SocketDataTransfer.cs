@@ -42,7 +42,7 @@ namespace BetterLists
 
         object flush_lock = new();
 
-        public SocketDataTransfer(int port, ModeType mode, int buffer_size = 65536)
+        public SocketDataTransfer(int port, ModeType mode = ModeType.send, int buffer_size = 65536)
         {
             if(buffer_size < 128)
             {

@@ -3,7 +3,7 @@ using Bip39Fast.RecoveryCore;
 using Bip39Fast.RecoveryJobs;
 using dotnetstandard_bip39;
 using Newtonsoft.Json;
-using static Bip39Fast.RecoveryCore.Bip39RecoveryWord;
+using static Bip39Fast.Bip39RecoveryWord;
 
 namespace Renbelia.Tests
 {

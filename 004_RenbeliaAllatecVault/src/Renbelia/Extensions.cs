@@ -2,6 +2,8 @@ namespace Renbelia;
 
 internal static class Extensions
 {
+  public static string BytesToHex(this byte[] bytes) => Convert.ToHexString(bytes);
+
   /// <summary>
   /// Zero-based position of the first element equal to value under the default comparer. Returns -1
   /// when nothing matches or the sequence is empty.

@@ -11,7 +11,7 @@ namespace Renbelia
     /// </summary>
     public static Palette ToGreyscale(this Palette theme, float greyscale_modifier = 1.0f)
     {
-      Palette empty = new Palette();
+      Palette empty = new PaletteLight();
       empty.LinesInputs = theme.LinesInputs.ToGreyscale(greyscale_modifier);
       empty.TableLines = theme.TableLines.ToGreyscale(greyscale_modifier);
       empty.TableStriped = theme.TableStriped.ToGreyscale(greyscale_modifier);
@@ -71,7 +71,7 @@ namespace Renbelia
       empty.ActionDisabled = theme.ActionDisabled.ToGreyscale(greyscale_modifier);
       empty.ActionDisabledBackground = theme.ActionDisabledBackground.ToGreyscale(greyscale_modifier);
       empty.Background = theme.Background.ToGreyscale(greyscale_modifier);
-      empty.BackgroundGrey = theme.BackgroundGrey.ToGreyscale(greyscale_modifier);
+      empty.BackgroundGray = theme.BackgroundGray.ToGreyscale(greyscale_modifier);
       empty.Surface = theme.Surface.ToGreyscale(greyscale_modifier);
       empty.DrawerBackground = theme.DrawerBackground.ToGreyscale(greyscale_modifier);
       empty.DrawerText = theme.DrawerText.ToGreyscale(greyscale_modifier);
@@ -110,9 +110,23 @@ namespace Renbelia
     /// </summary>
     public static void SwapLightDarkThemes(this MudTheme t)
     {
-      Palette p = t.Palette;
-      t.Palette = t.PaletteDark;
-      t.PaletteDark = p;
+      Palette p = t.PaletteLight;
+      t.PaletteLight = t.PaletteDark.CopyTo<PaletteLight>();
+      t.PaletteDark = p.CopyTo<PaletteDark>();
+    }
+
+    /// <summary>
+    /// The same colours in a palette of the other kind (light and dark palettes are separate
+    /// types).
+    /// </summary>
+    public static T CopyTo<T>(this Palette palette) where T : Palette, new()
+    {
+      var ret = new T();
+      foreach (var property in typeof(Palette).GetProperties().Where(x => x.CanRead && x.CanWrite))
+      {
+        property.SetValue(ret, property.GetValue(palette));
+      }
+      return ret;
     }
   }
 }

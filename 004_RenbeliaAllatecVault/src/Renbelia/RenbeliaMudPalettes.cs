@@ -73,7 +73,7 @@ public static class RenbeliaMudPalettes
   public static void SetFromSettings(this MudTheme theme, ThemeType theme_t)
   {
     MudTheme t = GetThemeFromEnum(theme_t);
-    theme.Palette = t.Palette;
+    theme.PaletteLight = t.PaletteLight;
     theme.PaletteDark = t.PaletteDark;
   }
   private static MudTheme GetThemeFromEnum(ThemeType theme)
@@ -90,8 +90,8 @@ public static class RenbeliaMudPalettes
     {
       return new()
       {
-        Palette = AllatecPalette,
-        PaletteDark = AllatecPalette,
+        PaletteLight = AllatecPalette.CopyTo<PaletteLight>(),
+        PaletteDark = AllatecPalette.CopyTo<PaletteDark>(),
       };
     }
   }
@@ -101,7 +101,7 @@ public static class RenbeliaMudPalettes
     {
       // Starting from a new theme's light palette keeps MudBlazor's default for every colour not
       // set below.
-      Palette p = new MudTheme().Palette;
+      Palette p = new MudTheme().PaletteLight;
 
       p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
       p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
@@ -114,7 +114,7 @@ public static class RenbeliaMudPalettes
       p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrangeDark10;
 
       p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
-      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
+      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
       p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BrightWhite;
 
       p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
@@ -140,8 +140,8 @@ public static class RenbeliaMudPalettes
     {
       return new()
       {
-        Palette = AllatecPaletteDark,
-        PaletteDark = AllatecPaletteDark,
+        PaletteLight = AllatecPaletteDark.CopyTo<PaletteLight>(),
+        PaletteDark = AllatecPaletteDark.CopyTo<PaletteDark>(),
       };
     }
   }
@@ -163,7 +163,7 @@ public static class RenbeliaMudPalettes
       p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrange;
 
       p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
-      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
+      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
       p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
 
       p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
@@ -188,8 +188,8 @@ public static class RenbeliaMudPalettes
     {
       return new()
       {
-        Palette = BananoPalette,
-        PaletteDark = BananoPalette,
+        PaletteLight = BananoPalette.CopyTo<PaletteLight>(),
+        PaletteDark = BananoPalette.CopyTo<PaletteDark>(),
       };
     }
   }
@@ -197,7 +197,7 @@ public static class RenbeliaMudPalettes
   {
     get
     {
-      Palette p = new MudTheme().Palette;
+      Palette p = new MudTheme().PaletteLight;
 
       p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
       p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenDark20;
@@ -210,7 +210,7 @@ public static class RenbeliaMudPalettes
       p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrangeDark10;
 
       p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
-      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
+      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
       p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BrightWhite;
 
       p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenDark20;
@@ -236,8 +236,8 @@ public static class RenbeliaMudPalettes
     {
       return new()
       {
-        Palette = BananoPaletteDark,
-        PaletteDark = BananoPaletteDark,
+        PaletteLight = BananoPaletteDark.CopyTo<PaletteLight>(),
+        PaletteDark = BananoPaletteDark.CopyTo<PaletteDark>(),
       };
     }
   }
@@ -258,7 +258,7 @@ public static class RenbeliaMudPalettes
       p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrange;
 
       p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
-      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
+      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
       p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray10;
 
       p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
@@ -283,8 +283,8 @@ public static class RenbeliaMudPalettes
     {
       return new()
       {
-        Palette = GrayscalePalette,
-        PaletteDark = GrayscalePalette,
+        PaletteLight = GrayscalePalette.CopyTo<PaletteLight>(),
+        PaletteDark = GrayscalePalette.CopyTo<PaletteDark>(),
       };
     }
   }
@@ -297,7 +297,7 @@ public static class RenbeliaMudPalettes
       Palette p = AllatecPalette.ToGreyscale();
 
       p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
-      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray;
+      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray;
       p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
 
       p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
@@ -330,8 +330,8 @@ public static class RenbeliaMudPalettes
     {
       return new()
       {
-        Palette = GrayscalePaletteDark,
-        PaletteDark = GrayscalePaletteDark,
+        PaletteLight = GrayscalePaletteDark.CopyTo<PaletteLight>(),
+        PaletteDark = GrayscalePaletteDark.CopyTo<PaletteDark>(),
       };
     }
   }
@@ -343,7 +343,7 @@ public static class RenbeliaMudPalettes
       Palette p = AllatecPaletteDark.ToGreyscale();
 
       p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
-      p.BackgroundGrey = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
+      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
       p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
 
       p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;

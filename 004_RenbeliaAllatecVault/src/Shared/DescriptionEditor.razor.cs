@@ -16,11 +16,11 @@ namespace Renbelia.Allatec.Vault.Shared
     {
         [Parameter]
         [EditorRequired]
-        public Data.State.Vault.VaultItem Item { get; set; } = null!;
+        public global::Renbelia.Allatec.Vault.Data.State.Vault.VaultItem Item { get; set; } = null!;
 
         [Parameter]
         [EditorRequired]
-        public Data.State.VaultProfile Vault { get; set; } = null!;
+        public global::Renbelia.Allatec.Vault.Data.State.VaultProfile Vault { get; set; } = null!;
 
         [Inject]
         private ISnackbar sb { get; set; } = null!;

@@ -22,7 +22,7 @@ namespace Renbelia.Allatec.Vault.Shared
 
         [Parameter]
         [EditorRequired]
-        public Data.State.Vault.VaultItem Item { get; set; } = null!;
+        public global::Renbelia.Allatec.Vault.Data.State.Vault.VaultItem Item { get; set; } = null!;
 
         [Inject]
         private ISnackbar snack_bar { get; set; } = null!;

@@ -141,7 +141,7 @@ namespace Renbelia.Allatec.Vault.Shared
 
             // The index picks which account in the phrase's sequence to derive; the "nano" prefix
             // shapes the preview address.
-            var args = Nano.Net.NanoExtensions.FromMnemonic(MnemonicEntry, WordList, mnemonic_entry_index, "nano");
+            var args = Renbelia.NanoExtensions.FromMnemonic(MnemonicEntry, WordList, mnemonic_entry_index, "nano");
 
             return args?.Address;
         }

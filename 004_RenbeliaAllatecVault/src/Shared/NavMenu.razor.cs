@@ -8,7 +8,7 @@ namespace Renbelia.Allatec.Vault.Shared
     using Data.State;
     using Data.State.VaultsGroup.Vaults.Vault;
     using Renbelia.Allatec.Vault.Data.State.Vault;
-    using Renbelia.BetterLists;
+    using BetterLists;
     using Microsoft.AspNetCore.Components.Forms;
     using MudBlazor;
     using Newtonsoft.Json;

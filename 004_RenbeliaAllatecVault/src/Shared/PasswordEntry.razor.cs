@@ -1,5 +1,5 @@
 using BetterLists;
-using Renbelia.EmojiList;
+using static Renbelia.EmojiList;
 using Renbelia.Allatec.Vault.Data.State.Recovery;
 using Renbelia.Allatec.Vault.Services;
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Recovery;

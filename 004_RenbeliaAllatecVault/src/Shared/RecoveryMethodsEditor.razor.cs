@@ -1,11 +1,9 @@
-using Renbelia.Allatec.Vault.Data.Exceptions;
 using Renbelia.Allatec.Vault.Data.State;
 using Renbelia.Allatec.Vault.Data.State.Recovery;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Recovery;
 using Renbelia.Allatec.Vault.Shared.Dialog;
-using Renbelia.Allatec.Vault.Shared.Extensions;
 using Renbelia.Allatec.Vault.Shared.Utility;
 using Renbelia.Allatec.Vault.Utility;
 using Microsoft.AspNetCore.Components;

@@ -45,7 +45,7 @@ public partial class SettingsDangerZone
         // actions, not by dismissal.
         var resp2 = await dialog.Show<KeychainSetup_Dialog>("Setup Keychain", new DialogOptions
         {
-            DisableBackdropClick = true,
+            BackdropClick = false,
             CloseOnEscapeKey = false
         }).Result;
         ad.State.SaveAll();

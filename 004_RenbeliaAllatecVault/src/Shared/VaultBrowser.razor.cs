@@ -7,7 +7,7 @@ using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using Renbelia.Allatec.Vault.Shared.Dialog;
 using Renbelia.Allatec.Vault.Shared.Services;
-using Renbelia.BetterLists;
+using BetterLists;
 using System.Runtime.CompilerServices;
 using Renbelia.Allatec.Vault.Shared.Services.Interfaces;
 using Renbelia.Allatec.Vault.Shared.Vault;

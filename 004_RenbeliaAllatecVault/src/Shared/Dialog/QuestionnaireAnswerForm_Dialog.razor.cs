@@ -1,7 +1,5 @@
 using Renbelia.Allatec.Vault.Data.State;
 using Renbelia.Allatec.Vault.Data.State.Recovery;
-using Renbelia.Allatec.Vault.Models;
-using Renbelia.Allatec.Vault.Security;
 using Renbelia.Allatec.Vault.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -1,4 +1,3 @@
-using Renbelia.Allatec.Vault.Models;
 using Renbelia.Allatec.Vault.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -99,7 +98,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
             {
 
                 // The task is discarded, so a failure to open the browser is not reported here.
-                _ = Utils.OpenUrl(uri);
+                Utils.OpenUrl(uri);
             }
             else
             {

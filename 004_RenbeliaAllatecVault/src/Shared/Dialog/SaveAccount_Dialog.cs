@@ -3,9 +3,6 @@ using System.Text;
 using Bip39Fast.RecoveryCore;
 using Renbelia.Allatec.Vault.Data.State;
 using Renbelia.Allatec.Vault.Data.State.Vault;
-using Renbelia.Allatec.Vault.Microsoft.AspNetCore.Extensions;
-using Renbelia.Allatec.Vault.Shared.Data.State.LauncherSettings;
-using Renbelia.Allatec.Vault.Shared.Data.State.LauncherStates;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vault;
@@ -31,7 +28,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog;
 public class SaveAccount_Dialog : ComponentBase
 {
     [Inject]
-    Services.AppData app_data { get; set; }
+    global::Renbelia.Allatec.Vault.Services.AppData app_data { get; set; }
     [Inject] ISnackbar snack_bar { get; set; }
     VaultSelectionComboBox? selected_vault;
     string? title_preview;

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
-using Renbelia.Allatec.Vault.Pages.Components;
 using Renbelia.Allatec.Vault.Services;
 
 namespace Renbelia.Allatec.Vault.Shared.Dialog;
@@ -27,7 +26,7 @@ public class TermsOfService_Dialog : ComponentBase
             content.OpenElement(2, "div");
             // The border color follows the theme's primary text color, and the fixed 300px height
             // with scrolling keeps long terms inside the dialog.
-            content.AddAttribute(3, "style", "width: 100%; height: 300px; border-color: " + theme.Palette.TextPrimary.Value + "; border-width: 1px; border-radius: 8px; overflow: scroll; padding: 15px;");
+            content.AddAttribute(3, "style", "width: 100%; height: 300px; border-color: " + theme.PaletteLight.TextPrimary.Value + "; border-width: 1px; border-radius: 8px; overflow: scroll; padding: 15px;");
             content.OpenComponent<AllatecVaultBananoPublicRelease1>(4);
             // Version is boxed explicitly because AddAttribute takes object values.
             content.AddAttribute(5, "Version", (object)0);

@@ -25,7 +25,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
         MudTheme theme { get; set; }
 
         [Inject]
-        private Services.AppData app_data { get; set; }
+        private global::Renbelia.Allatec.Vault.Services.AppData app_data { get; set; }
 
         [Inject] 
         private ISnackbar snack_bar { get; set; }
@@ -251,7 +251,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
                         // parameter; RefreshEvent filters on that same Vanity, so the two should
                         // match.
                         text.AddAttribute(2, "Pattern", context.Vanity.VanityRegex.Regex);
-                        text.AddAttribute(3, "HighlightedStyle", $"background-color: transparent; color: {theme.Palette.Info}; font-weight: 1000;");
+                        text.AddAttribute(3, "HighlightedStyle", $"background-color: transparent; color: {theme.PaletteLight.Info}; font-weight: 1000;");
                         text.CloseComponent();
                     }));
                     stack.CloseComponent();

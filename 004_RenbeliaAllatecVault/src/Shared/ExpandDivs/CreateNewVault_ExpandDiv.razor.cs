@@ -1,8 +1,7 @@
-using Renbelia.BetterLists;
+using BetterLists;
 using Renbelia.Allatec.Vault.Data.State;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Services;
-using Renbelia.Allatec.Vault.Shared.Data.A_Temp;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
 using Renbelia.Allatec.Vault.Shared.Services.Interfaces;
 using Renbelia.Allatec.Vault.Shared.Utility;

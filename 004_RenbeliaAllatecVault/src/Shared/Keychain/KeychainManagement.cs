@@ -258,7 +258,7 @@ __builder.CloseComponent();
         await dialog.Show<Dialog.KeychainPasswordDisplay_Dialog>("Keychain Password Reset", new DialogParameters 
         {
             { nameof(Dialog.KeychainPasswordDisplay_Dialog.Password), new_password_1 },
-        }, new DialogOptions { CloseButton = false, CloseOnEscapeKey = false, DisableBackdropClick = true }).Result;
+        }, new DialogOptions { CloseButton = false, CloseOnEscapeKey = false, BackdropClick = false }).Result;
 
         // The fields are only cleared after the dialog closes, because the dialog was given the
         // new password from new_password_1.

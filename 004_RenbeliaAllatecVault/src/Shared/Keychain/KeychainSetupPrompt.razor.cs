@@ -29,7 +29,7 @@ public class KeychainSetupPrompt : ComponentBase
         // controls.
         await dialog.Show<Dialog.KeychainSetup_Dialog>("Keychain Master Password", new DialogOptions 
         { 
-            DisableBackdropClick = true, 
+            BackdropClick = false, 
             CloseOnEscapeKey = false
         }).Result;
     }

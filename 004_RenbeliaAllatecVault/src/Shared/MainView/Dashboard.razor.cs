@@ -7,25 +7,15 @@ using Bip39Fast.RecoveryCore;
 using BetterLists;
 using Renbelia.Allatec.Vault.Data.State.Vanity;
 using Renbelia.Allatec.Vault.Data.State.Vanity.Queries;
-using Renbelia.Allatec.Vault.Data.State.Vetting;
-using Renbelia.Allatec.Vault.Data.State.Vetting.Queries;
 using Renbelia.Allatec.Vault.Services;
-using Renbelia.Allatec.Vault.Shared.Dialogs.MessageBox;
-using Renbelia.Allatec.Vault.Shared.Dialogs.Security;
-using Renbelia.Allatec.Vault.Shared.Mouse;
 using Renbelia.Allatec.Vault.Shared.Keychain;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity;
-using Renbelia.Allatec.Vault.Shared.Data.State.Vetting;
-using Renbelia.Allatec.Vault.Shared.Transactions;
 using Renbelia.Allatec.Vault.Shared.Utility;
 using Renbelia.Allatec.Vault.Shared.Vault;
 using MudBlazor;
 using Renbelia.Allatec.Vault.Data.State;
 using Renbelia.Allatec.Vault.Data.State.Vault;
-using Renbelia.Allatec.Vault.Data.State.Config;
 using static Renbelia.Allatec.Vault.Data.State.Vanity.VanityGenSettings;
-using Renbelia.Allatec.Vault.Shared.Clipboard;
-using Renbelia.Allatec.Vault.Shared.Drawer;
 using TextCopy;
 
 namespace Renbelia.Allatec.Vault.Shared.MainView
@@ -134,20 +124,20 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
                     // check.
                     if (app_data.State.Vaults.Active.IsLoaded)
                     {
-                        content.OpenComponent<MudList>(37);
+                        content.OpenComponent<MudList<string>>(37);
                         content.AddAttribute(38, "ChildContent", (RenderFragment)(list =>
                         {
-                            list.OpenComponent<MudListItem>(39);
+                            list.OpenComponent<MudListItem<string>>(39);
                             list.AddAttribute(40, "Text", GetTotalItemsCount().ToString() + " Total Items");
                             list.AddAttribute(41, "Icon", InboxIcon);
                             list.CloseComponent();
 
-                            list.OpenComponent<MudListItem>(42);
+                            list.OpenComponent<MudListItem<string>>(42);
                             list.AddAttribute(43, "Text", GetEncryptedVaultItemCount().ToString() + " Items With Passwords");
                             list.AddAttribute(44, "Icon", LockIcon);
                             list.CloseComponent();
 
-                            list.OpenComponent<MudListItem>(45);
+                            list.OpenComponent<MudListItem<string>>(45);
                             list.AddAttribute(46, "Text", GetUnEncryptedVaultItemCount().ToString() + " Items Without Passwords");
                             list.AddAttribute(47, "Icon", LockOpenIcon);
                             list.CloseComponent();
@@ -156,11 +146,11 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
                     }
                     else
                     {
-                        content.OpenComponent<MudList>(48);
+                        content.OpenComponent<MudList<string>>(48);
                         content.AddAttribute(49, "Clickable", true);
                         content.AddAttribute(50, "ChildContent", (RenderFragment)(list =>
                         {
-                            list.OpenComponent<MudListItem>(51);
+                            list.OpenComponent<MudListItem<string>>(51);
                             list.AddAttribute(52, "Text", "Vault is Locked");
                             list.AddAttribute(53, "Icon", InfoIcon);
                             list.AddAttribute(54, "Href", "/mainview/vault");
@@ -192,30 +182,30 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
                 card.OpenComponent<MudCardContent>(70);
                 card.AddAttribute(71, "ChildContent", (RenderFragment)(content =>
                 {
-                    content.OpenComponent<MudList>(72);
+                    content.OpenComponent<MudList<string>>(72);
                     content.AddAttribute(73, "ChildContent", (RenderFragment)(list =>
                     {
-                        list.OpenComponent<MudListItem>(74);
+                        list.OpenComponent<MudListItem<string>>(74);
                         list.AddAttribute(75, "Text", app_data.State.Runtime.VanityGenerator.IsRunning ? "Running" : "Idle");
                         list.AddAttribute(76, "Icon", InfoIcon);
                         list.CloseComponent();
 
-                        list.OpenComponent<MudListItem>(77);
+                        list.OpenComponent<MudListItem<string>>(77);
                         list.AddAttribute(78, "Text", GetSearchesCount().ToString() + " Searches");
                         list.AddAttribute(79, "Icon", SearchIcon);
                         list.CloseComponent();
 
-                        list.OpenComponent<MudListItem>(80);
+                        list.OpenComponent<MudListItem<string>>(80);
                         list.AddAttribute(81, "Text", GetSearchesWithResultsCount().ToString() + " Searches with Results");
                         list.AddAttribute(82, "Icon", SearchIconAlt);
                         list.CloseComponent();
 
-                        list.OpenComponent<MudListItem>(83);
+                        list.OpenComponent<MudListItem<string>>(83);
                         list.AddAttribute(84, "Text", GetSearchesWithoutResultsCount().ToString() + " Searches Without Results");
                         list.AddAttribute(85, "Icon", SearchIcon);
                         list.CloseComponent();
 
-                        list.OpenComponent<MudListItem>(86);
+                        list.OpenComponent<MudListItem<string>>(86);
                         list.AddAttribute(87, "Text", GetTotalSearchResultCount().ToString() + " Total Search Results");
                         list.AddAttribute(88, "Icon", SearchIconAlt);
                         list.CloseComponent();
@@ -245,10 +235,10 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
                 card.OpenComponent<MudCardContent>(100);
                 card.AddAttribute(101, "ChildContent", (RenderFragment)(content =>
                 {
-                    content.OpenComponent<MudList>(102);
+                    content.OpenComponent<MudList<string>>(102);
                     content.AddAttribute(103, "ChildContent", (RenderFragment)(list =>
                     {
-                        list.OpenComponent<MudListItem>(104);
+                        list.OpenComponent<MudListItem<string>>(104);
                         list.AddAttribute(105, "Text", app_data.State.Runtime.Bip39Recovery.IsRunning ? "Running" : "Idle");
                         list.AddAttribute(106, "Icon", InfoIcon);
                         list.CloseComponent();

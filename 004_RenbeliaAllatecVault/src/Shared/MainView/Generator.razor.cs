@@ -1,6 +1,6 @@
 using Bip39Fast.RecoveryCore;
 using BetterLists;
-using Renbelia.Allatec.Vault.Data.State.RuntimeState;
+using static Renbelia.Allatec.Vault.Data.State.RuntimeState;
 using Renbelia.Allatec.Vault.Data.State.Vanity.Queries;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity;
 using Renbelia.Allatec.Vault.Shared.Data.Static;
@@ -29,7 +29,7 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         [Parameter] public VaultItemType VaultItemType { get; set; }
 
         #region Blazor Properties
-        [Inject] private Services.AppData app_data { get; set; }
+        [Inject] private global::Renbelia.Allatec.Vault.Services.AppData app_data { get; set; }
         [Inject] private ISnackbar snack_bar { get; set; }
         [Inject] private IDialogService dialogue_service { get; set; }
 

@@ -12,7 +12,7 @@ public partial class Guide : ComponentBase
         Inject]
     IDialogService dialog_service { get; set; }
     [Inject]
-    Services.AppData app_data { get; set; }
+    global::Renbelia.Allatec.Vault.Services.AppData app_data { get; set; }
 
     /// <summary>
     /// Bound to the Discord link in the Breaker panel.
@@ -26,7 +26,7 @@ public partial class Guide : ComponentBase
         else
             dialog_service.Show<QrCode_Dialog>(
                 "Offline Mode Link",
-                new()
+                new DialogParameters()
                 {
                     {
                         "Text",

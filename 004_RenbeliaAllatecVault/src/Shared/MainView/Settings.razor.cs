@@ -1,4 +1,4 @@
-using Renbelia.BetterLists;
+using BetterLists;
 using Renbelia.Allatec.Vault.Services;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity;
 using Renbelia.Allatec.Vault.Shared.Dialog;
@@ -122,8 +122,8 @@ public partial class Settings
         VanityQuery query = new VanityQuery() { VanityRegex = new RegexGenDescription() { Regex = ".*aaa" } };
         list.TryAdd(query);
 
-        var test = Renbelia.BetterLists.Serializer.SerializeObject(query);
-        var list_serialized = Renbelia.BetterLists.Serializer.SerializeObject(list);
+        var test = BetterLists.Serializer.SerializeObject(query);
+        var list_serialized = BetterLists.Serializer.SerializeObject(list);
 
         var account = new Nano.Net.Account(new byte[32], "nano");
 
@@ -139,9 +139,9 @@ public partial class Settings
         VanityGenResults<NewBananoAccountArgs> results = new VanityGenResults<NewBananoAccountArgs>();
         results.Add(arg, out bool added);
 
-        var serialized = Renbelia.BetterLists.Serializer.SerializeObject(results);
+        var serialized = BetterLists.Serializer.SerializeObject(results);
 
-        var deserialized = Renbelia.BetterLists.Serializer.DeserializeObject<VanityGenResults<NewBananoAccountArgs>>(serialized);
+        var deserialized = BetterLists.Serializer.DeserializeObject<VanityGenResults<NewBananoAccountArgs>>(serialized);
     }
 
     private async Task RunBreakerBenchmark()

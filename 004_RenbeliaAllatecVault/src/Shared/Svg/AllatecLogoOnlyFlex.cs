@@ -63,11 +63,11 @@ namespace Renbelia.Allatec.Vault.Shared.Svg
             builder.AddMarkupContent(13, "\r\n\t.st0{fill: ");
             // AddContent encodes the colour text, which is fine for plain colour strings;
             // characters like < or & would be escaped inside the CSS.
-            builder.AddContent(14, Theme.Palette.DrawerText.ToString());
+            builder.AddContent(14, Theme.PaletteLight.DrawerText.ToString());
             builder.AddMarkupContent(15, ";} \r\n\t.st1{fill: ");
-            builder.AddContent(16, Theme.Palette.Tertiary.ToString());
+            builder.AddContent(16, Theme.PaletteLight.Tertiary.ToString());
             builder.AddMarkupContent(17, ";} \r\n\t.st2{fill: ");
-            builder.AddContent(18, Theme.Palette.DrawerIcon.ToString());
+            builder.AddContent(18, Theme.PaletteLight.DrawerIcon.ToString());
             builder.AddContent(19, ";} ");
             builder.CloseElement();
 

@@ -45,7 +45,7 @@ public class AllatecTextOnly : ComponentBase
         __builder.OpenElement(13, "g");
         // The tertiary palette colour is read only on render, so a theme change shows up only
         // after the component re-renders, for example through Update.
-        __builder.AddAttribute(14, "style", "fill: " + Theme.Palette.Tertiary + "; fill-rule: nonzero; opacity: 1; stroke: none; stroke-width: 1; stroke-dasharray: none; stroke-linecap: butt; stroke-dashoffset: 0; stroke-linejoin: miter; stroke-miterlimit: 4;");
+        __builder.AddAttribute(14, "style", "fill: " + Theme.PaletteLight.Tertiary + "; fill-rule: nonzero; opacity: 1; stroke: none; stroke-width: 1; stroke-dasharray: none; stroke-linecap: butt; stroke-dashoffset: 0; stroke-linejoin: miter; stroke-miterlimit: 4;");
         __builder.AddAttribute(15, "vector-effect", "non-scaling-stroke");
         // Each glyph is static markup with no themed attributes of its own, so it inherits the
         // fill from the enclosing group style.

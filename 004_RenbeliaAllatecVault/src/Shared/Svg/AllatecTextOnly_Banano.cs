@@ -57,7 +57,7 @@ namespace Renbelia.Allatec.Vault.Shared.Svg
         /// </summary>
         private string primary_color;
         protected override void OnInitialized() =>
-            primary_color = Theme.Palette.Primary.ToString();
+            primary_color = Theme.PaletteLight.Primary.ToString();
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {

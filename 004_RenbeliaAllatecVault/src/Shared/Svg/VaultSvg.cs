@@ -27,7 +27,7 @@ public class VaultSvg : ComponentBase
         __builder.OpenElement(9, "g");
         // Stroke and fill are set once on the outer group so both inner groups inherit them; the
         // primary colour is read only when the component renders.
-        __builder.AddAttribute(10, "style", "stroke: " + Theme.Palette.Primary + " ; stroke-width: 6; stroke-dasharray: none; stroke-dashoffset: 0;  fill: none; fill-rule: nonzero; opacity: 1; ");
+        __builder.AddAttribute(10, "style", "stroke: " + Theme.PaletteLight.Primary + " ; stroke-width: 6; stroke-dasharray: none; stroke-dashoffset: 0;  fill: none; fill-rule: nonzero; opacity: 1; ");
         __builder.OpenElement(11, "g");
         __builder.AddAttribute(12, "transform", "matrix(1 0 0 1 200 200)");
         __builder.AddAttribute(13, "id", "VaultIconOuter");

@@ -37,7 +37,7 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
         private IDialogService dialog_service { get; set; }
 
         [Inject]
-        private Services.AppData ad { get; set; }
+        private global::Renbelia.Allatec.Vault.Services.AppData ad { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -218,7 +218,7 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
                         ["Import"] = export.ToContainedImport(),
                     }) .Result;
 
-                if (response.Cancelled) 
+                if (response.Canceled) 
                 { 
                     // A cancelled dialog clears scan state so the user can scan again.
                     Reset();

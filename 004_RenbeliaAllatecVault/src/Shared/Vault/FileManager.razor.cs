@@ -81,7 +81,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                         Size = args.File.Size
                     } },
                 {
-                    "OnSave", EventCallback<VaultItemSaveEventArgs>.Factory.Create(this, async (VaultItemSaveEventArgs sea) =>
+                    "OnSave", EventCallback.Factory.Create(this, async (VaultItemSaveEventArgs sea) =>
                     {
                         try
                         {
@@ -155,7 +155,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                     })
                 }
             }, new DialogOptions {
-                DisableBackdropClick = true
+                BackdropClick = false
             }).Result;
 
             is_done = false;

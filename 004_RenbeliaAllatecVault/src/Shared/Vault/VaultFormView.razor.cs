@@ -96,7 +96,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
 
                     if (is_ban_flag && !is_key)
                     {
-                        bool status = Utils.IsAddressValid(ekv, "ban");
+                        bool status = Nano.Net.Utils.IsAddressValid(ekv, "ban");
                         if (!status)
                         {
                             yield return $"Address {i / 2 + 1} is not a valid Banano address.";

@@ -1,4 +1,4 @@
-using Renbelia.BetterLists;
+using BetterLists;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Services;
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMethods;

@@ -1,7 +1,5 @@
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vault;
-using Renbelia.Allatec.Vault.Shared.Misc;
-using Renbelia.Allatec.Vault.Shared.Views;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;

@@ -10,7 +10,6 @@ using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vault;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
 using Bip39Fast.RecoveryCore;
-using Renbelia.Allatec.Vault.Shared.Views;
 using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Renbelia.Allatec.Vault.Shared.Vault

@@ -1,4 +1,4 @@
-using RenbeliaMudPalettes;
+using static Renbelia.RenbeliaMudPalettes;
 using Nano.Net;
 using System;
 using System.Collections.Generic;

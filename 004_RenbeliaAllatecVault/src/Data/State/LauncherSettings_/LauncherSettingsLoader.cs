@@ -9,7 +9,7 @@ namespace Renbelia.Allatec.Vault.Data.State.LauncherSettings_
         /// <summary>
         /// The path is joined with a backslash.
         /// </summary>
-        public static void Save(LauncherSettings settings, string folder, EncryptionIterationLevel iterations)
+        public static void Save(LauncherSettings settings, string folder, EncryptionIterationLevel iterations = EncryptionIterationLevel.standard)
         {
             EncryptedJson.Save(settings, $"{folder}\\{SETTINGS_FILE_NAME}", iterations);
         }

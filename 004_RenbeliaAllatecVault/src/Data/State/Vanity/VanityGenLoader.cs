@@ -14,7 +14,7 @@ namespace Renbelia.Allatec.Vault.Data.State.Vanity
         public static void Save(
             string folder,
             Dictionary<VaultItemType, VanityGenResults> state,
-            EncryptionIterationLevel iterations,
+            EncryptionIterationLevel iterations = EncryptionIterationLevel.standard,
             string? password = null)
             => EncryptedJson.Save(state, folder + "\\" + SETTINGS_FILE_NAME, iterations, password);
 

@@ -12,7 +12,7 @@ namespace Renbelia.Allatec.Vault.Data.State.Vanity.Queries
         public static void Save(
             Dictionary<VaultItemType, VanityQueryList> state,
             string folder,
-            EncryptionIterationLevel iterations,
+            EncryptionIterationLevel iterations = EncryptionIterationLevel.standard,
             string? password = null)
             => EncryptedJson.Save(state, folder + "\\" + SETTINGS_FILE_NAME, iterations, password);
 

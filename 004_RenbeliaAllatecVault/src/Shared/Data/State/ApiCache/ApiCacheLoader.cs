@@ -9,7 +9,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.ApiCache
         /// <summary>
         /// Saves without a password, unlike the recovery jobs file.
         /// </summary>
-        public static void Save(ApiCacheState state, string folder, EncryptionIterationLevel iterations)
+        public static void Save(ApiCacheState state, string folder, EncryptionIterationLevel iterations = EncryptionIterationLevel.standard)
         {
             var file = folder + "\\" + SETTINGS_FILE_NAME;
 

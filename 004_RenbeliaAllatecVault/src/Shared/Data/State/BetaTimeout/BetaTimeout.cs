@@ -1,8 +1,8 @@
 using Renbelia.Allatec.Vault.Data.State.Vanity.Queries;
-using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
+using static Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
 using System;
 using System.Globalization;
-using static Bip39Fast.RecoveryCore;
+using Bip39Fast.RecoveryCore;
 
 namespace Renbelia.Allatec.Vault.Shared.Data.State.BetaTimeout
 {

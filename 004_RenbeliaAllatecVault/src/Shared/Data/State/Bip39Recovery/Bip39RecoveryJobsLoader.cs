@@ -9,7 +9,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Bip39Recovery
         /// <summary>
         /// The file is always named SETTINGS_FILE_NAME inside folder, joined with a backslash.
         /// </summary>
-        public static void Save(string folder, Bip39RecoveryJobs state, EncryptionIterationLevel iterations, string password=null)
+        public static void Save(string folder, Bip39RecoveryJobs state, EncryptionIterationLevel iterations = EncryptionIterationLevel.standard, string password=null)
         {
             var file = folder + "\\" + SETTINGS_FILE_NAME;
 

@@ -12,7 +12,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints
 		/// </summary>
 		public static void Save(RestorePointsState settings, string folder, EncryptionIterationLevel iterations)
 		{
-			var bytes = EncryptedJson.Save(settings, folder + $"\\{RESTORE_POINTS_FILE_NAME}", iterations);
+			EncryptedJson.Save(settings, folder + $"\\{RESTORE_POINTS_FILE_NAME}", iterations);
 		}
 
 		/// <summary>

@@ -3,7 +3,7 @@ using BetterLists;
 using Renbelia.Allatec.Vault.Data.State.Vanity.Queries;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vault;
-using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
+using static Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
 using dotnetstandard_bip39;
 using Nano.Net;
 using System;

@@ -3,7 +3,7 @@ using BetterLists;
 using Renbelia.Allatec.Vault.Data.State.Vanity.Queries;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
-using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
+using static Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -54,7 +54,8 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity
             full_public_address,
             address_preview,
             masked,
-            masked_with_prefix
+            masked_with_prefix,
+            short_public_address = address_preview
         }
 
         /// <summary>

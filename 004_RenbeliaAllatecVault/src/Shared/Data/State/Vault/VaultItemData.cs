@@ -22,6 +22,7 @@ public class VaultItemData : ICloneable
                 AddFlag(f);
             }
     }
+    public VaultItemData(object data, params string[][] flags) : this(data, (IEnumerable<string[]>)flags) { }
     [DataMember]
     public object Data { get; set; }
     [DataMember]

@@ -5,7 +5,6 @@ using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Data.State.Vanity;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vault;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
-using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Login;
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMethods;
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Recovery;
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault;

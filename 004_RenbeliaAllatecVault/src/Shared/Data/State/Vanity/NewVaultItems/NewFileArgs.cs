@@ -3,7 +3,7 @@ using Renbelia.Allatec.Vault.Data.State;
 using Renbelia.Allatec.Vault.Data.State.Vanity.Queries;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vault;
-using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
+using static Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
 using Newtonsoft.Json;
 using System.IO;
 using System.Runtime.Serialization;

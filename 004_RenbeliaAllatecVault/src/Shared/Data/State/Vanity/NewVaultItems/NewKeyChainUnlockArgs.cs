@@ -2,7 +2,7 @@ using Bip39Fast.RecoveryCore;
 using Renbelia.Allatec.Vault.Data.State.Vanity.Queries;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vault;
-using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
+using static Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
 using Newtonsoft.Json;
 
 namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;

@@ -1,10 +1,10 @@
 using Renbelia.Allatec.Vault.Data.State.Vanity.Queries;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vault;
-using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
+using static Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Vault.VaultFileSystem;
 using System;
 using System.Collections.Generic;
-using static Bip39Fast.RecoveryCore;
+using Bip39Fast.RecoveryCore;
 
 namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems
 {

@@ -1,4 +1,4 @@
-using Renbelia.BetterLists;
+using BetterLists;
 using System;
 using System.Collections.Generic;
 using System.Linq;

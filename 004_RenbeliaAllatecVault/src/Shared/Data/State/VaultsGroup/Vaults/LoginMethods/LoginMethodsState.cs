@@ -1,5 +1,5 @@
-using Renbelia.BetterLists;
-using Renbelia.BetterLists.Mail;
+using BetterLists;
+using BetterLists.Mail;
 using Renbelia.Allatec.Vault.Data.State;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Newtonsoft.Json;

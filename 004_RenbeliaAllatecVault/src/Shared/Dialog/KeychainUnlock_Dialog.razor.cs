@@ -14,7 +14,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
         [Parameter] public int ItemCount { get; set; }
 
         [Inject] ISnackbar sb { get; set; }
-        [Inject] Services.AppData ad { get; set; }
+        [Inject] global::Renbelia.Allatec.Vault.Services.AppData ad { get; set; }
 
 
 
