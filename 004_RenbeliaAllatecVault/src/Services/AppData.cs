@@ -7,11 +7,10 @@ public class AppData
 {
   const string SAVE_VERSION = "save_v2";
   /// <summary>
-  /// Paths are joined with backslashes, so they follow the Windows layout. Changing SAVE_VERSION
-  /// points DataFolder at a different folder.
+  /// Changing SAVE_VERSION points DataFolder at a different folder.
   /// </summary>
-  public static string LogsFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + $"\\Allatec\\Vault\\Logs";
-  public static string DataFolder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + $"\\Allatec\\Vault\\{SAVE_VERSION}";
+  public static string LogsFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Allatec", "Vault", "Logs");
+  public static string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Allatec", "Vault", SAVE_VERSION);
   public Action? UpdateMain { get; set; }
   public MainLayout Layout { get; set; }
 

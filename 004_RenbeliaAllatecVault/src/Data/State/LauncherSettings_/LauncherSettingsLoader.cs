@@ -6,18 +6,15 @@ namespace Renbelia.Allatec.Vault.Data.State.LauncherSettings_
     public static class LauncherSettingsLoader
     {
         const string SETTINGS_FILE_NAME = "launcher_settings";
-        /// <summary>
-        /// The path is joined with a backslash.
-        /// </summary>
         public static void Save(LauncherSettings settings, string folder, EncryptionIterationLevel iterations = EncryptionIterationLevel.standard)
         {
-            EncryptedJson.Save(settings, $"{folder}\\{SETTINGS_FILE_NAME}", iterations);
+            EncryptedJson.Save(settings, Path.Combine(folder, SETTINGS_FILE_NAME), iterations);
         }
         public static LoadResponse<LauncherSettings> Load(string folder)
         {
             // A missing file is not an error: it becomes a new settings object at version 1 marked
             // NewFile.
-            var response = EncryptedJson.TryLoad<LauncherSettings>($"{folder}\\{SETTINGS_FILE_NAME}");
+            var response = EncryptedJson.TryLoad<LauncherSettings>(Path.Combine(folder, SETTINGS_FILE_NAME));
             if (response.Response == LoadResponse.LoadResponseType.FileNotFound)
             {
                 response.Result = new LauncherSettings(1);

@@ -147,7 +147,7 @@ namespace Renbelia.Allatec.Vault.Data.State.Profiles
 
             try
             {
-                Directory.Delete(root_folder + "\\" + profile.Id, true);
+                Directory.Delete(Path.Combine(root_folder, profile.Id), true);
             }
             catch (Exception)
             {

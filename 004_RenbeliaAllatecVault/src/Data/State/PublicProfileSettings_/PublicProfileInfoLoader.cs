@@ -10,11 +10,11 @@ namespace Renbelia.Allatec.Vault.Data.State.PublicProfileSettings_
         /// Saved with a null password so it can be read before any profile is unlocked.
         /// </summary>
         public static void Save(PublicVaultInfo info, string folder, EncryptionIterationLevel iterations)
-            => EncryptedJson.Save(info, folder + "\\" + SETTINGS_FILE_NAME, iterations, null);
+            => EncryptedJson.Save(info, Path.Combine(folder, SETTINGS_FILE_NAME), iterations, null);
 
         public static LoadResponse<PublicVaultInfo> Load(string folder)
         {
-            var loaded = EncryptedJson.TryLoad<PublicVaultInfo>(folder + "\\" + SETTINGS_FILE_NAME, null);
+            var loaded = EncryptedJson.TryLoad<PublicVaultInfo>(Path.Combine(folder, SETTINGS_FILE_NAME), null);
             // A missing file yields defaults in memory flagged newly_generated. Nothing is written
             // here, so the caller must Save to persist them.
             if (loaded.Response == LoadResponse.LoadResponseType.not_found)

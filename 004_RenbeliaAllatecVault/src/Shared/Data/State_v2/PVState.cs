@@ -26,12 +26,12 @@ public class PVState
         = new ApiCacheState();
     public RuntimeState Runtime { get; private set; } = new RuntimeState();
     
-    public static string LogsFolder => Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Allatec\\Vault\\Logs";
+    public static string LogsFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Allatec", "Vault", "Logs");
     /// <summary>
     /// Changing SAVE_VERSION moves all saved data to a new folder, so existing saves would no
     /// longer be found.
     /// </summary>
-    public static string DataFolder => Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\Allatec\\Vault\\" + SAVE_VERSION;
+    public static string DataFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Allatec", "Vault", SAVE_VERSION);
     public bool IsLoaded { get; private set; } = false;
     public static bool IsRecoveryMode { get; set; } = false;
     public VaultGroupState Vaults { get; set; }
@@ -125,7 +125,7 @@ public class PVState
                 throw new Exception("Failed to load profiles.");
 
         // The keychain is stored as its own profile in the "keychain" subfolder of DataFolder.
-        KeyChain = await KeyChainState.Load(PVState.DataFolder + "\\keychain");
+        KeyChain = await KeyChainState.Load(Path.Combine(PVState.DataFolder, "keychain"));
         UpdateRunningVanityQueries();
     }
 
@@ -135,9 +135,9 @@ public class PVState
     /// </summary>
     public async Task ResetKeychain()
     {
-        if (Directory.Exists(PVState.DataFolder + "\\keychain"))
-            Directory.Delete(PVState.DataFolder + "\\keychain", true);
-        KeyChain = await KeyChainState.Load(PVState.DataFolder + "\\keychain");
+        if (Directory.Exists(Path.Combine(PVState.DataFolder, "keychain")))
+            Directory.Delete(Path.Combine(PVState.DataFolder, "keychain"), true);
+        KeyChain = await KeyChainState.Load(Path.Combine(PVState.DataFolder, "keychain"));
         KeyChain.Profile.UpdateFileSystem();
     }
 

@@ -14,14 +14,14 @@ namespace Renbelia.Allatec.Vault.Data.State.Vanity.Queries
             string folder,
             EncryptionIterationLevel iterations = EncryptionIterationLevel.standard,
             string? password = null)
-            => EncryptedJson.Save(state, folder + "\\" + SETTINGS_FILE_NAME, iterations, password);
+            => EncryptedJson.Save(state, Path.Combine(folder, SETTINGS_FILE_NAME), iterations, password);
 
         public static LoadResponse<Dictionary<VaultItemType, VanityQueryList>> Load(
             string folder,
             string? password = null)
         {
             var loaded = EncryptedJson.TryLoad<Dictionary<VaultItemType, VanityQueryList>>(
-                folder + "\\" + SETTINGS_FILE_NAME, password);
+                Path.Combine(folder, SETTINGS_FILE_NAME), password);
             // A missing file yields an empty dictionary in memory flagged newly_generated. Nothing
             // is written here.
             if (loaded.Response == LoadResponse.LoadResponseType.not_found)

@@ -11,7 +11,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.ApiCache
         /// </summary>
         public static void Save(ApiCacheState state, string folder, EncryptionIterationLevel iterations = EncryptionIterationLevel.standard)
         {
-            var file = folder + "\\" + SETTINGS_FILE_NAME;
+            var file = Path.Combine(folder, SETTINGS_FILE_NAME);
 
             EncryptedJson.Save(state, file, iterations);
         }
@@ -22,7 +22,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.ApiCache
         /// </summary>
         public static LoadResponse<ApiCacheState> Load(string folder)
         {
-            var file = folder + "\\" + SETTINGS_FILE_NAME;
+            var file = Path.Combine(folder, SETTINGS_FILE_NAME);
 
             var test = EncryptedJson.TryLoad<ApiCacheState>(file);
 

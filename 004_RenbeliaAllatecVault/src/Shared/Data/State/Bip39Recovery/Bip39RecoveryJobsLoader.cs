@@ -7,11 +7,11 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Bip39Recovery
         public const string SETTINGS_FILE_NAME = "bip39_recovery_jobs";
 
         /// <summary>
-        /// The file is always named SETTINGS_FILE_NAME inside folder, joined with a backslash.
+        /// The file is always named SETTINGS_FILE_NAME inside folder.
         /// </summary>
         public static void Save(string folder, Bip39RecoveryJobs state, EncryptionIterationLevel iterations = EncryptionIterationLevel.standard, string password=null)
         {
-            var file = folder + "\\" + SETTINGS_FILE_NAME;
+            var file = Path.Combine(folder, SETTINGS_FILE_NAME);
 
             EncryptedJson.Save(state, file, iterations, password);
         }
@@ -22,7 +22,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Bip39Recovery
         /// </summary>
         public static LoadResponse<Bip39RecoveryJobs> Load(string folder, string password=null)
         {
-            var file = folder + "\\" + SETTINGS_FILE_NAME;
+            var file = Path.Combine(folder, SETTINGS_FILE_NAME);
 
             var test = EncryptedJson.TryLoad<Bip39RecoveryJobs>(file, password);
 

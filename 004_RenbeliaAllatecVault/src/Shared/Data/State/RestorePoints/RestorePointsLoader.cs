@@ -7,12 +7,11 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints
 		public const string RESTORE_POINTS_FILE_NAME = "restore_points";
 
 		/// <summary>
-		/// The file sits directly in folder with a backslash separator, so the path is Windows
-		/// style.
+		/// The file sits directly in folder.
 		/// </summary>
 		public static void Save(RestorePointsState settings, string folder, EncryptionIterationLevel iterations)
 		{
-			EncryptedJson.Save(settings, folder + $"\\{RESTORE_POINTS_FILE_NAME}", iterations);
+			EncryptedJson.Save(settings, Path.Combine(folder, RESTORE_POINTS_FILE_NAME), iterations);
 		}
 
 		/// <summary>
@@ -21,7 +20,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints
 		/// </summary>
 		public static LoadResponse<RestorePointsState> Load(string folder)
 		{
-			var response = EncryptedJson.TryLoad<RestorePointsState>(folder + $"\\{RESTORE_POINTS_FILE_NAME}");
+			var response = EncryptedJson.TryLoad<RestorePointsState>(Path.Combine(folder, RESTORE_POINTS_FILE_NAME));
 
 			if (response.Response == LoadResponse.LoadResponseType.Empty)
 			{

@@ -132,11 +132,11 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints
 
 				var dict = item.Value.Get<Dictionary<string, byte[]>>();
 
-				// Matches only keychain\<profile id>\login_methods; if there is none, Value is
+				// Matches only keychain/<profile id>/login_methods; if there is none, Value is
 				// null and loading fails.
 				var login_item = dict.Where(x => Path.GetFileName(x.Key) == "login_methods")
 					.Where(x => VaultProfile.IsProfileId(Path.GetFileName(Path.GetDirectoryName(x.Key))))
-					.Where(x => Path.GetDirectoryName(Path.GetDirectoryName(x.Key)) == "\\keychain")
+					.Where(x => Path.GetDirectoryName(Path.GetDirectoryName(x.Key)) == Path.DirectorySeparatorChar + "keychain")
 					.FirstOrDefault();
 
 				var login_methods = LoginMethodsLoader.LoadFromBytes(login_item.Value);
@@ -172,7 +172,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints
 				File.WriteAllBytes(data_folder + file.Key, file.Value);
 			}
 
-			File.Delete(data_folder + "\\api_cache");
+			File.Delete(Path.Combine(data_folder, "api_cache"));
 		}
 
 		public void DeleteRestore(RestoreInfo ri)

@@ -14,12 +14,12 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.EncryptedF
     {
         /// <summary>
         /// Files are named by their decimal index inside root; trashed files are indexed separately
-        /// inside root\trash.
+        /// inside root/trash.
         /// </summary>
         private string root;
         private long current_index;
         private long current_trash_index;
-        private string trash_root { get => root + "\\trash"; }
+        private string trash_root { get => Path.Combine(root, "trash"); }
 
         private Dictionary<long, byte[]> file_hashes = new Dictionary<long, byte[]>();
         private Dictionary<long, byte[]> trash_hashes = new Dictionary<long, byte[]>();
@@ -78,7 +78,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.EncryptedF
             {
                 throw new Exception("Failed to identify encrypted file.");
             }
-            var path = root + "\\" + kvp.Key;
+            var path = Path.Combine(root, kvp.Key.ToString());
             if (!System.IO.File.Exists(path))
             {
                 throw new Exception("Failed to locate encrypted file.");
@@ -102,10 +102,10 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.EncryptedF
             }
             // The file is written to disk before it is registered in file_hashes.
             var key = await AesThenHmacFiles
-                .Encrypt(file, root + $"\\{current_index}");
+                .Encrypt(file, Path.Combine(root, current_index.ToString()));
             
             AesThenHmacFiles
-                .GetEncryptedHmac(root + $"\\{current_index}")
+                .GetEncryptedHmac(Path.Combine(root, current_index.ToString()))
                 .CopyTo(new Span<byte>(hmac));
 
             file_hashes.Add(current_index, hmac);
@@ -130,7 +130,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.EncryptedF
                 .Where(x => x.Value.SequenceEqual(hmac))
                 .FirstOrDefault();
 
-            var dest_path = root + "\\" + kvp.Key;
+            var dest_path = Path.Combine(root, kvp.Key.ToString());
 
             if (move)
             {
@@ -165,7 +165,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.EncryptedF
                 throw new Exception("Failed to export entry.");
             }
 
-            var target_path = root + "\\" + kvp.Key;
+            var target_path = Path.Combine(root, kvp.Key.ToString());
             if (!System.IO.File.Exists(target_path))
             {
                 throw new Exception("Internal error exporting item.");
@@ -215,12 +215,12 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.EncryptedF
             // The entry is removed before the file checks, so if the move throws, the entry is
             // already gone from file_hashes.
             file_hashes.Remove(kvp.Key);
-            var path = root + "\\" + kvp.Key;
+            var path = Path.Combine(root, kvp.Key.ToString());
 
             if (use_trash)
             {
                 // Trash indexes only ever grow while the instance lives.
-                var trash_path = trash_root + "\\" + current_trash_index;
+                var trash_path = Path.Combine(trash_root, current_trash_index.ToString());
                 if (!System.IO.File.Exists(path))
                 {
                     throw new Exception("Internal error moving file to trash.");
@@ -254,8 +254,8 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.EncryptedF
             /// Removes the item from the trash.
             trash_hashes.Remove(kvp.Key);
             // A restored file gets a fresh index rather than its old one.
-            var path = root + "\\" + current_index;
-            var trash_path = trash_root + "\\" + kvp.Key;
+            var path = Path.Combine(root, current_index.ToString());
+            var trash_path = Path.Combine(trash_root, kvp.Key.ToString());
             if (!System.IO.File.Exists(trash_path))
             {
                 throw new Exception("Internal error restoring file from trash.");
@@ -279,7 +279,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.EncryptedF
             {
                 throw new Exception("Failed to restore entry.");
             }
-            return trash_root + "\\" + kvp.Key;
+            return Path.Combine(trash_root, kvp.Key.ToString());
         }
         /// <summary>
         /// Very simple representation of the file registry.

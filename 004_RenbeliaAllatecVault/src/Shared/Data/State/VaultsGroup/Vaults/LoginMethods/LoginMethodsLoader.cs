@@ -23,8 +23,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMetho
         /// </summary>
         public static void Save(LoginMethodsState mailbox, string folder, EncryptionIterationLevel iterations)
         {
-            // The path is built with a backslash separator.
-            EncryptedJson.Save(mailbox, folder + $"\\{SETTINGS_FILE_NAME}", iterations);
+            EncryptedJson.Save(mailbox, Path.Combine(folder, SETTINGS_FILE_NAME), iterations);
         }
         /// <summary>
         /// Loads a login method state from a byte array.
@@ -60,7 +59,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMetho
         public static LoadResponse<LoginMethodsState> Load(string folder)
         {
             // Loaded with a null password, as with LoadFromBytes.
-            var result = EncryptedJson.TryLoad<LoginMethodsState>(folder + $"\\{SETTINGS_FILE_NAME}", null);
+            var result = EncryptedJson.TryLoad<LoginMethodsState>(Path.Combine(folder, SETTINGS_FILE_NAME), null);
             // A missing file gives an empty state marked Initialized instead of an error.
             if (result.Response == LoadResponse.LoadResponseType.None)
             {
