@@ -51,12 +51,12 @@ namespace BetterLists
             not_found = doesnt_exist,
             None = doesnt_exist,
             Empty = doesnt_exist,
+            EncryptionMismatch = doesnt_exist,
             NewFile = created_new,
             newly_generated = created_new,
             Initialized = created_new,
             EmptyStateCreated = created_new,
             Empty_But_Success = created_new,
-            EncryptionMismatch = failed_to_decrypt,
             UnknownImportType = failed_to_parse,
             Unknown_Failure = failed_to_parse,
         }

@@ -1,5 +1,4 @@
 using Bip39Fast.RecoveryCore;
-using Renbelia.Allatec.Vault.Shared.Other;
 using Renbelia.Allatec.Vault.Shared.Utility;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

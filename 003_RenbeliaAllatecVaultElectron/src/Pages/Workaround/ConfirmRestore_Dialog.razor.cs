@@ -1,4 +1,3 @@
-using Renbelia.Allatec.Vault.Shared.Global;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
 

@@ -1,0 +1,93 @@
+// Stand-in for the Windows Hello (WinRT) key credentials, which this machine lacks: only the
+// members this program calls. A credential is a random key kept per name under the user's data
+// folder (WindowsHelloStandIn); signing is HMAC-SHA256 with that key, so the same challenge
+// always gives the same bytes, and deleting the credential removes the key.
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
+using Windows.Storage.Streams;
+
+namespace Windows.Security.Credentials
+{
+    public enum KeyCredentialStatus
+    {
+        Success,
+        UnknownError,
+        NotFound,
+        UserCanceled,
+        UserPrefersPassword,
+        CredentialAlreadyExists,
+        SecurityDeviceLocked
+    }
+
+    public enum KeyCredentialCreationOption
+    {
+        ReplaceExisting,
+        FailIfExists
+    }
+
+    public class KeyCredentialRetrievalResult
+    {
+        public KeyCredentialStatus Status { get; init; }
+        public KeyCredential Credential { get; init; }
+    }
+
+    public class KeyCredentialOperationResult
+    {
+        public KeyCredentialStatus Status { get; init; }
+        public IBuffer Result { get; init; }
+    }
+
+    public class KeyCredential
+    {
+        private readonly byte[] key;
+        public string Name { get; }
+
+        internal KeyCredential(string name, byte[] key)
+        {
+            Name = name;
+            this.key = key;
+        }
+
+        public Task<KeyCredentialOperationResult> RequestSignAsync(IBuffer data)
+        {
+            return Task.FromResult(new KeyCredentialOperationResult { Status = KeyCredentialStatus.Success, Result = new Windows.Storage.Streams.Buffer(HMACSHA256.HashData(key, data.Data)) });
+        }
+    }
+
+    public static class KeyCredentialManager
+    {
+        private static string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WindowsHelloStandIn");
+        private static string KeyPath(string name) => Path.Combine(Folder, Convert.ToHexString(System.Text.Encoding.UTF8.GetBytes(name)) + ".key");
+
+        public static Task<bool> IsSupportedAsync() => Task.FromResult(true);
+
+        public static Task<KeyCredentialRetrievalResult> RequestCreateAsync(string name, KeyCredentialCreationOption option)
+        {
+            if (option == KeyCredentialCreationOption.FailIfExists && File.Exists(KeyPath(name)))
+            {
+                return Task.FromResult(new KeyCredentialRetrievalResult { Status = KeyCredentialStatus.CredentialAlreadyExists });
+            }
+            Directory.CreateDirectory(Folder);
+            var key = RandomNumberGenerator.GetBytes(32);
+            File.WriteAllBytes(KeyPath(name), key);
+            return Task.FromResult(new KeyCredentialRetrievalResult { Status = KeyCredentialStatus.Success, Credential = new KeyCredential(name, key) });
+        }
+
+        public static Task<KeyCredentialRetrievalResult> OpenAsync(string name)
+        {
+            if (!File.Exists(KeyPath(name)))
+            {
+                return Task.FromResult(new KeyCredentialRetrievalResult { Status = KeyCredentialStatus.NotFound });
+            }
+            return Task.FromResult(new KeyCredentialRetrievalResult { Status = KeyCredentialStatus.Success, Credential = new KeyCredential(name, File.ReadAllBytes(KeyPath(name))) });
+        }
+
+        public static Task DeleteAsync(string name)
+        {
+            File.Delete(KeyPath(name));
+            return Task.CompletedTask;
+        }
+    }
+}
