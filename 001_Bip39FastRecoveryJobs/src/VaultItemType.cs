@@ -5,21 +5,21 @@ namespace Bip39Fast.RecoveryCore
     /// </summary>
     public enum VaultItemType
     {
-        Generic,
-        Mnemonic,
-        Password,
-        Note,
         Banano,
         Banano_Address,
-        Nano,
-        Nano_Address,
-        NanoSeed,
-        Ethereum,
         EncryptedFile,
+        Ethereum,
         File_System,
+        Generic,
+        Mnemonic,
+        Nano,
+        NanoSeed,
+        Nano_Address,
         NewContact,
         NewForm,
         NewLogin,
+        Note,
+        Password,
         Questionnaire
     }
     public static class ItemType

@@ -158,7 +158,10 @@ namespace Renbelia.Allatec.Vault.Data.State
         #endregion
 
         #region Items
-        public List<VaultItemDescription> ViewItems(VirtualFolder<string> filter = null) => GetUnlockedVault().ViewItems(filter);
+        /// <summary>
+        /// The items (of a folder), without the hidden one that holds the folder tree.
+        /// </summary>
+        public List<VaultItemDescription> ViewItems(VirtualFolder<string> filter = null) => GetUnlockedVault().ViewItems(filter).Where(x => !x.IsHidden).ToList();
 
         /// <summary>
         /// The folders, then the items of a folder, numbered in that order.
@@ -366,13 +369,14 @@ namespace Renbelia.Allatec.Vault.Data.State
         #endregion
 
         /// <summary>
-        /// Gives every vanity target the generator supports its (empty) results.
+        /// Gives each vanity generator target its (empty) results; both targets are searched by
+        /// the Banano generator, so their results hold Banano accounts.
         /// </summary>
         public static void PopulateVanityResults(Dictionary<VaultItemType, VanityGenResults> results)
         {
-            foreach (var type in new[] { VaultItemType.Banano_Address, VaultItemType.Nano_Address })
+            foreach (var type in new[] { VaultItemType.Banano, VaultItemType.Nano })
             {
-                if (!results.ContainsKey(type)) { results.Add(type, VanityGenResults.FromTarget(type)); }
+                if (!results.ContainsKey(type)) { results.Add(type, VanityGenResults.FromTarget(VaultItemType.Banano_Address)); }
             }
         }
     }

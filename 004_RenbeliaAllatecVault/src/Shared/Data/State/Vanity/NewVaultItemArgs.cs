@@ -252,6 +252,12 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity
             /// </summary>
             ConcurrentDictionary<VanityQuery, ConcurrentDictionary<T, object>> results { get; set; }
 
+            public VanityGenResults()
+            {
+                results = new ConcurrentDictionary<VanityQuery, ConcurrentDictionary<T, object>>();
+                T_ = typeof(T) == typeof(NewBananoAccountArgs) ? TType.new_banano : TType.new_nano;
+            }
+
             public override TType T_ { get; set; }
 
             public override List<KeyValuePair<VanityQuery, SurrogateDictionary<NewVaultItemArgs>>> GetAll()
