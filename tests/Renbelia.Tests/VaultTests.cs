@@ -1,0 +1,132 @@
+using Renbelia.Allatec.Vault.Data.State.Recovery;
+using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
+using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMethods;
+using Renbelia.Allatec.Vault.Shared.Utility;
+
+namespace Renbelia.Tests
+{
+    [Collection(nameof(DataFolder))]
+    public class VaultTests : IDisposable
+    {
+        private readonly DataFolder folder = new DataFolder();
+
+        public void Dispose() => folder.Dispose();
+
+        private static string NoteContent(Renbelia.Allatec.Vault.Data.State.VaultProfile vault, string name, string password = null)
+        {
+            var item = vault.ViewItems().Single(x => x.Name == name);
+            return (string)vault.GetItem(item, VaultItemUnlock.VaultItemUnlockType.password, password).Values["Content"].Data;
+        }
+
+        [Fact]
+        public async Task FreshDataFolder_GetsDefaultVault_ThatKeepsItsItems()
+        {
+            var state = await DataFolder.Load();
+            var vault = Assert.Single(state.Vaults);
+            Assert.Equal("Default", vault.Info.Name);
+            Assert.True(vault.IsLoaded);
+            Assert.Empty(vault.ViewItems());
+            DataFolder.Store(vault, new NewNoteArgs("Groceries", "bananas"));
+            state.SaveAll();
+
+            state = await DataFolder.Load();
+            vault = Assert.Single(state.Vaults);
+            Assert.Equal("bananas", NoteContent(vault, "Groceries"));
+            Assert.Contains(vault.ViewItems().Single().Id, vault.FileSystem["Notes"].ViewItems());
+        }
+
+        [Fact]
+        public async Task VaultWithPassword_StartsLocked_AndOpensWithItsPasswordOnly()
+        {
+            var state = await DataFolder.Load();
+            var vault = await state.Vaults.AddNewProfile("Private", "correct horse");
+            DataFolder.Store(vault, new NewNoteArgs("Secret", "42"));
+            state.SaveAll();
+
+            vault = (await DataFolder.Load()).Vaults.Single(x => x.Info.Name == "Private");
+            Assert.False(vault.IsLoaded);
+            Assert.False(vault.PasswordMatches(LoginMethodsState.LoginMethodType.password, "wrong"));
+            Assert.ThrowsAny<Exception>(() => vault.LoadAllPrivate(LoginMethodsState.LoginMethodType.password, "wrong"));
+            Assert.False(vault.IsLoaded);
+            vault.LoadAllPrivate(LoginMethodsState.LoginMethodType.password, "correct horse");
+            Assert.Equal("42", NoteContent(vault, "Secret"));
+        }
+
+        [Fact]
+        public async Task MovedDuplicatedAndDeletedItems_ShowSoAfterReload()
+        {
+            var state = await DataFolder.Load();
+            var vault = state.Vaults.Active;
+            var moved = DataFolder.Store(vault, new NewNoteArgs("Moved", "a"));
+            var deleted = DataFolder.Store(vault, new NewNoteArgs("Deleted", "b"));
+            var archive = vault.FileSystem["Notes"].AddFolder(new[] { "Archive" });
+            Assert.True(vault.FileSystem.SearchAndRemoveItem(moved.Id));
+            archive.AddItem(moved.Id);
+            var copy = vault.DuplicateItem(moved.Id);
+            vault.DeleteItem(deleted, true);
+            Assert.Same(deleted, Assert.Single(vault.Trash.ViewTrash()).Item2);
+            state.SaveAll();
+
+            vault = (await DataFolder.Load()).Vaults.Active;
+            Assert.Equal(new[] { "Moved", "Moved" }, vault.ViewItems().Select(x => x.Name));
+            Assert.Equal(new[] { moved.Id, copy }, vault.FileSystem["Notes"]["Archive"].ViewItems());
+            Assert.Empty(vault.FileSystem["Notes"].ViewItems());
+            Assert.Equal("a", (string)vault.GetItem(vault.GetFromId(copy)).Values["Content"].Data);
+        }
+
+        [Fact]
+        public async Task PeliExport_ImportsIntoAnotherVault_AndItemsKeepTheirPasswords()
+        {
+            var state = await DataFolder.Load();
+            var source = state.Vaults.Active;
+            var target = await state.Vaults.AddNewProfile("Target");
+            var item = DataFolder.Store(source, new NewNoteArgs("Shared", "hello"), "item password");
+            using var export = new MemoryStream();
+            await source.ExportPeliToStream(new[] { item }, export);
+            Assert.Equal(export.Length, source.GetExportToStreamLength(new[] { item }));
+
+            export.Position = 0;
+            Assert.False(await target.ImportFromStream(export, _ => Task.FromResult(false)));
+            Assert.Empty(target.ViewItems());
+            export.Position = 0;
+            Assert.True(await target.ImportFromStream(export, import => Task.FromResult(import.Items.Single().Name == "Shared")));
+            var imported = target.ViewItems().Single();
+            Assert.NotEqual(item.Id, imported.Id);
+            Assert.ThrowsAny<Exception>(() => target.GetItem(imported, VaultItemUnlock.VaultItemUnlockType.password, "wrong password"));
+            Assert.Equal("hello", NoteContent(target, "Shared", "item password"));
+        }
+
+        [Fact]
+        public async Task QrExportPackets_ImportTheSameItems()
+        {
+            var state = await DataFolder.Load();
+            var source = state.Vaults.Active;
+            var target = await state.Vaults.AddNewProfile("Target");
+            var item = DataFolder.Store(source, new NewNoteArgs("Over the air", "packets"));
+            var packets = new Queue<byte[]>();
+            source.ExportToPackets(new[] { item }, data => { foreach (var chunk in data.Chunk(7)) packets.Enqueue(chunk); });
+
+            Assert.True(await target.ImportFromPackets(packets.Dequeue, _ => Task.FromResult(true)));
+            Assert.Empty(packets);
+            Assert.Equal("packets", NoteContent(target, "Over the air"));
+        }
+
+        [Fact]
+        public async Task VaultPasswordInTheKeyChain_UnlocksTheVault()
+        {
+            var state = await DataFolder.Load();
+            var vault = await state.Vaults.AddNewProfile("Chained", "long vault password");
+            var key = state.KeyChain.AddKey(new NewKeyChainUnlockArgs() { Name = "Vault Unlock", Password = "long vault password" }, vault);
+            vault.Info.KeychainUnlockId = key.Id;
+            state.SaveAll();
+
+            state = await DataFolder.Load();
+            vault = state.Vaults.Single(x => x.Info.Name == "Chained");
+            Assert.False(vault.IsLoaded);
+            var password = state.KeyChain.GetKey(vault.Info.KeychainUnlockId);
+            vault.LoadAllPrivate(LoginMethodsState.LoginMethodType.password, password);
+            Assert.True(vault.IsLoaded);
+            Assert.Contains(key.Id, state.KeyChain.Profile.FileSystem["Vault Unlocks"]["Items"]["Chained"].ViewItems());
+        }
+    }
+}
