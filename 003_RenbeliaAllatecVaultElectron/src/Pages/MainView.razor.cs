@@ -117,7 +117,12 @@ namespace Renbelia.Allatec.Vault.Electron.Pages
                 return; 
             }
 
-            carousel?.MoveTo(navIndex);
+            // Before the first render there is no carousel to move; OnAfterRender comes back.
+            if (carousel is null)
+            {
+                return;
+            }
+            carousel.MoveTo(navIndex);
 
             current_index = navIndex;
         }
