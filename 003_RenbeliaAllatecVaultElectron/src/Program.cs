@@ -17,21 +17,8 @@ builder.WebHost.UseStaticWebAssets();
 var os_key_provider = new WindowsHello();
 var app_data = new AppData();
 await app_data.State.LoadAll(os_key_provider);
-var theme = new MudTheme();
-theme.SetFromSettings(app_data.State.Settings.Theme);
-
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
-builder.Services.AddMudServices();
-builder.Services.AddSingleton(app_data);
-builder.Services.AddSingleton(theme);
-builder.Services.AddSingleton(RestorePointsLoader.Load(PVState.DataFolder).Result);
-builder.Services.AddSingleton<ContextMenuService>();
-builder.Services.AddSingleton<VaultClipboard>();
-builder.Services.AddSingleton<RefreshHelper>();
-builder.Services.AddSingleton<IOsKeyProvider>(os_key_provider);
-builder.Services.AddSingleton<IFolderPicker, FolderPicker>();
-builder.Services.AddSingleton<IRestartSoftware, RestartSoftware>();
-builder.Services.AddSingleton<IVersionProvider, VersionProvider>();
+Program.AddServices(builder.Services, app_data, os_key_provider);
 
 var app = builder.Build();
 app.UseStaticFiles();
@@ -48,4 +35,27 @@ if (HybridSupport.IsElectronActive)
 else
 {
     await app.RunAsync();
+}
+
+public partial class Program
+{
+    /// <summary>
+    /// The services the components inject, around the loaded state.
+    /// </summary>
+    public static void AddServices(IServiceCollection services, AppData app_data, IOsKeyProvider os_key_provider)
+    {
+        var theme = new MudTheme();
+        theme.SetFromSettings(app_data.State.Settings.Theme);
+        services.AddMudServices();
+        services.AddSingleton(app_data);
+        services.AddSingleton(theme);
+        services.AddSingleton(RestorePointsLoader.Load(PVState.DataFolder).Result);
+        services.AddSingleton<ContextMenuService>();
+        services.AddSingleton<VaultClipboard>();
+        services.AddSingleton<RefreshHelper>();
+        services.AddSingleton(os_key_provider);
+        services.AddSingleton<IFolderPicker, FolderPicker>();
+        services.AddSingleton<IRestartSoftware, RestartSoftware>();
+        services.AddSingleton<IVersionProvider, VersionProvider>();
+    }
 }
