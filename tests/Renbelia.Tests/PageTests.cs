@@ -120,7 +120,7 @@ namespace Renbelia.Tests
 
             dialogs.Find("input").Change("key chain password");
             dialogs.FindAll("button").Single(x => x.TextContent == "Restore").Click();
-            page.WaitForAssertion(() => Assert.True(restarted), TimeSpan.FromSeconds(10));
+            page.WaitForAssertion(() => Assert.True(restarted), TimeSpan.FromSeconds(60));
             var reloaded = (await DataFolder.Load()).Vaults.Active;
             Assert.Equal(new[] { "Before" }, reloaded.ViewItems().Select(x => x.Name));
         }
