@@ -1,10 +1,16 @@
+using BetterLists;
 using Bip39Fast;
+using BlazorBarcodeScanner.ZXing.JS;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 using Renbelia.Allatec.Vault.Electron.Interfaces;
 using Renbelia.Allatec.Vault.Electron.Pages;
+using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Services;
+using Renbelia.Allatec.Vault.Shared.Dialog;
+using Renbelia.Allatec.Vault.Shared.Utility;
+using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMethods;
 using Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
 using Renbelia.Allatec.Vault.Shared.Data.State_v2;
@@ -24,6 +30,18 @@ namespace Renbelia.Tests
         private AppData app_data;
         private IRenderedComponent<MudDialogProvider> dialogs;
         private bool restarted;
+        private readonly TestFolderPicker folder_picker = new TestFolderPicker();
+
+        /// <summary>
+        /// The path the person picks in the host's open and save dialogs.
+        /// </summary>
+        private class TestFolderPicker : IFolderPicker
+        {
+            public string Path;
+            public Task<string> PickFolder() => Task.FromResult(System.IO.Path.GetDirectoryName(Path));
+            public Task<string[]> PickFile() => Task.FromResult(new[] { Path });
+            public Task<string> SaveAsFile(string title, string file_name) => Task.FromResult(Path);
+        }
 
         private class TestRestart : IRestartSoftware
         {
@@ -39,6 +57,7 @@ namespace Renbelia.Tests
             app_data = new AppData() { State = await DataFolder.Load() };
             Program.AddServices(Services, app_data, new WindowsHello());
             Services.AddSingleton<IRestartSoftware>(new TestRestart() { OnRestart = () => restarted = true });
+            Services.AddSingleton<IFolderPicker>(folder_picker);
             JSInterop.Mode = JSRuntimeMode.Loose;
             RenderComponent<MudPopoverProvider>();
             dialogs = RenderComponent<MudDialogProvider>();
@@ -123,6 +142,77 @@ namespace Renbelia.Tests
             page.WaitForAssertion(() => Assert.True(restarted), TimeSpan.FromSeconds(60));
             var reloaded = (await DataFolder.Load()).Vaults.Active;
             Assert.Equal(new[] { "Before" }, reloaded.ViewItems().Select(x => x.Name));
+        }
+
+        private void ClickButton(IRenderedFragment fragment, string text)
+        {
+            fragment.FindAll("button").Single(x => x.TextContent.Trim() == text).Click();
+        }
+
+        [Fact]
+        public async Task ItemsExportedToAFile_ImportIntoAnotherVault()
+        {
+            await Start();
+            var source = app_data.State.Vaults.Active;
+            var item = DataFolder.Store(source, new NewNoteArgs("Exported", "by file"));
+            folder_picker.Path = Path.Combine(folder.Home, "export.peli");
+            var dialog_service = Services.GetRequiredService<IDialogService>();
+            await dialogs.InvokeAsync(() => dialog_service.Show<Export_Dialog>("Export", new DialogParameters() { ["Items"] = new List<VaultItemDescription> { item } }));
+            ClickButton(dialogs, "To File");
+            dialogs.WaitForAssertion(() => Assert.True(File.Exists(folder_picker.Path)));
+
+            // the import dialog reads the picked file as a .peli stream
+            var target = await app_data.State.Vaults.AddNewProfile("Target");
+            using (var picked = File.OpenRead((await folder_picker.PickFile()).Single()))
+            {
+                Assert.True(await target.ImportFromStream(picked, import => Task.FromResult(import.Items.Count == 1)));
+            }
+            Assert.Equal("by file", (string)target.GetItem(target.ViewItems().Single()).Values["Content"].Data);
+        }
+
+        [Fact]
+        public async Task QrExport_ReadBackFromItsImages_ImportsTheSameItems()
+        {
+            await Start();
+            var source = app_data.State.Vaults.Active;
+            var item = DataFolder.Store(source, new NewNoteArgs("By QR", "scanned"));
+            var target = await app_data.State.Vaults.AddNewProfile("Target");
+            app_data.State.Vaults.Active = target;
+            var importer = RenderComponent<QrImporter>();
+            await importer.InvokeAsync(importer.Instance.Start);
+
+            // each part of the export as the QR code the program shows, read back from its image
+            foreach (var part in QrExport.CreateExport(Serializer.SerializeObject(new QrExportTop(new List<VaultItemDescription> { item })), 1000))
+            {
+                var image = RenderComponent<QrCodeDisplay>(p => p.Add(x => x.Payload, part)).Find("img").GetAttribute("src");
+                var text = BarcodeReader.Decode(Convert.FromBase64String(image[(image.IndexOf(',') + 1)..]));
+                Assert.Equal(part, text);
+                // the last part opens the confirmation, so the read is not awaited
+                _ = importer.InvokeAsync(() => importer.FindComponent<BarcodeReader>().Instance.OnBarcodeReceived.InvokeAsync(new BarcodeReceivedEventArgs { BarcodeText = text }));
+            }
+            dialogs.WaitForAssertion(() => ClickButton(dialogs, "Import"));
+            dialogs.WaitForAssertion(() => Assert.Equal("By QR", target.ViewItems().Single().Name));
+            Assert.Equal("scanned", (string)target.GetItem(target.ViewItems().Single()).Values["Content"].Data);
+        }
+
+        [Fact]
+        public async Task VaultMadeWithTheOsKey_OpensWithItAfterReload_UntilTheKeyIsRemoved()
+        {
+            await Start();
+            var os_key = Services.GetRequiredService<IOsKeyProvider>();
+            var vault = await app_data.State.Vaults.AddNewProfile("Hello", "a password", os_key);
+            Assert.True(vault.HasLoginMethod(LoginMethodsState.LoginMethodType.os_key));
+            app_data.State.SaveAll();
+
+            vault = (await DataFolder.Load()).Vaults.Single(x => x.Info.Name == "Hello");
+            Assert.False(vault.IsLoaded);
+            var key = await os_key.GetSecureEncryptionKey(vault.Id, false);
+            Assert.True(vault.PasswordMatches(LoginMethodsState.LoginMethodType.os_key, key));
+            vault.LoadAllPrivate(LoginMethodsState.LoginMethodType.os_key, key);
+            Assert.True(vault.IsLoaded);
+
+            await os_key.RemoveKey(vault.Id);
+            Assert.Null(await os_key.GetSecureEncryptionKey(vault.Id, false));
         }
     }
 }
