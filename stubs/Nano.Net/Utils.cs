@@ -4,7 +4,7 @@ using System;
 using System.Linq;
 using System.Numerics;
 using System.Security.Cryptography;
-using Konscious.Security.Cryptography;
+using Org.BouncyCastle.Crypto.Digests;
 
 namespace Nano.Net
 {
@@ -45,8 +45,11 @@ namespace Nano.Net
 
         internal static byte[] Blake2b(int bits, byte[] data)
         {
-            using var blake = new HMACBlake2B(bits);
-            return blake.ComputeHash(data);
+            var blake = new Blake2bDigest(bits);
+            blake.BlockUpdate(data, 0, data.Length);
+            var ret = new byte[bits / 8];
+            blake.DoFinal(ret, 0);
+            return ret;
         }
 
         // big-endian base32 of the bytes, left-padded with zero bits to chars * 5 bits

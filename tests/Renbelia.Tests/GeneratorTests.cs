@@ -31,7 +31,8 @@ namespace Renbelia.Tests
             state.Runtime.VanityGenerator.Stop();
 
             var found = (NewBananoAccountArgs)state.VanityResults[type].GetResults(query).First();
-            Assert.StartsWith("ban_11", found.Account.Address);
+            // the search skips the prefix, "ban_1" or "ban_3"
+            Assert.Matches("^ban_[13]1", found.Account.Address);
             Assert.Equal(found.Account.Address, NewBananoAccountArgs.FromSeed(found.Seed, found.Index).Account.Address);
             var item = DataFolder.Store(state.Vaults.Active, found);
             state.SaveAll();
