@@ -105,14 +105,18 @@ namespace Renbelia.Tests
         }
 
         [Fact]
-        public void KnownSeed_GivesItsKnownAddress()
+        public void KnownSeedAndMnemonic_GiveTheirKnownAddresses()
         {
             // the all-zero seed's account 0, and its 24-word mnemonic
-            var job = new BananoBip39RecoveryJob(Damaged(), Bip39Language.English, "ban_3i1aq1cchnmbn9x5rsbap8b15akfh7wj7pwskuzi7ahz8oq6cobd99d4r3b7", 0);
+            const string SEED_0 = "3i1aq1cchnmbn9x5rsbap8b15akfh7wj7pwskuzi7ahz8oq6cobd99d4r3b7";
             var zero = new BIP39().EntropyToMnemonic(new string('0', 64), BIP39Wordlist.English);
             Assert.Equal(string.Join(' ', Enumerable.Repeat("abandon", 23).Append("art")), zero);
+            Assert.Equal("ban_" + SEED_0, Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewBananoAccountArgs.FromSeed(new string('0', 64), 0).Account.Address);
+            Assert.Equal("nano_" + SEED_0, Renbelia.NanoExtensions.FromMnemonic(zero, BIP39Wordlist.English, 0).Address);
+            var job = new BananoBip39RecoveryJob(Damaged(), Bip39Language.English, "ban_" + SEED_0, 0);
             Assert.True(job.IsMatch(zero.Split(' ').Select(x => Array.IndexOf(NBitcoin.Wordlist.English.GetWords().ToArray(), x)).ToArray(), 0));
-            Assert.Equal(new string('0', 64), new BIP39().MnemonicToEntropy(zero, BIP39Wordlist.English));
+            // a wrong checksum word
+            Assert.ThrowsAny<FormatException>(() => Renbelia.NanoExtensions.FromMnemonic(zero.Replace("art", "zoo"), BIP39Wordlist.English, 0));
             Assert.False(new BIP39().ValidateMnemonic(zero.Replace("art", "zoo"), BIP39Wordlist.English));
         }
     }
