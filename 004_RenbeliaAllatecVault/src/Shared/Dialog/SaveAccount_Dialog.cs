@@ -192,8 +192,8 @@ public class SaveAccount_Dialog : ComponentBase
                     // The checkbox is locked until a password is typed, since there is nothing to
                     // store in the keychain otherwise.
                     tooltip.AddAttribute(86, "Disabled", string.IsNullOrEmpty(additional_password_1));
-                    tooltip.AddAttribute(87, "Checked", save_on_keychain);
-                    tooltip.AddAttribute(88, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => save_on_keychain = value));
+                    tooltip.AddAttribute(87, "Value", save_on_keychain);
+                    tooltip.AddAttribute(88, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => save_on_keychain = value));
                     tooltip.AddAttribute(89, "ChildContent", (RenderFragment)(checkbox => checkbox.AddContent(90, "Store Password in Keychain")));
                     tooltip.CloseComponent();
                 }));

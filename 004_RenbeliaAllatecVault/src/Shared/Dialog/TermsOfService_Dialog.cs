@@ -39,8 +39,8 @@ public class TermsOfService_Dialog : ComponentBase
             actions.CloseComponent();
 
             actions.OpenComponent<MudCheckBox<bool>>(9);
-            actions.AddAttribute(10, "Checked", agreed);
-            actions.AddAttribute(11, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => agreed = value));
+            actions.AddAttribute(10, "Value", agreed);
+            actions.AddAttribute(11, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => agreed = value));
             actions.AddAttribute(12, "ChildContent", (RenderFragment)(checkbox => checkbox.AddContent(13, "I Consent")));
             actions.CloseComponent();
 

@@ -130,8 +130,8 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
             builder.AddAttribute(1, "ChildContent", (RenderFragment)(cell =>
             {
                 cell.OpenComponent<MudCheckBox<bool>>(0);
-                cell.AddAttribute(1, "Checked", CheckAll);
-                cell.AddAttribute(2, "CheckedChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => CheckAll = value)));
+                cell.AddAttribute(1, "Value", CheckAll);
+                cell.AddAttribute(2, "ValueChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => CheckAll = value)));
                 cell.CloseComponent();
             }));
             builder.CloseComponent();
@@ -160,8 +160,8 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
             builder.AddAttribute(1, "ChildContent", (RenderFragment)(cell =>
             {
                 cell.OpenComponent<MudCheckBox<bool>>(0);
-                cell.AddAttribute(1, "Checked", IsItemChecked(context));
-                cell.AddAttribute(2, "CheckedChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => Check(context, value))));
+                cell.AddAttribute(1, "Value", IsItemChecked(context));
+                cell.AddAttribute(2, "ValueChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => Check(context, value))));
                 cell.CloseComponent();
             }));
             builder.CloseComponent();

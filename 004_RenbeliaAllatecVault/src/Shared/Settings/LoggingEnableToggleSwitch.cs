@@ -29,8 +29,8 @@ namespace Renbelia.Allatec.Vault.Shared.Settings
             __builder.AddAttribute(2, "UnCheckedColor", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Color>((global::MudBlazor.Color)(global::MudBlazor.Color.Dark)));
             __builder.AddAttribute(3, "Label", "Enable Logging");
             __builder.AddAttribute(4, "Style", Style);
-            __builder.AddAttribute(5, "Checked", logging_toggle);
-            __builder.AddAttribute(6, "CheckedChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.Boolean>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => logging_toggle = __value, logging_toggle)));
+            __builder.AddAttribute(5, "Value", logging_toggle);
+            __builder.AddAttribute(6, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.Boolean>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => logging_toggle = __value, logging_toggle)));
             __builder.CloseComponent();
         }
         private bool logging_toggle {

@@ -130,10 +130,10 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
 
                     title.OpenComponent<MudCheckBox<bool>>(10);
                     title.AddAttribute(11, "Dense", true);
-                    title.AddAttribute(12, "Checked", Checked.Value);
+                    title.AddAttribute(12, "Value", Checked.Value);
                     // Checked is a shared container, not a value. Writing into it lets the owner
                     // read the selection without a callback.
-                    title.AddAttribute(13, "CheckedChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => Checked.Value = value)));
+                    title.AddAttribute(13, "ValueChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => Checked.Value = value)));
                     title.CloseComponent();
 
                     // A loaded item shows the open lock. The tooltip tells apart an item decrypted

@@ -317,8 +317,8 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                 tooltip.AddAttribute(1, "Style", "margin-right: 10px;");
                 // Defaults to true (see the field), so a new password goes to the keychain unless
                 // the user unchecks this.
-                tooltip.AddAttribute(2, "Checked", save_password_on_keychain);
-                tooltip.AddAttribute(3, "CheckedChanged",
+                tooltip.AddAttribute(2, "Value", save_password_on_keychain);
+                tooltip.AddAttribute(3, "ValueChanged",
                     EventCallback.Factory.Create<bool>(this, value => save_password_on_keychain = value));
                 tooltip.AddAttribute(4, "ChildContent", (RenderFragment)(content => content.AddContent(0, "Keep on Keychain")));
                 tooltip.CloseComponent();

@@ -221,8 +221,8 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                             // still decides whether ResetPassword stores the new password in the
                             // keychain.
                             content.OpenComponent<MudCheckBox<bool>>(102);
-                            content.AddAttribute(103, "Checked", save_on_keychain);
-                            content.AddAttribute(104, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => { save_on_keychain = value; }));
+                            content.AddAttribute(103, "Value", save_on_keychain);
+                            content.AddAttribute(104, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => { save_on_keychain = value; }));
                             content.AddAttribute(105, "ChildContent", (RenderFragment)(text => text.AddContent(106, "Save on Keychain")));
                             content.CloseComponent();
                         }
@@ -241,8 +241,8 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                         content.OpenComponent<MudSwitch<bool>>(113);
                         content.AddAttribute(114, "Disabled", disable_busy);
                         content.AddAttribute(115, "Style", "margin-left: 10px;");
-                        content.AddAttribute(116, "Checked", WindowsHelloToggle);
-                        content.AddAttribute(117, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => { WindowsHelloToggle = value; }));
+                        content.AddAttribute(116, "Value", WindowsHelloToggle);
+                        content.AddAttribute(117, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => { WindowsHelloToggle = value; }));
                         content.AddAttribute(118, "ChildContent", (RenderFragment)(text => text.AddContent(119, "Enable Windows Hello")));
                         content.CloseComponent();
 
@@ -253,8 +253,8 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                             content.OpenComponent<MudSwitch<bool>>(120);
                             content.AddAttribute(121, "Disabled", disable_busy);
                             content.AddAttribute(122, "Style", "margin-left: 10px;");
-                            content.AddAttribute(123, "Checked", VaultKeychainToggle);
-                            content.AddAttribute(124, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => { VaultKeychainToggle = value; }));
+                            content.AddAttribute(123, "Value", VaultKeychainToggle);
+                            content.AddAttribute(124, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => { VaultKeychainToggle = value; }));
                             content.AddAttribute(125, "ChildContent", (RenderFragment)(text => text.AddContent(126, "Enable Keychain Unlock")));
                             content.CloseComponent();
                         }
