@@ -127,6 +127,13 @@ namespace Renbelia.Tests
             vault.LoadAllPrivate(LoginMethodsState.LoginMethodType.password, password);
             Assert.True(vault.IsLoaded);
             Assert.Contains(key.Id, state.KeyChain.Profile.FileSystem["Vault Unlocks"]["Items"]["Chained"].ViewItems());
+
+            // a locked key chain takes new keys, and files them when it is unlocked
+            state.KeyChain.Profile.Unload();
+            var locked_key = state.KeyChain.AddKey(new NewKeyChainUnlockArgs() { Name = "Vault Unlock", Password = "another" }, vault);
+            state.KeyChain.Profile.LoadAllPrivate(LoginMethodsState.LoginMethodType.password);
+            Assert.Equal("another", state.KeyChain.GetKey(locked_key.Id));
+            Assert.Contains(locked_key.Id, state.KeyChain.Profile.FileSystem["Vault Unlocks"]["Items"]["Chained"].ViewItems());
         }
     }
 }

@@ -95,6 +95,11 @@ namespace Renbelia.Allatec.Vault.Data.State
             vault = login_methods.GetVaultState(login, password ?? DefaultVaultPassword, out file_system_item, out var file_system);
             FileSystem = file_system ?? StandardVaultFileSystem();
             if (file_system_item is null) { UpdateFileSystem(); }
+            var filed = FileSystem.ViewAllItemsWithFolders().Select(x => x.Item2).ToHashSet();
+            foreach (var item in ViewItems().Where(x => !filed.Contains(x.Id)))
+            {
+                GetPlacementFolder(item).AddItem(item.Id, true);
+            }
         }
 
         public void Unload()
@@ -199,6 +204,14 @@ namespace Renbelia.Allatec.Vault.Data.State
         /// </summary>
         public VaultStoreResponse Store(VaultItemDescription item, string password = null, bool overwrite = false)
         {
+            // A locked vault takes new items into its login methods, which need only their public
+            // keys; they are filed when the vault is next unlocked.
+            if (!IsLoaded && item.Id is null)
+            {
+                item.SetId();
+                login_methods.AddItem(item);
+                return new VaultStoreResponse() { Response = VaultStoreResponse.ResponseType.saved_as_new };
+            }
             var response = GetUnlockedVault().Store(item, password, overwrite);
             if (response.Response == VaultStoreResponse.ResponseType.saved_as_new)
             {
