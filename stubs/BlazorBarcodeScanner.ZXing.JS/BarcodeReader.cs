@@ -59,7 +59,7 @@ namespace BlazorBarcodeScanner.ZXing.JS
         }
 
         /// <summary>
-        /// The text of the first code found in an image file's bytes, or null.
+        /// The text of the first QR code found in an image file's bytes, or null.
         /// </summary>
         public static string Decode(byte[] image_file)
         {
@@ -67,7 +67,7 @@ namespace BlazorBarcodeScanner.ZXing.JS
             var pixels = new byte[image.Width * image.Height * 3];
             image.CopyPixelDataTo(pixels);
             var source = new RGBLuminanceSource(pixels, image.Width, image.Height, RGBLuminanceSource.BitmapFormat.RGB24);
-            var reader = new BarcodeReaderGeneric { AutoRotate = true, Options = { TryHarder = true } };
+            var reader = new BarcodeReaderGeneric { AutoRotate = true, Options = { TryHarder = true, PossibleFormats = new[] { BarcodeFormat.QR_CODE } } };
             return reader.Decode(source)?.Text;
         }
     }
