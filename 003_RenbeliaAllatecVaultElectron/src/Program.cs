@@ -40,7 +40,8 @@ else
 public partial class Program
 {
     /// <summary>
-    /// The services the components inject, around the loaded state.
+    /// The services the components inject, around the loaded state; the helpers that components
+    /// subscribe to belong to one page (circuit) each.
     /// </summary>
     public static void AddServices(IServiceCollection services, AppData app_data, IOsKeyProvider os_key_provider)
     {
@@ -50,9 +51,9 @@ public partial class Program
         services.AddSingleton(app_data);
         services.AddSingleton(theme);
         services.AddSingleton(RestorePointsLoader.Load(PVState.DataFolder).Result);
-        services.AddSingleton<ContextMenuService>();
-        services.AddSingleton<VaultClipboard>();
-        services.AddSingleton<RefreshHelper>();
+        services.AddScoped<ContextMenuService>();
+        services.AddScoped<VaultClipboard>();
+        services.AddScoped<RefreshHelper>();
         services.AddSingleton(os_key_provider);
         services.AddSingleton<IFolderPicker, FolderPicker>();
         services.AddSingleton<IRestartSoftware, RestartSoftware>();
