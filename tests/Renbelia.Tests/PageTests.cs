@@ -107,14 +107,14 @@ namespace Renbelia.Tests
             var mnemonic = new dotnetstandard_bip39.BIP39().EntropyToMnemonic(entropy, dotnetstandard_bip39.BIP39Wordlist.English).Split(' ');
             var breaker = RenderComponent<Views.Breaker>();
             var grid = breaker.FindComponent<Bip39GridEntry>().Instance;
-            for (int i = 0; i < 24; i++) { grid.Fields[i].Override(i == 5 ? mnemonic[i][..^1] : mnemonic[i]); }
+            await breaker.InvokeAsync(() => { for (int i = 0; i < 24; i++) { grid.Fields[i].Override(i == 5 ? mnemonic[i][..^1] : mnemonic[i]); } });
             breaker.FindComponents<MudTextField<string>>().Single(x => x.Instance.Label == "Banano address").Find("input").Change(new Nano.Net.Account(entropy, 0, "ban").Address);
 
             breaker.FindAll("button").Single(x => x.TextContent.Contains("Start Recovery")).Click();
-            breaker.WaitForAssertion(() => Assert.Contains("Job finished", breaker.Markup), TimeSpan.FromSeconds(60));
+            breaker.WaitForAssertion(() => Assert.Contains(string.Join(' ', mnemonic), breaker.Markup), TimeSpan.FromSeconds(60));
             var entry = app_data.State.Bip39Recovery.ViewJobs().Single();
             Assert.Equal(string.Join(' ', mnemonic), Words.MnemonicToString(entry.Results.Mnemonic, Bip39Language.English));
-            Assert.Contains(string.Join(' ', mnemonic), breaker.Markup);
+            Assert.Contains("Job finished", breaker.Markup);
         }
 
         [Fact]
