@@ -17,10 +17,6 @@ namespace Bip39Fast
         {
             return GetWordlist(language).GetSentence(mnemonic);
         }
-        internal static int IndexOf(string word, Bip39Language language)
-        {
-            return word is not null && GetWordlist(language).WordExists(word, out int index) ? index : -1;
-        }
         internal static IReadOnlyList<string> GetWords(Bip39Language language) => GetWordlist(language).GetWords();
         private static Wordlist GetWordlist(Bip39Language language) => language switch
         {

@@ -21,22 +21,14 @@ namespace Windows.Security.Cryptography
 {
     public enum BinaryStringEncoding
     {
-        Utf8,
-        Utf16LE,
-        Utf16BE
+        Utf8
     }
 
     public static class CryptographicBuffer
     {
         public static IBuffer ConvertStringToBinary(string value, BinaryStringEncoding encoding)
         {
-            var bytes = encoding switch
-            {
-                BinaryStringEncoding.Utf16LE => Encoding.Unicode.GetBytes(value),
-                BinaryStringEncoding.Utf16BE => Encoding.BigEndianUnicode.GetBytes(value),
-                _ => Encoding.UTF8.GetBytes(value),
-            };
-            return new Windows.Storage.Streams.Buffer(bytes);
+            return new Windows.Storage.Streams.Buffer(Encoding.UTF8.GetBytes(value));
         }
     }
 }

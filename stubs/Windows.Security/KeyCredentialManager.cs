@@ -13,18 +13,12 @@ namespace Windows.Security.Credentials
     public enum KeyCredentialStatus
     {
         Success,
-        UnknownError,
-        NotFound,
-        UserCanceled,
-        UserPrefersPassword,
-        CredentialAlreadyExists,
-        SecurityDeviceLocked
+        NotFound
     }
 
     public enum KeyCredentialCreationOption
     {
-        ReplaceExisting,
-        FailIfExists
+        ReplaceExisting
     }
 
     public class KeyCredentialRetrievalResult
@@ -42,11 +36,9 @@ namespace Windows.Security.Credentials
     public class KeyCredential
     {
         private readonly byte[] key;
-        public string Name { get; }
 
-        internal KeyCredential(string name, byte[] key)
+        internal KeyCredential(byte[] key)
         {
-            Name = name;
             this.key = key;
         }
 
@@ -65,14 +57,10 @@ namespace Windows.Security.Credentials
 
         public static Task<KeyCredentialRetrievalResult> RequestCreateAsync(string name, KeyCredentialCreationOption option)
         {
-            if (option == KeyCredentialCreationOption.FailIfExists && File.Exists(KeyPath(name)))
-            {
-                return Task.FromResult(new KeyCredentialRetrievalResult { Status = KeyCredentialStatus.CredentialAlreadyExists });
-            }
             Directory.CreateDirectory(Folder);
             var key = RandomNumberGenerator.GetBytes(32);
             File.WriteAllBytes(KeyPath(name), key);
-            return Task.FromResult(new KeyCredentialRetrievalResult { Status = KeyCredentialStatus.Success, Credential = new KeyCredential(name, key) });
+            return Task.FromResult(new KeyCredentialRetrievalResult { Status = KeyCredentialStatus.Success, Credential = new KeyCredential(key) });
         }
 
         public static Task<KeyCredentialRetrievalResult> OpenAsync(string name)
@@ -81,7 +69,7 @@ namespace Windows.Security.Credentials
             {
                 return Task.FromResult(new KeyCredentialRetrievalResult { Status = KeyCredentialStatus.NotFound });
             }
-            return Task.FromResult(new KeyCredentialRetrievalResult { Status = KeyCredentialStatus.Success, Credential = new KeyCredential(name, File.ReadAllBytes(KeyPath(name))) });
+            return Task.FromResult(new KeyCredentialRetrievalResult { Status = KeyCredentialStatus.Success, Credential = new KeyCredential(File.ReadAllBytes(KeyPath(name))) });
         }
 
         public static Task DeleteAsync(string name)
