@@ -24,7 +24,7 @@ namespace Renbelia.Tests
     /// Pages rendered with the services the program's start registers, on a test data folder.
     /// </summary>
     [Collection(nameof(DataFolder))]
-    public class PageTests : TestContext
+    public class PageTests : BunitContext
     {
         private readonly DataFolder folder = new DataFolder();
         private AppData app_data;
@@ -59,13 +59,15 @@ namespace Renbelia.Tests
             Services.AddSingleton<IRestartSoftware>(new TestRestart() { OnRestart = () => restarted = true });
             Services.AddSingleton<IFolderPicker>(folder_picker);
             JSInterop.Mode = JSRuntimeMode.Loose;
-            RenderComponent<MudPopoverProvider>();
-            dialogs = RenderComponent<MudDialogProvider>();
+            Render<MudPopoverProvider>();
+            dialogs = Render<MudDialogProvider>();
         }
 
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(disposing);
+            // MudBlazor's services can only be disposed asynchronously
+            if (!disposing) { return; }
+            DisposeAsync().AsTask().GetAwaiter().GetResult();
             folder.Dispose();
         }
 
@@ -75,12 +77,12 @@ namespace Renbelia.Tests
             await Start();
             foreach (var section in new[] { "dashboard", "vault", "keychain", "generator", "breaker", "guide", "bananoinfo", "settings", "trash" })
             {
-                var page = RenderComponent<MainView>(p => p.Add(x => x.Section, section));
+                var page = Render<MainView>(p => p.Add(x => x.Section, section));
                 Assert.Contains("mud-carousel", page.Markup);
             }
-            Assert.Contains("Trash", RenderComponent<Views.Trash>().Markup);
-            Assert.Contains("Start Recovery", RenderComponent<Views.Breaker>().Markup);
-            Assert.Contains("Restore Tool", RenderComponent<Restore>().Markup);
+            Assert.Contains("Trash", Render<Views.Trash>().Markup);
+            Assert.Contains("Start Recovery", Render<Views.Breaker>().Markup);
+            Assert.Contains("Restore Tool", Render<Restore>().Markup);
         }
 
         [Fact]
@@ -90,7 +92,7 @@ namespace Renbelia.Tests
             var vault = app_data.State.Vaults.Active;
             var item = DataFolder.Store(vault, new NewNoteArgs("Recipe", "banana bread"));
             vault.DeleteItem(item, true);
-            var trash = RenderComponent<Views.Trash>();
+            var trash = Render<Views.Trash>();
             Assert.Contains("Recipe", trash.Markup);
 
             trash.FindAll("button").Single(x => x.TextContent.Contains("Restore")).Click();
@@ -105,13 +107,13 @@ namespace Renbelia.Tests
             await Start();
             var entropy = "00112233445566778899aabbccddeeff00112233445566778899aabbccddeeff";
             var mnemonic = new dotnetstandard_bip39.BIP39().EntropyToMnemonic(entropy, dotnetstandard_bip39.BIP39Wordlist.English).Split(' ');
-            var breaker = RenderComponent<Views.Breaker>();
+            var breaker = Render<Views.Breaker>();
             var grid = breaker.FindComponent<Bip39GridEntry>().Instance;
             await breaker.InvokeAsync(() => { for (int i = 0; i < 24; i++) { grid.Fields[i].Override(i == 5 ? mnemonic[i][..^1] : mnemonic[i]); } });
             breaker.FindComponents<MudTextField<string>>().Single(x => x.Instance.Label == "Banano address").Find("input").Change(new Nano.Net.Account(entropy, 0, "ban").Address);
 
             breaker.FindAll("button").Single(x => x.TextContent.Contains("Start Recovery")).Click();
-            breaker.WaitForAssertion(() => Assert.Contains(string.Join(' ', mnemonic), breaker.Markup), TimeSpan.FromSeconds(60));
+            await breaker.WaitForAssertionAsync(() => Assert.Contains(string.Join(' ', mnemonic), breaker.Markup), TimeSpan.FromSeconds(60));
             var entry = app_data.State.Bip39Recovery.ViewJobs().Single();
             Assert.Equal(string.Join(' ', mnemonic), Words.MnemonicToString(entry.Results.Mnemonic, Bip39Language.English));
             Assert.Contains("Job finished", breaker.Markup);
@@ -130,7 +132,7 @@ namespace Renbelia.Tests
             DataFolder.Store(vault, new NewNoteArgs("After", "lost"));
             app_data.State.SaveAll();
 
-            var page = RenderComponent<Restore>();
+            var page = Render<Restore>();
             page.FindAll("button").Single(x => x.TextContent == "Restore").Click();
             dialogs.Find("input").Change("wrong password");
             dialogs.FindAll("button").Single(x => x.TextContent == "Restore").Click();
@@ -139,12 +141,12 @@ namespace Renbelia.Tests
 
             dialogs.Find("input").Change("key chain password");
             dialogs.FindAll("button").Single(x => x.TextContent == "Restore").Click();
-            page.WaitForAssertion(() => Assert.True(restarted), TimeSpan.FromSeconds(60));
+            await page.WaitForAssertionAsync(() => Assert.True(restarted), TimeSpan.FromSeconds(60));
             var reloaded = (await DataFolder.Load()).Vaults.Active;
             Assert.Equal(new[] { "Before" }, reloaded.ViewItems().Select(x => x.Name));
         }
 
-        private void ClickButton(IRenderedFragment fragment, string text)
+        private void ClickButton<T>(IRenderedComponent<T> fragment, string text) where T : Microsoft.AspNetCore.Components.IComponent
         {
             fragment.FindAll("button").Single(x => x.TextContent.Trim() == text).Click();
         }
@@ -159,14 +161,14 @@ namespace Renbelia.Tests
             var dialog_service = Services.GetRequiredService<IDialogService>();
             await dialogs.InvokeAsync(() => dialog_service.Show<Export_Dialog>("Export", new DialogParameters() { ["Items"] = new List<VaultItemDescription> { item } }));
             ClickButton(dialogs, "To File");
-            dialogs.WaitForAssertion(() => Assert.True(File.Exists(folder_picker.Path)));
+            await dialogs.WaitForAssertionAsync(() => Assert.True(File.Exists(folder_picker.Path)));
 
-            // the import dialog reads the picked file as a .peli stream
             var target = await app_data.State.Vaults.AddNewProfile("Target");
-            using (var picked = File.OpenRead((await folder_picker.PickFile()).Single()))
-            {
-                Assert.True(await target.ImportFromStream(picked, import => Task.FromResult(import.Items.Count == 1)));
-            }
+            app_data.State.Vaults.Active = target;
+            await dialogs.InvokeAsync(() => dialog_service.Show<Import_Dialog>("Import"));
+            ClickButton(dialogs, "From Export");
+            await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Import"));
+            await dialogs.WaitForAssertionAsync(() => Assert.Single(target.ViewItems()));
             Assert.Equal("by file", (string)target.GetItem(target.ViewItems().Single()).Values["Content"].Data);
         }
 
@@ -178,20 +180,20 @@ namespace Renbelia.Tests
             var item = DataFolder.Store(source, new NewNoteArgs("By QR", "scanned"));
             var target = await app_data.State.Vaults.AddNewProfile("Target");
             app_data.State.Vaults.Active = target;
-            var importer = RenderComponent<QrImporter>();
+            var importer = Render<QrImporter>();
             await importer.InvokeAsync(importer.Instance.Start);
 
             // each part of the export as the QR code the program shows, read back from its image
             foreach (var part in QrExport.CreateExport(Serializer.SerializeObject(new QrExportTop(new List<VaultItemDescription> { item })), 1000))
             {
-                var image = RenderComponent<QrCodeDisplay>(p => p.Add(x => x.Payload, part)).Find("img").GetAttribute("src");
+                var image = Render<QrCodeDisplay>(p => p.Add(x => x.Payload, part)).Find("img").GetAttribute("src");
                 var text = BarcodeReader.Decode(Convert.FromBase64String(image[(image.IndexOf(',') + 1)..]));
                 Assert.Equal(part, text);
                 // the last part opens the confirmation, so the read is not awaited
                 _ = importer.InvokeAsync(() => importer.FindComponent<BarcodeReader>().Instance.OnBarcodeReceived.InvokeAsync(new BarcodeReceivedEventArgs { BarcodeText = text }));
             }
-            dialogs.WaitForAssertion(() => ClickButton(dialogs, "Import"));
-            dialogs.WaitForAssertion(() => Assert.Equal("By QR", target.ViewItems().Single().Name));
+            await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Import"));
+            await dialogs.WaitForAssertionAsync(() => Assert.Equal("By QR", target.ViewItems().Single().Name));
             Assert.Equal("scanned", (string)target.GetItem(target.ViewItems().Single()).Values["Content"].Data);
         }
 
