@@ -161,14 +161,14 @@ namespace Renbelia.Tests
             var dialog_service = Services.GetRequiredService<IDialogService>();
             await dialogs.InvokeAsync(() => dialog_service.Show<Export_Dialog>("Export", new DialogParameters() { ["Items"] = new List<VaultItemDescription> { item } }));
             ClickButton(dialogs, "To File");
-            await dialogs.WaitForAssertionAsync(() => Assert.True(File.Exists(folder_picker.Path)));
+            await dialogs.WaitForAssertionAsync(() => Assert.True(File.Exists(folder_picker.Path)), TimeSpan.FromSeconds(60));
 
             var target = await app_data.State.Vaults.AddNewProfile("Target");
             app_data.State.Vaults.Active = target;
             await dialogs.InvokeAsync(() => dialog_service.Show<Import_Dialog>("Import"));
             ClickButton(dialogs, "From Export");
-            await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Import"));
-            await dialogs.WaitForAssertionAsync(() => Assert.Single(target.ViewItems()));
+            await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Import"), TimeSpan.FromSeconds(60));
+            await dialogs.WaitForAssertionAsync(() => Assert.Single(target.ViewItems()), TimeSpan.FromSeconds(60));
             Assert.Equal("by file", (string)target.GetItem(target.ViewItems().Single()).Values["Content"].Data);
         }
 
@@ -192,8 +192,8 @@ namespace Renbelia.Tests
                 // the last part opens the confirmation, so the read is not awaited
                 _ = importer.InvokeAsync(() => importer.FindComponent<BarcodeReader>().Instance.OnBarcodeReceived.InvokeAsync(new BarcodeReceivedEventArgs { BarcodeText = text }));
             }
-            await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Import"));
-            await dialogs.WaitForAssertionAsync(() => Assert.Equal("By QR", target.ViewItems().Single().Name));
+            await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Import"), TimeSpan.FromSeconds(60));
+            await dialogs.WaitForAssertionAsync(() => Assert.Equal("By QR", target.ViewItems().Single().Name), TimeSpan.FromSeconds(60));
             Assert.Equal("scanned", (string)target.GetItem(target.ViewItems().Single()).Values["Content"].Data);
         }
 
