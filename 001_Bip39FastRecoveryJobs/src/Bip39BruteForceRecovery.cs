@@ -18,7 +18,7 @@ namespace Bip39Fast.RecoveryCore
 
         public Bip39RecoveryResultArgs CheckRangeMultithread(string[] words, IReadOnlyList<Bip39BruteForceRecoveryProgram.Step> program, Func<int[], uint?, bool> is_match, int threads, ulong start_at)
         {
-            var language = program.Count > 0 ? program[0].Language : Bip39Language.English;
+            var language = program[0].Language;
             var ordered = words.Select(w => OrderByCloseness(w, language)).ToArray();
             using var candidates = this.Enumerate(words, ordered, program).GetEnumerator();
             var sync = new object();

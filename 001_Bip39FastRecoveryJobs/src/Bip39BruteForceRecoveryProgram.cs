@@ -35,21 +35,22 @@ namespace Bip39Fast.RecoveryCore
             public Bip39RecoveryStatusCallbackArgs Completing { get; }
             internal EventHandler<Bip39RecoveryStatusCallbackArgs> StatusCallback { get; }
             internal Bip39Language Language { get; }
-            internal Step(CurrentMethodType method, int depth, IReadOnlyList<int[]> blocks, IReadOnlyList<uint> indices, int word_count, Bip39Language language, EventHandler<Bip39RecoveryStatusCallbackArgs> status_callback)
+            internal Step(CurrentMethodType method, int depth, IReadOnlyList<int[]> blocks, IReadOnlyList<uint> indices, int word_count, bool last_known, Bip39Language language, EventHandler<Bip39RecoveryStatusCallbackArgs> status_callback)
             {
                 this.Language = language;
                 this.Blocks = blocks;
                 this.Indices = indices;
                 this.StatusCallback = status_callback;
-                // checks are counted once the checksum may hold: a varied last word gives only its
-                // entropy bits, a fixed one lets one candidate in 2^checksum_bits through
+                // checks are counted once the checksum may hold: a varied or unknown last word gives
+                // only its entropy bits, a fixed known one lets one candidate in 2^checksum_bits through
                 int checksum_bits = word_count * 11 / 33;
                 BigInteger estimate = 0;
                 foreach (var block in blocks)
                 {
-                    BigInteger count = indices.Count;
-                    foreach (var position in block) { count *= position == word_count - 1 ? 1 << (11 - checksum_bits) : 2048; }
-                    estimate += block.Contains(word_count - 1) ? count : BigInteger.Max(1, count >> checksum_bits);
+                    bool check_checksum = last_known && !block.Contains(word_count - 1);
+                    BigInteger count = indices.Count * (check_checksum ? 1 : 1 << (11 - checksum_bits));
+                    foreach (var position in block.Where(x => x != word_count - 1)) { count *= 2048; }
+                    estimate += check_checksum ? BigInteger.Max(1, count >> checksum_bits) : count;
                 }
                 BigInteger? first_index = method == CurrentMethodType.index ? indices[0] : null;
                 BigInteger? last_index = method == CurrentMethodType.index ? indices[^1] : null;
@@ -72,17 +73,18 @@ namespace Bip39Fast.RecoveryCore
             var unsure = Enumerable.Range(0, n).Where(i => corrupt_mnemonic[i].Confidence == Bip39RecoveryWord.ConfidenceLevel.Unknown && !unknown.Contains(i)).ToArray();
             var known = Enumerable.Range(0, n).Where(i => !unknown.Contains(i)).ToArray();
             var index = new[] { account_index ?? 0 };
+            bool last_known = !unknown.Contains(n - 1);
 
-            program.steps.Add(new Step(CurrentMethodType.next_closest_fuzzy_match, 1, new[] { unknown }, index, n, language, status_callback));
-            program.steps.Add(new Step(CurrentMethodType.single_word_substitution, 1, known.Select(x => new[] { x }).ToList(), index, n, language, status_callback));
+            program.steps.Add(new Step(CurrentMethodType.next_closest_fuzzy_match, 1, new[] { unknown }, index, n, last_known, language, status_callback));
+            program.steps.Add(new Step(CurrentMethodType.single_word_substitution, 1, known.Select(x => new[] { x }).ToList(), index, n, last_known, language, status_callback));
             for (int depth = 1; depth <= unsure.Length; depth++)
             {
-                program.steps.Add(new Step(CurrentMethodType.user_defined_unsure_words_sweep, depth, Combinations(unsure, depth).ToList(), index, n, language, status_callback));
+                program.steps.Add(new Step(CurrentMethodType.user_defined_unsure_words_sweep, depth, Combinations(unsure, depth).ToList(), index, n, last_known, language, status_callback));
             }
             if (index_confidence != Bip39RecoveryWord.ConfidenceLevel.sure)
             {
                 var indices = Enumerable.Range(0, (int)INDEX_COUNT).Select(x => (uint)x).Where(x => x != index[0]).ToList();
-                program.steps.Add(new Step(CurrentMethodType.index, 1, new[] { unknown }, indices, n, language, status_callback));
+                program.steps.Add(new Step(CurrentMethodType.index, 1, new[] { unknown }, indices, n, last_known, language, status_callback));
             }
             return program;
         }

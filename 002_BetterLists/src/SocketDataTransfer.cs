@@ -137,9 +137,8 @@ namespace BetterLists
 
         private void _StartServer(long length, byte[] transfer_id)
         {
-            var addresses = Dns.GetHostEntry(Dns.GetHostName()).AddressList;
-            // Uses the first IPv4 address of this host; First throws if there is none.
-            var ip = addresses.Where(x => x.AddressFamily == AddressFamily.InterNetwork).First();
+            // Listens on the address that the transfer's QR code names.
+            var ip = IPAddress.Parse(GetLocalIPAddress());
 
             IPEndPoint local_endpoint = new IPEndPoint(ip, port);
 
@@ -273,8 +272,8 @@ namespace BetterLists
             using Socket socket = new(AddressFamily.InterNetwork, SocketType.Dgram, 0);
 
             // Connecting a UDP socket sends no packet; it only picks the local interface that
-            // routes outward.
-            socket.Connect("8.8.8.8", 65530);
+            // routes outward, towards ALLATEC_VAULT_LAN_ROUTE_ADDRESS where that is set.
+            socket.Connect(Environment.GetEnvironmentVariable("ALLATEC_VAULT_LAN_ROUTE_ADDRESS") ?? "8.8.8.8", 65530);
             address = ((IPEndPoint)socket.LocalEndPoint)!.Address.ToString();
 
             return address;

@@ -1,7 +1,7 @@
-// Stand-in for the BlazorBarcodeScanner.ZXing.JS camera component, which no registry here serves
-// and whose camera this machine lacks: only the members this program uses. Instead of reading a
-// video stream it offers, while decoding, a file input for an image of a code; the image is
-// decoded with ZXing.Net and raised through OnBarcodeReceived, as a camera read would be.
+// Stand-in for the BlazorBarcodeScanner.ZXing.JS camera component: only the members this program
+// uses. Instead of reading a camera's video stream it offers, while decoding, a file input for an
+// image of a code; the image is decoded with ZXing.Net and raised through OnBarcodeReceived, as a
+// camera read would be.
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -1,12 +1,9 @@
-// Stand-in for the Nano.Net library, which no registry here serves: only the members this
-// program calls. Keys and addresses are computed for real: Blake2b and the Ed25519 point
+// Stand-in for the Nano.Net library: only the members this program calls. Keys and addresses are computed for real: Blake2b and the Ed25519 point
 // arithmetic come from BouncyCastle, Nano's Ed25519 over Blake2b-512 is put together in Ed25519.cs.
 namespace Nano.Net
 {
     public class Account
     {
-        public string Prefix { get; }
-        public byte[] PrivateKey { get; }
         public byte[] PublicKey { get; }
         public string Address { get; }
 
@@ -16,8 +13,6 @@ namespace Nano.Net
 
         public Account(byte[] private_key, string prefix = "nano")
         {
-            Prefix = prefix;
-            PrivateKey = private_key;
             PublicKey = Utils.PublicKeyFromPrivateKey(private_key);
             Address = Utils.AddressFromPublicKey(PublicKey, prefix);
         }

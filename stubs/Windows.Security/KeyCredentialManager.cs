@@ -1,6 +1,6 @@
-// Stand-in for the Windows Hello (WinRT) key credentials, which this machine lacks: only the
-// members this program calls. A credential is a random key kept per name under the user's data
-// folder (WindowsHelloStandIn); signing is HMAC-SHA256 with that key, so the same challenge
+// Stand-in for the Windows Hello (WinRT) key credentials: only the members this program calls.
+// A credential is a random key kept per name under the user's config folder (WindowsHelloStandIn,
+// made where it is missing); signing is HMAC-SHA256 with that key, so the same challenge
 // always gives the same bytes, and deleting the credential removes the key.
 using System;
 using System.IO;
@@ -50,7 +50,7 @@ namespace Windows.Security.Credentials
 
     public static class KeyCredentialManager
     {
-        private static string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WindowsHelloStandIn");
+        private static string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "WindowsHelloStandIn");
         private static string KeyPath(string name) => Path.Combine(Folder, Convert.ToHexString(System.Text.Encoding.UTF8.GetBytes(name)) + ".key");
 
         public static Task<bool> IsSupportedAsync() => Task.FromResult(true);

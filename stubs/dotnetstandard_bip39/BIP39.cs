@@ -1,5 +1,4 @@
-// Stand-in for the dotnetstandard_bip39 library, which no registry here serves: only the members
-// this program calls. Word lists come from NBitcoin; the entropy and checksum arithmetic is
+// Stand-in for the dotnetstandard_bip39 library: only the members this program calls. Word lists come from NBitcoin; the entropy and checksum arithmetic is
 // BIP39's own (11 bits a word).
 using System;
 using System.Linq;

@@ -1,9 +1,9 @@
-// Stand-in for Electron's main process, which cannot run on these machines. Like Electron's own
-// host it starts the app with /electronPort=N (its socket.io port) and /electronWebPort=M (the
-// page's port), then answers the events the app emits: createBrowserWindow (the window is the
-// browser a person points at the printed address), showOpenDialog and showSaveDialog (the path
-// is typed on this program's standard input; an empty line cancels), appGetVersion (this
-// package's version), appQuit and appRelaunch (ending the app, and starting it again).
+// Stand-in for Electron's main process. Like Electron's own host it starts the app with
+// /electronPort=N (its socket.io port) and /electronWebPort=M (the page's port), then answers the
+// events the app emits: createBrowserWindow (the window is the browser a person points at the
+// printed address), showOpenDialog and showSaveDialog (the path is typed on this program's standard
+// input; an empty line cancels), appGetVersion (this package's version), appQuit and appRelaunch
+// (ending the app, and starting it again).
 // Usage: node main.js [app command...]; the default command runs the built app.
 const http = require('http');
 const net = require('net');

@@ -76,16 +76,5 @@ namespace Renbelia.Tests
             Assert.NotEqual(notes.Id, archive.Id);
             Assert.Equal("Archive", loaded.GetFolderFromIdRecursive(archive.Id).Item2.Name);
         }
-
-        [Fact]
-        public void MissingFile_IsReadUnderEveryNameForIt()
-        {
-            var missing = EncryptedJson.TryLoad<List<string>>(Path.Combine(folder, "none.json"));
-            Assert.Equal(LoadResponse.LoadResponseType.not_found, missing.Response);
-            Assert.Equal(LoadResponse.LoadResponseType.FileNotFound, missing.Response);
-            Assert.Null(missing.Exception);
-            missing.Response = LoadResponse.LoadResponseType.newly_generated;
-            Assert.True(missing.Success);
-        }
     }
 }

@@ -1,6 +1,8 @@
 using Renbelia.Allatec.Vault.Data.State;
 using Renbelia.Allatec.Vault.Data.State.Vault;
+using Newtonsoft.Json;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity;
+using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Recovery;
 using Renbelia.Allatec.Vault.Shared.Data.State_v2;
 
@@ -51,5 +53,31 @@ namespace Renbelia.Tests
             vault.Store(item.Description, password);
             return item.Description;
         }
+
+        /// <summary>
+        /// Stores a file item as the add menu does: the file encrypted into the vault's files.
+        /// </summary>
+        public static async Task<VaultItemDescription> StoreFile(VaultProfile vault, byte[] content)
+        {
+            var path = Path.Combine(Path.GetTempPath(), "photo.bin");
+            File.WriteAllBytes(path, content);
+            using var input = File.OpenRead(path);
+            return Store(vault, await NewFileArgs.CreateAsync("photo.bin", input, vault));
+        }
+
+        /// <summary>
+        /// A file item's file, decrypted from the vault's files (off the renderer's thread, so a
+        /// page test can wait on it).
+        /// </summary>
+        public static byte[] ReadFile(VaultProfile vault, VaultItemDescription item) => Task.Run(async () =>
+        {
+            var hmac = JsonConvert.DeserializeObject<byte[]>(item.Properties["HMAC"]);
+            var output = Path.GetTempFileName();
+            using (var input = File.OpenRead(vault.Files.GetEncryptedFilePath(hmac)))
+            {
+                await vault.Files.Export(input, hmac, Convert.FromBase64String((string)vault.GetItem(item).Values["Key"].Data), output);
+            }
+            return File.ReadAllBytes(output);
+        }).Result;
     }
 }

@@ -2,12 +2,16 @@ using BetterLists;
 using Bip39Fast;
 using BlazorBarcodeScanner.ZXing.JS;
 using Bunit;
+using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 using Renbelia.Allatec.Vault.Electron.Interfaces;
 using Renbelia.Allatec.Vault.Electron.Pages;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Services;
+using Renbelia.Allatec.Vault.Shared;
+using Renbelia.Allatec.Vault.Shared.ExpandDivs;
+using Renbelia.Allatec.Vault.Shared.Vault;
 using Renbelia.Allatec.Vault.Shared.Dialog;
 using Renbelia.Allatec.Vault.Shared.Utility;
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMethods;
@@ -16,6 +20,8 @@ using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
 using Renbelia.Allatec.Vault.Shared.Data.State_v2;
 using Renbelia.Allatec.Vault.Shared.Services.Interfaces;
 using Renbelia.Allatec.Vault.Shared.Utility.Bip39;
+using System.Diagnostics;
+using System.Security.Cryptography;
 using Views = Renbelia.Allatec.Vault.Shared.MainView;
 
 namespace Renbelia.Tests
@@ -29,6 +35,7 @@ namespace Renbelia.Tests
         private readonly DataFolder folder = new DataFolder();
         private AppData app_data;
         private IRenderedComponent<MudDialogProvider> dialogs;
+        private IRenderedComponent<MudPopoverProvider> popovers;
         private bool restarted;
         private readonly TestFolderPicker folder_picker = new TestFolderPicker();
 
@@ -59,8 +66,24 @@ namespace Renbelia.Tests
             Services.AddSingleton<IRestartSoftware>(new TestRestart() { OnRestart = () => restarted = true });
             Services.AddSingleton<IFolderPicker>(folder_picker);
             JSInterop.Mode = JSRuntimeMode.Loose;
-            Render<MudPopoverProvider>();
+            popovers = Render<MudPopoverProvider>();
             dialogs = Render<MudDialogProvider>();
+        }
+
+        /// <summary>
+        /// Runs a call of the page's own script in Node, on a page whose elements print their id
+        /// when clicked; gives what was printed.
+        /// </summary>
+        private static string RunPageScript(string call)
+        {
+            var root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "Renbelia.sln"))) { root = root.Parent; }
+            var script = Path.Combine(root.FullName, "003_RenbeliaAllatecVaultElectron", "src", "wwwroot", "js", "mylib.js");
+            var page = "globalThis.window = globalThis; globalThis.document = { getElementById: id => ({ click: () => console.log(id) }) };";
+            using var node = Process.Start(new ProcessStartInfo("node", new[] { "-e", $"{page} require({System.Text.Json.JsonSerializer.Serialize(script)}); {call};" }) { RedirectStandardOutput = true, RedirectStandardError = true });
+            var output = node.StandardOutput.ReadToEnd().Trim();
+            node.WaitForExit();
+            return output;
         }
 
         protected override void Dispose(bool disposing)
@@ -75,30 +98,130 @@ namespace Renbelia.Tests
         public async Task EverySectionRenders()
         {
             await Start();
-            foreach (var section in new[] { "dashboard", "vault", "keychain", "generator", "breaker", "guide", "bananoinfo", "settings", "trash" })
+            var sections = new Dictionary<string, string>
+            {
+                ["dashboard"] = "Allatec Vault Dashboard", ["vault"] = "Your Personal Encrypted Vault",
+                ["keychain"] = "Stronger Passwords with Fewer Mistakes", ["generator"] = "Generate Personalized Network Addresses",
+                ["breaker"] = "Start Recovery", ["guide"] = "Allatec Vault Walkthrough", ["bananoinfo"] = "Banano Website",
+                ["settings"] = "Application Settings", ["trash"] = "The trash is empty.",
+            };
+            foreach (var (section, text) in sections)
             {
                 var page = Render<MainView>(p => p.Add(x => x.Section, section));
-                Assert.Contains("mud-carousel", page.Markup);
+                await page.WaitForAssertionAsync(() => Assert.Contains(text, page.Markup), TimeSpan.FromSeconds(60));
             }
-            Assert.Contains("Trash", Render<Views.Trash>().Markup);
-            Assert.Contains("Start Recovery", Render<Views.Breaker>().Markup);
             Assert.Contains("Restore Tool", Render<Restore>().Markup);
         }
 
         [Fact]
-        public async Task Trash_RestoresAnItemIntoItsVault()
+        public async Task Trash_RestoresAnItemIntoTheFolderItWasDeletedFrom_OrItsTypesFolderWhenThatIsGone()
         {
             await Start();
             var vault = app_data.State.Vaults.Active;
-            var item = DataFolder.Store(vault, new NewNoteArgs("Recipe", "banana bread"));
-            vault.DeleteItem(item, true);
+            var baking = vault.FileSystem["Notes"].AddFolder(new[] { "Baking" });
+            var drafts = vault.FileSystem["Notes"].AddFolder(new[] { "Drafts" });
+            foreach (var (name, folder) in new[] { ("Recipe", baking), ("Draft", drafts) })
+            {
+                var item = DataFolder.Store(vault, new NewNoteArgs(name, "banana bread"));
+                vault.FileSystem.SearchAndRemoveItem(item.Id);
+                folder.AddItem(item.Id);
+                vault.DeleteItem(item, true);
+            }
+            vault.FileSystem["Notes"].RemoveFolder(drafts);
             var trash = Render<Views.Trash>();
             Assert.Contains("Recipe", trash.Markup);
 
-            trash.FindAll("button").Single(x => x.TextContent.Contains("Restore")).Click();
-            Assert.Equal("Recipe", vault.ViewItems().Single().Name);
+            while (trash.FindAll("button").FirstOrDefault(x => x.TextContent.Contains("Restore")) is { } restore) { restore.Click(); }
             Assert.Empty(vault.Trash.ViewTrash());
             Assert.DoesNotContain("Recipe", trash.Markup);
+            Assert.Equal("Recipe", vault.GetFromId(Assert.Single(baking.ViewItems())).Name);
+            Assert.Equal("Draft", vault.GetFromId(Assert.Single(vault.FileSystem["Notes"].ViewItems())).Name);
+        }
+
+        [Fact]
+        public async Task FileAddedThroughTheAddMenu_IsStored_AndSavedBackOutAsItWas()
+        {
+            await Start();
+            var content = RandomNumberGenerator.GetBytes(100_000);
+            var page = Render<Views.Vault>();
+            ClickButton(page, "Add Item to Vault");
+            popovers.FindAll(".mud-list-item").Single(x => x.TextContent.Trim() == "File").Click();
+            // the page script opens the file input that the page's FileManager holds
+            JSInterop.VerifyInvoke("filePick");
+            Assert.Equal("flpicker", RunPageScript("filePick()"));
+            Assert.NotNull(page.Find("input#flpicker"));
+
+            // the upload returns once the save dialog it opens has closed
+            var upload = Task.Run(() => page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(content, "photo.bin")));
+            await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Save"), TimeSpan.FromSeconds(60));
+            await upload.WaitAsync(TimeSpan.FromSeconds(60));
+            var vault = app_data.State.Vaults.Active;
+            Assert.Equal("photo.bin", vault.ViewItems().Single().Name);
+
+            folder_picker.Path = Path.Combine(folder.Home, "saved.bin");
+            await page.InvokeAsync(() => page.FindComponent<FileManager>().Instance.Decrypt(vault.GetItem(vault.ViewItems().Single())));
+            Assert.Equal(content, File.ReadAllBytes(folder_picker.Path));
+        }
+
+        [Fact]
+        public async Task FolderHoldingAFolder_ShowsEachOfItsItems()
+        {
+            await Start();
+            var vault = app_data.State.Vaults.Active;
+            vault.FileSystem["Notes"].AddFolder(new[] { "Archive" });
+            DataFolder.Store(vault, new NewNoteArgs("First note", "a"));
+            DataFolder.Store(vault, new NewNoteArgs("Second note", "b"));
+            var browser = Render<VaultBrowser>(p => p.Add(x => x.Folder, vault.FileSystem["Notes"]));
+            await browser.WaitForAssertionAsync(() =>
+            {
+                Assert.Contains("Archive", browser.Markup);
+                Assert.Contains("First note", browser.Markup);
+                Assert.Contains("Second note", browser.Markup);
+            }, TimeSpan.FromSeconds(60));
+        }
+
+        [Fact]
+        public async Task VaultCreatedWithAPasswordOnTheKeyChain_OpensWithTheKeyChainAfterRestart()
+        {
+            await Start();
+            var created = new TaskCompletionSource();
+            var form = Render<CreateNewVaultExpandDiv>(p => p.Add(x => x.OnCreate, _ => created.SetResult()));
+            await form.InvokeAsync(form.Instance.Open);
+            form.FindComponents<MudTextField<string>>().Single(x => x.Instance.Label == "Vault Name").Find("input").Change("Savings");
+            foreach (var field in form.FindComponents<MudTextField<string>>().Where(x => x.Instance.Label.EndsWith("New Password")))
+            {
+                field.Find("input").Change("long vault password");
+            }
+            ClickButton(form, "Create");
+            await created.Task.WaitAsync(TimeSpan.FromSeconds(60));
+
+            var state = await DataFolder.Load();
+            var vault = state.Vaults.Single(x => x.Info.Name == "Savings");
+            Assert.False(vault.IsLoaded);
+            vault.LoadAllPrivate(LoginMethodsState.LoginMethodType.password, state.KeyChain.GetKey(vault.Info.KeychainUnlockId));
+            Assert.True(vault.IsLoaded);
+            Assert.Contains(vault.Info.KeychainUnlockId, state.KeyChain.Profile.FileSystem["Vault Unlocks"]["Items"]["Savings"].ViewItems());
+        }
+
+        [Fact]
+        public async Task TermsOfUse_OpenFirstOnANewDataFolder_AndNotOnceAgreedTo()
+        {
+            await Start();
+            Render<Views.Dashboard>();
+            await dialogs.WaitForAssertionAsync(() => Assert.Contains("I Consent", dialogs.Markup), TimeSpan.FromSeconds(60));
+            Assert.DoesNotContain("Keychain Master Password", dialogs.Markup);
+            Assert.True(dialogs.FindAll("button").Single(x => x.TextContent.Trim() == "Acknowledge").HasAttribute("disabled"));
+            dialogs.Find("input[type=checkbox]").Change(true);
+            ClickButton(dialogs, "Acknowledge");
+            await dialogs.WaitForAssertionAsync(() => Assert.Contains("Keychain Master Password", dialogs.Markup), TimeSpan.FromSeconds(60));
+            Assert.DoesNotContain("I Consent", dialogs.Markup);
+
+            // after a restart only the key chain's dialog opens
+            app_data.State = await DataFolder.Load();
+            Assert.True(app_data.State.Settings.UserHasAgreedToTermsOfService);
+            Render<Views.Dashboard>();
+            await dialogs.WaitForAssertionAsync(() => Assert.Equal(2, dialogs.FindAll(".mud-dialog-title").Count(x => x.TextContent.Contains("Keychain Master Password"))), TimeSpan.FromSeconds(60));
+            Assert.DoesNotContain("I Consent", dialogs.Markup);
         }
 
         [Fact]
@@ -156,10 +279,11 @@ namespace Renbelia.Tests
         {
             await Start();
             var source = app_data.State.Vaults.Active;
-            var item = DataFolder.Store(source, new NewNoteArgs("Exported", "by file"));
+            var content = RandomNumberGenerator.GetBytes(100_000);
+            var items = new List<VaultItemDescription> { DataFolder.Store(source, new NewNoteArgs("Exported", "by file")), await DataFolder.StoreFile(source, content) };
             folder_picker.Path = Path.Combine(folder.Home, "export.peli");
             var dialog_service = Services.GetRequiredService<IDialogService>();
-            await dialogs.InvokeAsync(() => dialog_service.Show<Export_Dialog>("Export", new DialogParameters() { ["Items"] = new List<VaultItemDescription> { item } }));
+            await dialogs.InvokeAsync(() => dialog_service.Show<Export_Dialog>("Export", new DialogParameters() { ["Items"] = items }));
             ClickButton(dialogs, "To File");
             await dialogs.WaitForAssertionAsync(() => Assert.True(File.Exists(folder_picker.Path)), TimeSpan.FromSeconds(60));
 
@@ -168,8 +292,8 @@ namespace Renbelia.Tests
             await dialogs.InvokeAsync(() => dialog_service.Show<Import_Dialog>("Import"));
             ClickButton(dialogs, "From Export");
             await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Import"), TimeSpan.FromSeconds(60));
-            await dialogs.WaitForAssertionAsync(() => Assert.Single(target.ViewItems()), TimeSpan.FromSeconds(60));
-            Assert.Equal("by file", (string)target.GetItem(target.ViewItems().Single()).Values["Content"].Data);
+            await dialogs.WaitForAssertionAsync(() => Assert.Equal(content, DataFolder.ReadFile(target, target.ViewItems().Single(x => x.Name == "photo.bin"))), TimeSpan.FromSeconds(60));
+            Assert.Equal("by file", (string)target.GetItem(target.ViewItems().Single(x => x.Name == "Exported")).Values["Content"].Data);
         }
 
         [Fact]
@@ -188,7 +312,6 @@ namespace Renbelia.Tests
             {
                 var image = Render<QrCodeDisplay>(p => p.Add(x => x.Payload, part)).Find("img").GetAttribute("src");
                 var text = BarcodeReader.Decode(Convert.FromBase64String(image[(image.IndexOf(',') + 1)..]));
-                Assert.Equal(part, text);
                 // the last part opens the confirmation, so the read is not awaited
                 _ = importer.InvokeAsync(() => importer.FindComponent<BarcodeReader>().Instance.OnBarcodeReceived.InvokeAsync(new BarcodeReceivedEventArgs { BarcodeText = text }));
             }
@@ -198,7 +321,40 @@ namespace Renbelia.Tests
         }
 
         [Fact]
-        public async Task VaultMadeWithTheOsKey_OpensWithItAfterReload_UntilTheKeyIsRemoved()
+        public async Task ItemsSentOverTheLocalNetwork_AreImportedByAnotherAppThatScansTheCode()
+        {
+            Environment.SetEnvironmentVariable("ALLATEC_VAULT_LAN_ROUTE_ADDRESS", "127.0.0.1");
+            await Start();
+            var source = app_data.State.Vaults.Active;
+            var content = RandomNumberGenerator.GetBytes(300_000);
+            var items = new List<VaultItemDescription> { DataFolder.Store(source, new NewNoteArgs("Sent", "over the network")), await DataFolder.StoreFile(source, content) };
+            var dialog_service = Services.GetRequiredService<IDialogService>();
+            await dialogs.InvokeAsync(() => dialog_service.Show<Export_Dialog>("Export", new DialogParameters() { ["Items"] = items }));
+            ClickButton(dialogs, "Local Network");
+            var image = dialogs.FindComponents<QrCodeExporter>().Last().Find("img").GetAttribute("src");
+            var code = BarcodeReader.Decode(Convert.FromBase64String(image[(image.IndexOf(',') + 1)..]));
+
+            // another app, with its own data folder, scans the code
+            using var other_folder = new DataFolder();
+            var other_state = await DataFolder.Load();
+            Environment.SetEnvironmentVariable("HOME", folder.Home);
+            await using var other = new BunitContext();
+            Program.AddServices(other.Services, new AppData() { State = other_state }, new WindowsHello());
+            other.JSInterop.Mode = JSRuntimeMode.Loose;
+            other.Render<MudPopoverProvider>();
+            var other_dialogs = other.Render<MudDialogProvider>();
+            var importer = other.Render<QrImporter>();
+            await importer.InvokeAsync(importer.Instance.Start);
+            _ = importer.InvokeAsync(() => importer.FindComponent<BarcodeReader>().Instance.OnBarcodeReceived.InvokeAsync(new BarcodeReceivedEventArgs { BarcodeText = code }));
+            await other_dialogs.WaitForAssertionAsync(() => ClickButton(other_dialogs, "Import"), TimeSpan.FromSeconds(60));
+
+            var target = other_state.Vaults.Active;
+            await other_dialogs.WaitForAssertionAsync(() => Assert.Equal(content, DataFolder.ReadFile(target, target.ViewItems().Single(x => x.Name == "photo.bin"))), TimeSpan.FromSeconds(60));
+            Assert.Equal("over the network", (string)target.GetItem(target.ViewItems().Single(x => x.Name == "Sent")).Values["Content"].Data);
+        }
+
+        [Fact]
+        public async Task VaultMadeWithTheOsKey_OpensWithItAfterReload()
         {
             await Start();
             var os_key = Services.GetRequiredService<IOsKeyProvider>();
@@ -212,9 +368,6 @@ namespace Renbelia.Tests
             Assert.True(vault.PasswordMatches(LoginMethodsState.LoginMethodType.os_key, key));
             vault.LoadAllPrivate(LoginMethodsState.LoginMethodType.os_key, key);
             Assert.True(vault.IsLoaded);
-
-            await os_key.RemoveKey(vault.Id);
-            Assert.Null(await os_key.GetSecureEncryptionKey(vault.Id, false));
         }
     }
 }

@@ -95,6 +95,25 @@ namespace Renbelia.Tests
         }
 
         [Fact]
+        public void EachStepsEstimate_IsTheChecksItMakes_WhenTheLastWordIsUnknown()
+        {
+            var words = MNEMONIC.Split(' ').Select(x => new Bip39RecoveryWord(x, ConfidenceLevel.sure)).ToArray();
+            words[5] = new Bip39RecoveryWord("", ConfidenceLevel.empty);
+            words[23].Word += "x";
+            var checks = new Dictionary<Bip39RecoveryStatusCallbackArgs, long>();
+            Bip39RecoveryStatusCallbackArgs current = null;
+            var program = Bip39BruteForceRecoveryProgram.CreateStandardProgram(words, Bip39Language.English, 0, ConfidenceLevel.sure, (_, status) => current = status);
+            new Bip39BruteForceRecovery().CheckRangeMultithread(words.Select(x => x.Word).ToArray(), program.View(), (_, _) =>
+            {
+                checks[current] = checks.GetValueOrDefault(current) + 1;
+                return false;
+            }, 1, 0);
+
+            Assert.Equal(2, program.View().Count);
+            foreach (var step in program.View()) { Assert.Equal(step.Starting.EstimatedChecksNeeded, checks[step.Starting]); }
+        }
+
+        [Fact]
         public void Job_RefusesAnAddressThatIsNotBanano()
         {
             var nano = new Nano.Net.Account(ENTROPY, 0).Address;

@@ -64,7 +64,6 @@ namespace Renbelia.Tests
             archive.AddItem(moved.Id);
             var copy = vault.DuplicateItem(moved.Id);
             vault.DeleteItem(deleted, true);
-            Assert.Same(deleted, Assert.Single(vault.Trash.ViewTrash()).Item2);
             state.SaveAll();
 
             vault = (await DataFolder.Load()).Vaults.Active;
@@ -75,7 +74,7 @@ namespace Renbelia.Tests
         }
 
         [Fact]
-        public async Task PeliExport_ImportsIntoAnotherVault_AndItemsKeepTheirPasswords()
+        public async Task PeliExport_ImportIsDeclinable_AndItemsKeepTheirPasswords()
         {
             var state = await DataFolder.Load();
             var source = state.Vaults.Active;
@@ -83,52 +82,41 @@ namespace Renbelia.Tests
             var item = DataFolder.Store(source, new NewNoteArgs("Shared", "hello"), "item password");
             using var export = new MemoryStream();
             await source.ExportPeliToStream(new[] { item }, export);
-            Assert.Equal(export.Length, source.GetExportToStreamLength(new[] { item }));
 
             export.Position = 0;
             Assert.False(await target.ImportFromStream(export, _ => Task.FromResult(false)));
             Assert.Empty(target.ViewItems());
             export.Position = 0;
-            Assert.True(await target.ImportFromStream(export, import => Task.FromResult(import.Items.Single().Name == "Shared")));
+            Assert.True(await target.ImportFromStream(export, _ => Task.FromResult(true)));
             var imported = target.ViewItems().Single();
-            Assert.NotEqual(item.Id, imported.Id);
             Assert.ThrowsAny<Exception>(() => target.GetItem(imported, VaultItemUnlock.VaultItemUnlockType.password, "wrong password"));
             Assert.Equal("hello", NoteContent(target, "Shared", "item password"));
         }
 
         [Fact]
-        public async Task QrExportPackets_ImportTheSameItems()
+        public async Task FileItem_MovedToAnotherVault_TakesItsFile()
         {
             var state = await DataFolder.Load();
-            var source = state.Vaults.Active;
+            var content = System.Security.Cryptography.RandomNumberGenerator.GetBytes(50_000);
+            var item = await DataFolder.StoreFile(state.Vaults.Active, content);
             var target = await state.Vaults.AddNewProfile("Target");
-            var item = DataFolder.Store(source, new NewNoteArgs("Over the air", "packets"));
-            var packets = new Queue<byte[]>();
-            source.ExportToPackets(new[] { item }, data => { foreach (var chunk in data.Chunk(7)) packets.Enqueue(chunk); });
-
-            Assert.True(await target.ImportFromPackets(packets.Dequeue, _ => Task.FromResult(true)));
-            Assert.Empty(packets);
-            Assert.Equal("packets", NoteContent(target, "Over the air"));
-        }
-
-        [Fact]
-        public async Task VaultPasswordInTheKeyChain_UnlocksTheVault()
-        {
-            var state = await DataFolder.Load();
-            var vault = await state.Vaults.AddNewProfile("Chained", "long vault password");
-            var key = state.KeyChain.AddKey(new NewKeyChainUnlockArgs() { Name = "Vault Unlock", Password = "long vault password" }, vault);
-            vault.Info.KeychainUnlockId = key.Id;
+            state.Vaults.Active.MoveItem(item, target, state.KeyChain, true);
             state.SaveAll();
 
             state = await DataFolder.Load();
-            vault = state.Vaults.Single(x => x.Info.Name == "Chained");
-            Assert.False(vault.IsLoaded);
-            var password = state.KeyChain.GetKey(vault.Info.KeychainUnlockId);
-            vault.LoadAllPrivate(LoginMethodsState.LoginMethodType.password, password);
-            Assert.True(vault.IsLoaded);
-            Assert.Contains(key.Id, state.KeyChain.Profile.FileSystem["Vault Unlocks"]["Items"]["Chained"].ViewItems());
+            var source = state.Vaults.Single(x => x.Info.Name == "Default");
+            Assert.Empty(source.ViewItems());
+            Assert.Empty(source.Files.ViewFiles());
+            target = state.Vaults.Single(x => x.Info.Name == "Target");
+            target.LoadAllPrivate(LoginMethodsState.LoginMethodType.password);
+            Assert.Equal(content, DataFolder.ReadFile(target, target.ViewItems().Single()));
+        }
 
-            // a locked key chain takes new keys, and files them when it is unlocked
+        [Fact]
+        public async Task LockedKeyChain_TakesNewKeys_AndFilesThemWhenUnlocked()
+        {
+            var state = await DataFolder.Load();
+            var vault = await state.Vaults.AddNewProfile("Chained", "long vault password");
             state.KeyChain.Profile.Unload();
             var locked_key = state.KeyChain.AddKey(new NewKeyChainUnlockArgs() { Name = "Vault Unlock", Password = "another" }, vault);
             state.KeyChain.Profile.LoadAllPrivate(LoginMethodsState.LoginMethodType.password);

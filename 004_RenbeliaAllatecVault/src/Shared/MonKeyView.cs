@@ -17,6 +17,11 @@ namespace Renbelia.Allatec.Vault.Shared
         public string Style { get; set; }
 
         /// <summary>
+        /// The avatar server's address, from ALLATEC_VAULT_MONKEY_URL where that is set.
+        /// </summary>
+        private static readonly string MONKEY_URL = Environment.GetEnvironmentVariable("ALLATEC_VAULT_MONKEY_URL") ?? "https://monkey.banano.cc/api/v1/monkey/";
+
+        /// <summary>
         /// Renders nothing unless online activity is allowed, so the avatar fetch happens only with
         /// consent.
         /// </summary>
@@ -27,7 +32,7 @@ namespace Renbelia.Allatec.Vault.Shared
                 builder.OpenComponent<Utility.CachedSvg>(0);
                 builder.AddAttribute(1, "Style", Style);
                 // Address is appended to the URL as given.
-                builder.AddAttribute(2, "Url", "https://monkey.banano.cc/api/v1/monkey/" + Address);
+                builder.AddAttribute(2, "Url", MONKEY_URL + Address);
                 builder.CloseComponent();
             }
         }

@@ -44,3 +44,8 @@ window.MyLib = (function () {
 
     return { Decrypt };
 })();
+
+// filePick(): opens the file input "flpicker" that the vault's FileManager holds.
+window.filePick = function () {
+    document.getElementById('flpicker').click();
+};

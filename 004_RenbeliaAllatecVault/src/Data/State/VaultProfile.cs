@@ -49,6 +49,10 @@ namespace Renbelia.Allatec.Vault.Data.State
         private LoginMethodsState login_methods;
         private VaultState vault;
         private VaultItemDescription file_system_item;
+        /// <summary>
+        /// The id of the folder each trashed item was deleted from.
+        /// </summary>
+        private readonly Dictionary<VaultItemDescription, string> trashed_from = new();
 
         public VaultProfile(string folder, string id)
         {
@@ -169,14 +173,15 @@ namespace Renbelia.Allatec.Vault.Data.State
         public List<VaultItemDescription> ViewItems(VirtualFolder<string> filter = null) => GetUnlockedVault().ViewItems(filter).Where(x => !x.IsHidden).ToList();
 
         /// <summary>
-        /// The folders, then the items of a folder, numbered in that order.
+        /// The folders, then the items of a folder, each numbered from 0 as the browser's "f" and
+        /// "v" drop zones are.
         /// </summary>
         public IEnumerable<VaultDropItem> ViewItemsAndFolders(VirtualFolder<string> folder)
         {
-            int index = 0;
+            int folder_index = 0, item_index = 0;
             var ret = new List<VaultDropItem>();
-            foreach (var f in folder.ViewFolders()) { ret.Add(new VaultDropItem() { Folder = new Tuple<int, VirtualFolder<string>>(index++, f) }); }
-            foreach (var i in ViewItems(folder)) { ret.Add(new VaultDropItem() { VaultItem = new Tuple<int, VaultItemDescription>(index++, i) }); }
+            foreach (var f in folder.ViewFolders()) { ret.Add(new VaultDropItem() { Folder = new Tuple<int, VirtualFolder<string>>(folder_index++, f) }); }
+            foreach (var i in ViewItems(folder)) { ret.Add(new VaultDropItem() { VaultItem = new Tuple<int, VaultItemDescription>(item_index++, i) }); }
             return ret;
         }
 
@@ -255,9 +260,14 @@ namespace Renbelia.Allatec.Vault.Data.State
         public void DeleteItem(VaultItemDescription item, bool to_trash = false)
         {
             GetUnlockedVault().DeleteItem(item);
+            var from = FileSystem.ViewAllItemsWithFolders().FirstOrDefault(x => x.Item2 == item.Id)?.Item1;
             FileSystem.SearchAndRemoveItem(item.Id);
             login_methods.RemoveItem(item);
-            if (to_trash) { Trash.AddItem(item); }
+            if (to_trash)
+            {
+                Trash.AddItem(item);
+                if (from is not null) { trashed_from[item] = from.Id; }
+            }
         }
 
         public void DeleteItem(string id) => DeleteItem(GetFromId(id));
@@ -269,13 +279,19 @@ namespace Renbelia.Allatec.Vault.Data.State
         public void DeleteItemUnloaded(string id) => login_methods.RemoveItem(id);
 
         /// <summary>
-        /// Puts a trashed item back into the vault.
+        /// Puts a trashed item back into the vault, in the folder it was deleted from where that
+        /// folder is still there, else where a new item of its kind goes.
         /// </summary>
         public void RestoreItem(VaultItemDescription item)
         {
             Trash.RemoveItem(item);
             item.Id = null;
             Store(item);
+            if (trashed_from.Remove(item, out var folder_id) && FileSystem.GetFolderFromIdRecursive(folder_id)?.Item2 is VirtualFolder<string> folder)
+            {
+                FileSystem.SearchAndRemoveItem(item.Id);
+                folder.AddItem(item.Id, true);
+            }
         }
 
         /// <summary>
@@ -295,7 +311,7 @@ namespace Renbelia.Allatec.Vault.Data.State
 
         /// <summary>
         /// Copies an item into another vault; a key chain key it is unlocked with is duplicated
-        /// for the copy.
+        /// for the copy, and a file item's encrypted file goes with it.
         /// </summary>
         public void MoveItem(VaultItemDescription item, VaultProfile target, KeyChainState keychain, bool remove_from_source)
         {
@@ -307,12 +323,21 @@ namespace Renbelia.Allatec.Vault.Data.State
                 if (keychain.HasKey(unlock.KeyChainId)) { unlock.KeyChainId = keychain.DuplicateKey(unlock.KeyChainId); }
             }
             target.Store(copy);
-            if (remove_from_source) { DeleteItem(item); }
+            if (IsFileItem(item)) { target.Files.Import(Files.GetEncryptedFilePath(GetHmac(item)), false); }
+            if (remove_from_source)
+            {
+                if (IsFileItem(item)) { Files.TryDelete(GetHmac(item), false); }
+                DeleteItem(item);
+            }
         }
 
         /// <summary>
         /// Descriptions of file items whose file is missing, and indices of files no item names.
         /// </summary>
+        private static bool IsFileItem(VaultItemDescription item) => item.Properties.ContainsKey("HMAC");
+
+        private static byte[] GetHmac(VaultItemDescription item) => JsonConvert.DeserializeObject<byte[]>(item.Properties["HMAC"]);
+
         public (List<VaultItemDescription> Unmatched_Vault_Items, List<long> Unmatched_Files) GetFilesWithoutVaultItems()
         {
             var file_items = ViewItems(null).Where(x => x.Properties.ContainsKey("HMAC")).ToList();
@@ -325,13 +350,16 @@ namespace Renbelia.Allatec.Vault.Data.State
 
         #region Import and export
         /// <summary>
-        /// An export is an 8-byte length, then the zipped JSON of the item descriptions; each
-        /// item's data stays encrypted under its own unlocks.
+        /// An export is an 8-byte length of what follows, then parts that each take an 8-byte
+        /// length: the zipped JSON of the item descriptions, then the encrypted file of each file
+        /// item. Each item's data stays encrypted under its own unlocks.
         /// </summary>
-        private static byte[] GetExport(IEnumerable<VaultItemDescription> items)
+        private byte[] GetExport(IEnumerable<VaultItemDescription> items)
         {
             var payload = Encoding.UTF8.GetBytes(Serializer.SerializeObject(new LoadItem(items.ToList())));
-            return BitConverter.GetBytes((long)payload.Length).Concat(payload).ToArray();
+            var files = items.Where(IsFileItem).Select(x => File.ReadAllBytes(Files.GetEncryptedFilePath(GetHmac(x))));
+            var body = files.Prepend(payload).SelectMany(x => BitConverter.GetBytes((long)x.Length).Concat(x)).ToArray();
+            return BitConverter.GetBytes((long)body.Length).Concat(body).ToArray();
         }
 
         public long GetExportToStreamLength(IEnumerable<VaultItemDescription> items) => GetExport(items).Length;
@@ -368,14 +396,21 @@ namespace Renbelia.Allatec.Vault.Data.State
 
         private async Task<bool> Import(byte[] export, Func<ImportSummary, Task<bool>> ask_import)
         {
-            var length = BitConverter.ToInt64(export, 0);
-            var load_item = Serializer.DeserializeObject<LoadItem>(Encoding.UTF8.GetString(export, 8, (int)length));
+            using var reader = new BinaryReader(new MemoryStream(export));
+            var end = reader.ReadInt64() + 8;
+            var load_item = Serializer.DeserializeObject<LoadItem>(Encoding.UTF8.GetString(reader.ReadBytes((int)reader.ReadInt64())));
             var summary = new ImportSummary(load_item.Get<List<VaultItemDescription>>());
             if (!await ask_import(summary)) { return false; }
             foreach (var item in summary.Items)
             {
                 item.Id = null;
                 Store(item);
+            }
+            while (reader.BaseStream.Position < end)
+            {
+                var file = Path.GetTempFileName();
+                File.WriteAllBytes(file, reader.ReadBytes((int)reader.ReadInt64()));
+                Files.Import(file, true);
             }
             return true;
         }

@@ -46,6 +46,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
         MudCarousel<object> carousel;
 
         private QrExportTop current_export;
+        private string transfer_export;
         VaultSelectionComboBox export_vault;
         protected override void OnInitialized()
         {
@@ -82,6 +83,18 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
             await Task.Run(() => ad.State.Vaults.Active.ExportToPackets(Items, ft.Send));
             // Flush only after every packet has been handed to Send.
             await Task.Run(() => ft.Flush());
+        }
+
+        /// <summary>
+        /// Shows the QR code of a transfer from this machine and serves the items to the device
+        /// that scans it.
+        /// </summary>
+        private void ExportToLocalNetwork()
+        {
+            var transfer = new QrExportTop(SocketDataTransfer.GetLocalIPAddress());
+            transfer_export = Serializer.SerializeObject(transfer);
+            _ = Task.Run(() => OpenExportPort(transfer.TransferId));
+            NavigateTo(3);
         }
 
         private void ExportToVault()

@@ -227,7 +227,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
 				string seed = null;
 				try
 				{
-					await js.InvokeAsync<string>("MyLib.Decrypt", import.seed, "");
+					seed = await js.InvokeAsync<string>("MyLib.Decrypt", import.seed, "");
 				}
 				catch (Exception exc)
 				{

@@ -97,7 +97,6 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
             if (app_data.State.Settings.AllowOnlineActivity)
             {
 
-                // The task is discarded, so a failure to open the browser is not reported here.
                 Utils.OpenUrl(uri);
             }
             else

@@ -240,8 +240,9 @@ namespace Renbelia.Allatec.Vault.Shared.ExpandDivs
                app_data.State.Vaults.Active.Info.KeychainUnlockId = item_desc.Id;
             }
 
-            // Saving happens after the optional keychain link, so one save covers both.
-            new_profile.SaveAll();
+            // Saving happens after the optional keychain link, so one save covers the vault and
+            // the key chain.
+            app_data.State.SaveAll();
             // The parent is notified last, after the profile is active and saved.
             await OnCreate.InvokeAsync(new_profile);
         }

@@ -7,7 +7,7 @@ namespace Renbelia.Allatec.Vault.Shared.Keychain;
 
 /// <summary>
 /// Opens the master-password setup dialog once, on first render, when the keychain still uses its
-/// default password.
+/// default password; until the user has agreed to the terms of use, their dialog comes first.
 /// </summary>
 public class KeychainSetupPrompt : ComponentBase
 {
@@ -19,15 +19,16 @@ public class KeychainSetupPrompt : ComponentBase
         // OnAfterRenderAsync runs after every render. This guard keeps the dialog from opening
         // again on each re-render.
         if(!firstRender) { return; }
+        if(!ad.State.Settings.UserHasAgreedToTermsOfService) { await Show<Dialog.TermsOfService_Dialog>("Terms of Use"); }
         if(!ad.State.KeyChain.Profile.IsUsingDefaultPassword) { return; }
-        await Show();
+        await Show<Dialog.KeychainSetup_Dialog>("Keychain Master Password");
     }
 
-    private async Task Show()
+    private async Task Show<TDialog>(string title) where TDialog : ComponentBase
     {
         // The backdrop click and Escape are disabled, so the dialog is only left through its own
         // controls.
-        await dialog.Show<Dialog.KeychainSetup_Dialog>("Keychain Master Password", new DialogOptions 
+        await dialog.Show<TDialog>(title, new DialogOptions 
         { 
             BackdropClick = false, 
             CloseOnEscapeKey = false

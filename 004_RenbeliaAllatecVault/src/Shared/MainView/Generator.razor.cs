@@ -195,9 +195,9 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
                     header.OpenComponent<MudTh>(78);
                     header.AddAttribute(79, "ChildContent", (RenderFragment)(th =>
                     {
-                        th.OpenComponent<MudTableSortLabel<KeyValuePair<VanityQuery, ConcurrentDictionary<NewBananoAccountArgs, object>>>>(80);
+                        th.OpenComponent<MudTableSortLabel<KeyValuePair<VanityQuery, SurrogateDictionary<NewVaultItemArgs>>>>(80);
                         // Sorting by date uses the query's creation time.
-                        th.AddAttribute(81, "SortBy", new Func<KeyValuePair<VanityQuery, ConcurrentDictionary<NewBananoAccountArgs, object>>, object>(x => x.Key.DateCreated));
+                        th.AddAttribute(81, "SortBy", new Func<KeyValuePair<VanityQuery, SurrogateDictionary<NewVaultItemArgs>>, object>(x => x.Key.DateCreated));
                         th.AddAttribute(82, "ChildContent", (RenderFragment)(label => label.AddContent(83, "Date Added")));
                         th.CloseComponent();
                     }));
@@ -206,8 +206,8 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
                     header.OpenComponent<MudTh>(84);
                     header.AddAttribute(85, "ChildContent", (RenderFragment)(th =>
                     {
-                        th.OpenComponent<MudTableSortLabel<KeyValuePair<VanityQuery, ConcurrentDictionary<NewBananoAccountArgs, object>>>>(86);
-                        th.AddAttribute(87, "SortBy", new Func<KeyValuePair<VanityQuery, ConcurrentDictionary<NewBananoAccountArgs, object>>, object>(x => x.Key.VanityRegex.InputText));
+                        th.OpenComponent<MudTableSortLabel<KeyValuePair<VanityQuery, SurrogateDictionary<NewVaultItemArgs>>>>(86);
+                        th.AddAttribute(87, "SortBy", new Func<KeyValuePair<VanityQuery, SurrogateDictionary<NewVaultItemArgs>>, object>(x => x.Key.VanityRegex.InputText));
                         th.AddAttribute(88, "ChildContent", (RenderFragment)(label => label.AddContent(89, "Search Criteria")));
                         th.CloseComponent();
                     }));
@@ -216,9 +216,9 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
                     header.OpenComponent<MudTh>(90);
                     header.AddAttribute(91, "ChildContent", (RenderFragment)(th =>
                     {
-                        th.OpenComponent<MudTableSortLabel<KeyValuePair<VanityQuery, ConcurrentDictionary<NewBananoAccountArgs, object>>>>(92);
+                        th.OpenComponent<MudTableSortLabel<KeyValuePair<VanityQuery, SurrogateDictionary<NewVaultItemArgs>>>>(92);
                         // Sorting by status orders rows by the number of matches found.
-                        th.AddAttribute(93, "SortBy", new Func<KeyValuePair<VanityQuery, ConcurrentDictionary<NewBananoAccountArgs, object>>, object>(x => x.Value.Count));
+                        th.AddAttribute(93, "SortBy", new Func<KeyValuePair<VanityQuery, SurrogateDictionary<NewVaultItemArgs>>, object>(x => x.Value.Count()));
                         th.AddAttribute(94, "ChildContent", (RenderFragment)(label => label.AddContent(95, "Status")));
                         th.CloseComponent();
                     }));
