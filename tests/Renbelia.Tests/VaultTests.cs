@@ -94,12 +94,13 @@ namespace Renbelia.Tests
         }
 
         [Fact]
-        public async Task FileItem_MovedToAnotherVault_TakesItsFile()
+        public async Task FileItem_CopiedThenMovedToAnotherVault_TakesItsFileOnce()
         {
             var state = await DataFolder.Load();
             var content = System.Security.Cryptography.RandomNumberGenerator.GetBytes(50_000);
             var item = await DataFolder.StoreFile(state.Vaults.Active, content);
             var target = await state.Vaults.AddNewProfile("Target");
+            state.Vaults.Active.MoveItem(item, target, state.KeyChain, false);
             state.Vaults.Active.MoveItem(item, target, state.KeyChain, true);
             state.SaveAll();
 
@@ -109,7 +110,8 @@ namespace Renbelia.Tests
             Assert.Empty(source.Files.ViewFiles());
             target = state.Vaults.Single(x => x.Info.Name == "Target");
             target.LoadAllPrivate(LoginMethodsState.LoginMethodType.password);
-            Assert.Equal(content, DataFolder.ReadFile(target, target.ViewItems().Single()));
+            Assert.Single(target.Files.ViewFiles());
+            Assert.Equal(2, target.ViewItems().Count(x => DataFolder.ReadFile(target, x).SequenceEqual(content)));
         }
 
         [Fact]

@@ -323,7 +323,7 @@ namespace Renbelia.Allatec.Vault.Data.State
                 if (keychain.HasKey(unlock.KeyChainId)) { unlock.KeyChainId = keychain.DuplicateKey(unlock.KeyChainId); }
             }
             target.Store(copy);
-            if (IsFileItem(item)) { target.Files.Import(Files.GetEncryptedFilePath(GetHmac(item)), false); }
+            if (IsFileItem(item)) { target.ImportFile(Files.GetEncryptedFilePath(GetHmac(item)), false); }
             if (remove_from_source)
             {
                 if (IsFileItem(item)) { Files.TryDelete(GetHmac(item), false); }
@@ -335,6 +335,15 @@ namespace Renbelia.Allatec.Vault.Data.State
         /// Descriptions of file items whose file is missing, and indices of files no item names.
         /// </summary>
         private static bool IsFileItem(VaultItemDescription item) => item.Properties.ContainsKey("HMAC");
+
+        /// <summary>
+        /// Takes an encrypted file into this vault's files, unless they hold it already.
+        /// </summary>
+        private void ImportFile(string path, bool move)
+        {
+            if (!Files.ViewFiles().Any(x => x.Value.SequenceEqual(AesThenHmacFiles.GetEncryptedHmac(path)))) { Files.Import(path, move); }
+            else if (move) { File.Delete(path); }
+        }
 
         private static byte[] GetHmac(VaultItemDescription item) => JsonConvert.DeserializeObject<byte[]>(item.Properties["HMAC"]);
 
@@ -410,7 +419,7 @@ namespace Renbelia.Allatec.Vault.Data.State
             {
                 var file = Path.GetTempFileName();
                 File.WriteAllBytes(file, reader.ReadBytes((int)reader.ReadInt64()));
-                Files.Import(file, true);
+                ImportFile(file, true);
             }
             return true;
         }
