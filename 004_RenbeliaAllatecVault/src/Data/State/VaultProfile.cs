@@ -331,9 +331,6 @@ namespace Renbelia.Allatec.Vault.Data.State
             }
         }
 
-        /// <summary>
-        /// Descriptions of file items whose file is missing, and indices of files no item names.
-        /// </summary>
         private static bool IsFileItem(VaultItemDescription item) => item.Properties.ContainsKey("HMAC");
 
         /// <summary>
@@ -347,6 +344,9 @@ namespace Renbelia.Allatec.Vault.Data.State
 
         private static byte[] GetHmac(VaultItemDescription item) => JsonConvert.DeserializeObject<byte[]>(item.Properties["HMAC"]);
 
+        /// <summary>
+        /// Descriptions of file items whose file is missing, and indices of files no item names.
+        /// </summary>
         public (List<VaultItemDescription> Unmatched_Vault_Items, List<long> Unmatched_Files) GetFilesWithoutVaultItems()
         {
             var file_items = ViewItems(null).Where(x => x.Properties.ContainsKey("HMAC")).ToList();
