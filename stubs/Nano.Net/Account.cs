@@ -1,5 +1,6 @@
-// Stand-in for the Nano.Net library: only the members this program calls. Keys and addresses are computed for real: Blake2b and the Ed25519 point
-// arithmetic come from BouncyCastle, Nano's Ed25519 over Blake2b-512 is put together in Ed25519.cs.
+// Stand-in for the Nano.Net library: only the members this program calls. Keys and addresses
+// are computed for real: Blake2b and the Ed25519 point arithmetic come from BouncyCastle,
+// Nano's Ed25519 over Blake2b-512 is put together in Ed25519.cs.
 namespace Nano.Net
 {
     public class Account

@@ -1,5 +1,6 @@
-// Stand-in for the dotnetstandard_bip39 library: only the members this program calls. Word lists come from NBitcoin; the entropy and checksum arithmetic is
-// BIP39's own (11 bits a word).
+// Stand-in for the dotnetstandard_bip39 library: only the members this program calls. Word
+// lists come from NBitcoin; the entropy and checksum arithmetic is BIP39's own (11 bits a
+// word).
 using System;
 using System.Linq;
 using NBitcoin;

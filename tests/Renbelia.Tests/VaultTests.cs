@@ -94,7 +94,7 @@ namespace Renbelia.Tests
         }
 
         [Fact]
-        public async Task FileItem_CopiedThenMovedToAnotherVault_TakesItsFileOnce()
+        public async Task FileItem_CopiedThenMovedToAnotherVault_TakesItsFileOnce_AndLeavesItWhileAnotherItemNamesIt()
         {
             var state = await DataFolder.Load();
             var content = System.Security.Cryptography.RandomNumberGenerator.GetBytes(50_000);
@@ -112,6 +112,12 @@ namespace Renbelia.Tests
             target.LoadAllPrivate(LoginMethodsState.LoginMethodType.password);
             Assert.Single(target.Files.ViewFiles());
             Assert.Equal(2, target.ViewItems().Count(x => DataFolder.ReadFile(target, x).SequenceEqual(content)));
+
+            var third = await state.Vaults.AddNewProfile("Third");
+            target.MoveItem(target.ViewItems().First(), third, state.KeyChain, true);
+            Assert.True(DataFolder.ReadFile(target, target.ViewItems().Single()).SequenceEqual(content));
+            target.MoveItem(target.ViewItems().Single(), third, state.KeyChain, true);
+            Assert.Empty(target.Files.ViewFiles());
         }
 
         [Fact]

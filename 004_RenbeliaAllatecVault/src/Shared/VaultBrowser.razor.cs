@@ -635,6 +635,9 @@ public partial class VaultBrowser
 
         var dialog = this.dialog.Show<Export_Dialog>("Export Selected Items", parameters);
         var result = await dialog.Result;
+        // Items moved out with "Remove from source" leave this folder.
+        trigger_container_refresh = true;
+        await ResetItems();
     }
 
     private async Task DeleteSelectedItems()
@@ -648,6 +651,7 @@ public partial class VaultBrowser
             Vault.DeleteItem(td, true);
 
         ad.State.SaveAll();
+        trigger_container_refresh = true;
         await ResetItems();
         snack_bar.Add($"Items have been moved to trash and will be deleted on closing.", Severity.Info, configure: config =>
         {
@@ -671,6 +675,7 @@ public partial class VaultBrowser
         Vault.DeleteItem(vid, true);
 
         ad.State.SaveAll();
+        trigger_container_refresh = true;
         await ResetItems();
         snack_bar.Add($"Item has been moved to trash and will be deleted on closing.", Severity.Info, configure: config =>
         {

@@ -311,7 +311,8 @@ namespace Renbelia.Allatec.Vault.Data.State
 
         /// <summary>
         /// Copies an item into another vault; a key chain key it is unlocked with is duplicated
-        /// for the copy, and a file item's encrypted file goes with it.
+        /// for the copy, and a file item's encrypted file goes with it; the source keeps that file
+        /// while another of its items names it.
         /// </summary>
         public void MoveItem(VaultItemDescription item, VaultProfile target, KeyChainState keychain, bool remove_from_source)
         {
@@ -326,8 +327,8 @@ namespace Renbelia.Allatec.Vault.Data.State
             if (IsFileItem(item)) { target.ImportFile(Files.GetEncryptedFilePath(GetHmac(item)), false); }
             if (remove_from_source)
             {
-                if (IsFileItem(item)) { Files.TryDelete(GetHmac(item), false); }
                 DeleteItem(item);
+                if (IsFileItem(item) && !ViewItems().Any(x => IsFileItem(x) && GetHmac(x).SequenceEqual(GetHmac(item)))) { Files.TryDelete(GetHmac(item), false); }
             }
         }
 
