@@ -1,11 +1,11 @@
 // Stand-in for the monKey avatar server: answers GET <base><address> with an SVG monkey face drawn
 // from a SHA-256 of the address, so each address gets its own picture and the same one each time.
-// Usage: node main.js [port]; the port defaults to MONKEY_PORT, else 8090. Point the app at it
+// Usage: node main.js [port]; the port defaults to 8090. Point the app at it
 // with ALLATEC_VAULT_MONKEY_URL=http://127.0.0.1:<port>/api/v1/monkey/
 const http = require('http');
 const crypto = require('crypto');
 
-const port = Number(process.argv[2]) || Number(process.env.MONKEY_PORT) || 8090;
+const port = Number(process.argv[2]) || 8090;
 const colors = ['#8b5a2b', '#a0522d', '#6b4423', '#d2a56d', '#c68642', '#5c4033', '#e0ac69', '#3d2b1f'];
 const backgrounds = ['#fbdd11', '#bfe3a8', '#a8d8ef', '#f5b7b1', '#d7bde2', '#f9e79f', '#abebc6', '#fad7a0'];
 

@@ -2,7 +2,6 @@ using Renbelia.Allatec.Vault.Electron.Pages.Workaround;
 using Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints;
 using Renbelia.Allatec.Vault.Shared.Data.State_v2;
 using Renbelia.Allatec.Vault.Shared.Services.Interfaces;
-using Renbelia.Allatec.Vault.Shared.Utility;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
 
