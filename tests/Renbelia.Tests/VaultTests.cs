@@ -94,12 +94,13 @@ namespace Renbelia.Tests
         }
 
         [Fact]
-        public async Task FileItem_CopiedThenMovedToAnotherVault_TakesItsFileOnce_AndLeavesItWhileAnotherItemNamesIt()
+        public async Task FileItem_CopiedThenMovedToAnotherVault_TakesItsFileOnce_AndLeavesItWhileAnotherItemNamesIt_EvenInTrash()
         {
             var state = await DataFolder.Load();
             var content = System.Security.Cryptography.RandomNumberGenerator.GetBytes(50_000);
             var item = await DataFolder.StoreFile(state.Vaults.Active, content);
             var target = await state.Vaults.AddNewProfile("Target");
+            state.Vaults.Active.MoveItem(item, target, state.KeyChain, false);
             state.Vaults.Active.MoveItem(item, target, state.KeyChain, false);
             state.Vaults.Active.MoveItem(item, target, state.KeyChain, true);
             state.SaveAll();
@@ -111,10 +112,14 @@ namespace Renbelia.Tests
             target = state.Vaults.Single(x => x.Info.Name == "Target");
             target.LoadAllPrivate(LoginMethodsState.LoginMethodType.password);
             Assert.Single(target.Files.ViewFiles());
-            Assert.Equal(2, target.ViewItems().Count(x => DataFolder.ReadFile(target, x).SequenceEqual(content)));
+            Assert.Equal(3, target.ViewItems().Count(x => DataFolder.ReadFile(target, x).SequenceEqual(content)));
 
             var third = await state.Vaults.AddNewProfile("Third");
+            target.DeleteItem(target.ViewItems().First(), true);
             target.MoveItem(target.ViewItems().First(), third, state.KeyChain, true);
+            Assert.True(DataFolder.ReadFile(target, target.ViewItems().Single()).SequenceEqual(content));
+            target.MoveItem(target.ViewItems().Single(), third, state.KeyChain, true);
+            target.RestoreItem(target.Trash.ViewTrash().Single().Item2);
             Assert.True(DataFolder.ReadFile(target, target.ViewItems().Single()).SequenceEqual(content));
             target.MoveItem(target.ViewItems().Single(), third, state.KeyChain, true);
             Assert.Empty(target.Files.ViewFiles());

@@ -312,7 +312,7 @@ namespace Renbelia.Allatec.Vault.Data.State
         /// <summary>
         /// Copies an item into another vault; a key chain key it is unlocked with is duplicated
         /// for the copy, and a file item's encrypted file goes with it; the source keeps that file
-        /// while another of its items names it.
+        /// while another of its items, or one in its Trash, names it.
         /// </summary>
         public void MoveItem(VaultItemDescription item, VaultProfile target, KeyChainState keychain, bool remove_from_source)
         {
@@ -328,7 +328,7 @@ namespace Renbelia.Allatec.Vault.Data.State
             if (remove_from_source)
             {
                 DeleteItem(item);
-                if (IsFileItem(item) && !ViewItems().Any(x => IsFileItem(x) && GetHmac(x).SequenceEqual(GetHmac(item)))) { Files.TryDelete(GetHmac(item), false); }
+                if (IsFileItem(item) && !ViewItems().Concat(Trash.ViewTrash().Select(x => x.Item2)).Any(x => IsFileItem(x) && GetHmac(x).SequenceEqual(GetHmac(item)))) { Files.TryDelete(GetHmac(item), false); }
             }
         }
 
