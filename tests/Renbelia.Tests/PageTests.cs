@@ -345,6 +345,8 @@ namespace Renbelia.Tests
             var other_dialogs = other.Render<MudDialogProvider>();
             var importer = other.Render<QrImporter>();
             await importer.InvokeAsync(importer.Instance.Start);
+            // it scans once this app listens, as a person holding up a phone would
+            Assert.True(SpinWait.SpinUntil(() => System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(x => x.Port == 58970), TimeSpan.FromSeconds(60)));
             _ = importer.InvokeAsync(() => importer.FindComponent<BarcodeReader>().Instance.OnBarcodeReceived.InvokeAsync(new BarcodeReceivedEventArgs { BarcodeText = code }));
             await other_dialogs.WaitForAssertionAsync(() => ClickButton(other_dialogs, "Import"), TimeSpan.FromSeconds(60));
 
