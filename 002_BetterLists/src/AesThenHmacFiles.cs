@@ -115,10 +115,18 @@ namespace BetterLists
                 hmac.Key = private_key;
 
                 // leaveOpen keeps plain_buffer readable after the CryptoStream chain is disposed.
-                using (var ocs = new CryptoStream(plain_buffer, hmac, CryptoStreamMode.Write, true))
-                using (var decrypt_stream = new CryptoStream(ocs, aes.CreateDecryptor(), CryptoStreamMode.Write))
+                try
                 {
-                    await input_stream.CopyToAsync(decrypt_stream);
+                    using (var ocs = new CryptoStream(plain_buffer, hmac, CryptoStreamMode.Write, true))
+                    using (var decrypt_stream = new CryptoStream(ocs, aes.CreateDecryptor(), CryptoStreamMode.Write))
+                    {
+                        await input_stream.CopyToAsync(decrypt_stream);
+                    }
+                }
+                catch (CryptographicException)
+                {
+                    // Bad padding fails as a wrong HMAC does, so the error does not tell which.
+                    throw new Exception("Given key was not correct.");
                 }
                 // Plaintext is held in memory and copied out only after the HMAC matches, so
                 // out_data_stream never receives unverified data. A wrong key and altered contents

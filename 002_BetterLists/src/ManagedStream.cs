@@ -62,11 +62,11 @@ namespace BetterLists
         /// </summary>
         public int AvailableSpace { get; private set; }
 
-        private void UpdateAvailableData()
+        private void UpdateAvailableData(int change = 0)
         {
-            // Fill level of the ring. With buffer 10, read 8 and write 3, the data wraps: 3 + 10 -
-            // 8 = 5. Equal positions mean empty.
-            AvailableData = write_pos >= read_pos ? write_pos - read_pos : write_pos + buffer.Length - read_pos;
+            // Fill level of the ring, counted as bytes are written (+) and read (-). Equal
+            // positions mean either empty or full, so they cannot tell the level.
+            AvailableData += change;
             AvailableSpace = buffer.Length - AvailableData;
         }
 
@@ -162,7 +162,7 @@ namespace BetterLists
                     // Advances the read pointer modulo the ring size so it wraps to the start.
                     this.read_pos = (this.read_pos + writable) % this.buffer.Length;
 
-                    this.UpdateAvailableData();
+                    this.UpdateAvailableData(-writable);
                 }
             }
             while (total_written < count && (length == null || length > Position));
@@ -213,7 +213,7 @@ namespace BetterLists
                     write_pos = (write_pos + 1) % buffer.Length;
                 }
 
-                this.UpdateAvailableData();
+                this.UpdateAvailableData(count);
             }
         }
 

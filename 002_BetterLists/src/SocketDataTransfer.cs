@@ -84,8 +84,8 @@ namespace BetterLists
 
         /// <summary>
         /// Hands the payload to the server loop: set ready, wait until the server marks it sent,
-        /// then clear both flags. The lock allows one flush at a time, and the wait never ends if
-        /// no server is sending.
+        /// then clear both flags. The lock allows one flush at a time; the wait ends with the
+        /// server's error if it failed, and never ends if no server is sending.
         /// </summary>
         public void Flush()
         {
@@ -94,10 +94,13 @@ namespace BetterLists
                 this.payload_send_ready = true;
                 while(!this.payload_sent)
                 {
+                    // A failed server sends nothing more; its error goes to the sender.
+                    if (server_task?.IsFaulted == true) { server_task.GetAwaiter().GetResult(); }
                     Thread.Sleep(30);
                 }
 
                 Array.Clear(payload, 0, payload.Length);
+                payload_pos = 0;
                 this.payload_send_ready = false;
                 this.payload_sent = false;
             }
@@ -160,7 +163,12 @@ namespace BetterLists
                 // Program is suspended while waiting for an incoming connection.  
                 using Socket handler = listener.Accept();
                 byte[] recieve = new byte[buffer_size];
-                handler.Receive(recieve);
+                // The id may arrive in several segments.
+                for (int got = 0, read; got < 32; got += read)
+                {
+                    if ((read = handler.Receive(recieve, got, 32 - got, SocketFlags.None)) == 0)
+                        throw new Exception("Connection closed before the transfer ID was received.");
+                }
 
                 // The first 32 bytes must equal the id, which matches the size CreateID produces.
                 if (!recieve[Range.EndAt(32)].SequenceEqual(transfer_id))
@@ -169,7 +177,7 @@ namespace BetterLists
                 }
                 //Payload transfer
 
-                int completed = 0;
+                long completed = 0;
 
                 while (completed < length)
                 {
@@ -206,6 +214,12 @@ namespace BetterLists
             }
             catch (Exception)
             {
+                // Ends the server task as faulted, so StartServer and Flush report the failure.
+                throw;
+            }
+            finally
+            {
+                IsServerRunning = false;
             }
         }
 

@@ -39,6 +39,44 @@ namespace Renbelia.Tests
         }
 
         [Fact]
+        public async Task EncryptedFile_WithAnotherKey_FailsAsAWrongKey()
+        {
+            var file = Path.Combine(folder, "file.enc");
+            await AesThenHmacFiles.Encrypt(new MemoryStream(new byte[100]), file, new byte[32]);
+            using var input = File.OpenRead(file);
+            var error = await Assert.ThrowsAnyAsync<Exception>(() => AesThenHmacFiles.Decrypt(input, new MemoryStream(), Enumerable.Repeat((byte)1, 32).ToArray()));
+            Assert.Equal("Given key was not correct.", error.Message);
+        }
+
+        [Fact]
+        public void ManagedStream_WriteThatFillsTheRing_IsReadBack()
+        {
+            var stream = new ManagedStream(65536);
+            var data = System.Security.Cryptography.RandomNumberGenerator.GetBytes(65536);
+            stream.Write(data);
+            var read = new byte[65536];
+            var reader = Task.Run(() => stream.Read(read, 0, read.Length));
+            Assert.True(reader.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(data, read);
+        }
+
+        [Fact]
+        public async Task SocketTransfer_ServerThatRejectsTheReceiver_FailsTheSender()
+        {
+            Environment.SetEnvironmentVariable("ALLATEC_VAULT_LAN_ROUTE_ADDRESS", "127.0.0.1");
+            var sender = new SocketDataTransfer(58971);
+            var server = sender.StartServer(10, SocketDataTransfer.CreateID());
+            var flush = Task.Run(() => { sender.Send(new byte[10]); sender.Flush(); });
+            Assert.True(SpinWait.SpinUntil(() => System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(x => x.Port == 58971), TimeSpan.FromSeconds(60)));
+
+            var receiver = new SocketDataTransfer(58971, SocketDataTransfer.ModeType.recieve);
+            await Assert.ThrowsAnyAsync<Exception>(() => receiver.DownloadFromServer("127.0.0.1", _ => { }, SocketDataTransfer.CreateID()));
+            Assert.Equal("Transfer ID does not match.", (await Assert.ThrowsAnyAsync<Exception>(() => server)).Message);
+            Assert.True(SpinWait.SpinUntil(() => flush.IsCompleted, TimeSpan.FromSeconds(10)));
+            Assert.True(flush.IsFaulted);
+        }
+
+        [Fact]
         public void Mailbox_OpensWithItsPasswordOnly()
         {
             var mailbox = new AsymmetricMailbox<string>("mailbox password");

@@ -66,7 +66,7 @@ namespace BetterLists.Mail
 
             EncryptedItem = EncryptedJson.GetEncrypted(new KeyValuePair<TKey, LoadItem>(desc, li), EncryptionIterationLevel.standard, enc_key);
 
-            var private_key = RSA.Create(public_key);
+            using var private_key = RSA.Create(public_key);
             RSAEncryptedAESKey = private_key.Encrypt(aes_key, RSAEncryptionPadding.Pkcs1);
         }
 
@@ -75,7 +75,7 @@ namespace BetterLists.Mail
         /// </summary>
         public KeyValuePair<TKey, LoadItem> Open(byte[] private_key)
         {
-            var rsa = RSA.Create();
+            using var rsa = RSA.Create();
             rsa.ImportRSAPrivateKey(private_key, out _);
 
             var key = rsa.Decrypt(RSAEncryptedAESKey, RSAEncryptionPadding.Pkcs1);

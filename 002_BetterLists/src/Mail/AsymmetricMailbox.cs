@@ -67,7 +67,7 @@ namespace BetterLists.Mail
             // reports true.
             password = password ?? DEFAULT_PASSWORD;
 
-            RSA encrypt = RSA.Create();
+            using RSA encrypt = RSA.Create();
             encrypted_private_key = AESThenHMAC.SimpleEncryptWithPassword(encrypt.ExportRSAPrivateKey(),
                                                                             password,
                                                                             EncryptionIterationLevel.standard);
