@@ -28,7 +28,8 @@ namespace Bip39Fast.RecoveryJobs
         /// </summary>
         private Bip39BruteForceRecovery recovery;
         [DataMember]
-        public ulong ProcessedCount { get; protected set; }
+        public ulong ProcessedCount { get => this.processed_count; protected set => this.processed_count = value; }
+        private ulong processed_count;
         [DataMember]
         protected Stopwatch stop_watch { get; private set; } = new Stopwatch();
         [DataMember]
@@ -97,7 +98,8 @@ namespace Bip39Fast.RecoveryJobs
 		}
 		protected void Count()
 		{
-			var total = ++this.ProcessedCount;
+			// IsMatch runs on several threads at once, so the count is raised atomically.
+			var total = Interlocked.Increment(ref this.processed_count);
             // With the default interval of 4391, the duration callback fires on attempts 4391,
             // 8782, and so on.
             if (total % (ulong)this.Settings.CallbackInterval == 0)

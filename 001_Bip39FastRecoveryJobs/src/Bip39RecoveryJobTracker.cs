@@ -26,7 +26,7 @@ namespace Bip39Fast.RecoveryJobs
             var expected_index_level = this.expected_callbacks.IndexOf(args);
             if (expected_index_level == -1) { throw new Exception($"{nameof(Bip39RecoveryJobTracker)}: Internal error."); }
             // load all skipped statuses as completed
-            while (this.current_index < expected_index_level) { this.current_index++; this.ChronologicalCallback?.Invoke(this, args); }
+            while (this.current_index < expected_index_level) { this.current_index++; this.ChronologicalCallback?.Invoke(this, this.expected_callbacks[this.current_index]); }
         }
         internal void Update(Bip39TotalDurationCallbackArgs args)
         {

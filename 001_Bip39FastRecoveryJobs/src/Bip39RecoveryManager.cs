@@ -56,6 +56,8 @@ namespace Bip39Fast.RecoveryJobs
         {
             if (!this.IsRunning) { throw new Exception("No job is running."); }
             await this.job!.Stop();
+            // Run may still be storing its results; only a completed task can be disposed.
+            await Task.WhenAny(this.task!);
             // Guards against the job being cleared during the await.
             if (this.job is null) { return; }
             // unsubscribe

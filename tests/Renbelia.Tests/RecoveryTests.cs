@@ -95,6 +95,31 @@ namespace Renbelia.Tests
         }
 
         [Fact]
+        public async Task JobStoppedAtItsMatch_StopsOnceItsResultIsStored()
+        {
+            var fresh = NewJob();
+            var manager = new Bip39RecoveryManager { Threads = 1 };
+            manager.Start(fresh.Job);
+            await manager.Result;
+
+            var (job, stored, _) = NewJob();
+            // the matching check is held until the job is being stopped, and its result is stored
+            // once the stop has ended (or after 2 s)
+            using var reached = new ManualResetEventSlim();
+            using var release = new ManualResetEventSlim();
+            Task stopping = null;
+            job.Settings.TotalDurationCallback += (_, args) => { if (args.AttemptsMade == fresh.Job.ProcessedCount) { reached.Set(); release.Wait(); } };
+            job.Settings.StoreResults = result => { SpinWait.SpinUntil(() => stopping.IsCompleted, 2000); stored.Add(result); };
+            manager.Start(job);
+            reached.Wait();
+            stopping = manager.Stop();
+            release.Set();
+            await stopping;
+            Assert.Single(stored);
+            Assert.False(manager.IsRunning);
+        }
+
+        [Fact]
         public void EachStepsEstimate_IsTheChecksItMakes_WhenTheLastWordIsUnknown()
         {
             var words = MNEMONIC.Split(' ').Select(x => new Bip39RecoveryWord(x, ConfidenceLevel.sure)).ToArray();
