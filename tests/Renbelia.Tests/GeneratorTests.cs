@@ -45,6 +45,17 @@ namespace Renbelia.Tests
         }
 
         [Fact]
+        public void CombinedSearches_ListEachSearchOnce()
+        {
+            var starts = IRegexSearch.FromName("Starts With", BaseRegexSearchSettings.Banano);
+            starts.KeyPhrase = "1";
+            var contains = IRegexSearch.FromName("Contains", BaseRegexSearchSettings.Banano);
+            contains.KeyPhrase = "abc";
+            var combined = Renbelia.Allatec.Vault.Utility.Regex.RegexGenDescription.Combine(new[] { starts.GetRegex(), contains.GetRegex() });
+            Assert.Equal(new[] { "1", "abc" }, combined.Searches.Select(x => x.KeyPhrase));
+        }
+
+        [Fact]
         public void InvalidRegex_IsRefusedByItsCreator()
         {
             var search = IRegexSearch.FromName("Regex", BaseRegexSearchSettings.Banano);

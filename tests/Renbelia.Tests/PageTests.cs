@@ -159,8 +159,13 @@ namespace Renbelia.Tests
             Assert.Equal("photo.bin", vault.ViewItems().Single().Name);
 
             folder_picker.Path = Path.Combine(folder.Home, "saved.bin");
-            await page.InvokeAsync(() => page.FindComponent<FileManager>().Instance.Decrypt(vault.GetItem(vault.ViewItems().Single())));
+            var item = vault.GetItem(vault.ViewItems().Single());
+            await page.InvokeAsync(() => page.FindComponent<FileManager>().Instance.Decrypt(item));
             Assert.Equal(content, File.ReadAllBytes(folder_picker.Path));
+
+            // an item whose file is gone fails with a message
+            File.Delete(vault.Files.GetEncryptedFilePath(Newtonsoft.Json.JsonConvert.DeserializeObject<byte[]>(item.Description.Properties["HMAC"])));
+            Assert.True(await page.InvokeAsync(() => page.FindComponent<FileManager>().Instance.Decrypt(item)));
         }
 
         [Fact]
@@ -353,6 +358,151 @@ namespace Renbelia.Tests
             var target = other_state.Vaults.Active;
             await other_dialogs.WaitForAssertionAsync(() => Assert.Equal(content, DataFolder.ReadFile(target, target.ViewItems().Single(x => x.Name == "photo.bin"))), TimeSpan.FromSeconds(60));
             Assert.Equal("over the network", (string)target.GetItem(target.ViewItems().Single(x => x.Name == "Sent")).Values["Content"].Data);
+        }
+
+        [Fact]
+        public async Task AddPanels_KeepWhatWasTyped_WhenTheSaveIsCancelled_AndStartAgainWithTheirDefaultTitle()
+        {
+            await Start();
+            var form = Render<AddForm_ExpandDiv>();
+            await form.InvokeAsync(form.Instance.Open);
+            form.FindComponents<MudTextField<string>>().First(x => x.Instance.Label == "Name").Find("input").Change("Phone numbers");
+            var saving = form.InvokeAsync(form.Instance.Submit);
+            await dialogs.WaitForAssertionAsync(() => dialogs.FindAll("button").Last(x => x.TextContent.Trim() == "Cancel").Click(), TimeSpan.FromSeconds(60));
+            await saving;
+            form.Render();
+            Assert.Equal("Phone numbers", form.FindComponents<MudTextField<string>>().First(x => x.Instance.Label == "Name").Instance.Text);
+
+            var questionnaire = Render<AddQuestionnaire_ExpandDiv>();
+            await questionnaire.InvokeAsync(questionnaire.Instance.Open);
+            await questionnaire.InvokeAsync(questionnaire.Instance.Close);
+            var args = new NewQuestionnaireArgs();
+            saving = questionnaire.InvokeAsync(() => questionnaire.Instance.Submit(args));
+            await dialogs.WaitForAssertionAsync(() => dialogs.FindAll("button").Last(x => x.TextContent.Trim() == "Cancel").Click(), TimeSpan.FromSeconds(60));
+            await saving;
+            Assert.Equal("My Questionnaire", args.Name);
+        }
+
+        [Fact]
+        public async Task RecoveryGrid_PasteWithALeadingSpace_FillsEachField_AndAWordTypedWithASpaceLeavesTheNext()
+        {
+            await Start();
+            var words = new dotnetstandard_bip39.BIP39().EntropyToMnemonic(new string('7', 64), dotnetstandard_bip39.BIP39Wordlist.English).Split(' ');
+            var breaker = Render<Views.Breaker>();
+            var grid = breaker.FindComponent<Bip39GridEntry>().Instance;
+            await breaker.InvokeAsync(() => grid.Fields[3].DisplayText = " " + string.Join(' ', words));
+            Assert.Equal(words, grid.Fields.Select(x => x.Text));
+            await breaker.InvokeAsync(() => grid.Fields[4].DisplayText = "abandon ");
+            Assert.Equal("abandon", grid.Fields[4].Text);
+            Assert.Equal(words[5], grid.Fields[5].Text);
+        }
+
+        [Fact]
+        public async Task Views_FollowTheirParameters_WhateverTheirOrder()
+        {
+            await Start();
+            Microsoft.AspNetCore.Components.RenderFragment footer = b => b.AddContent(0, "Footer title");
+            Assert.Contains("Footer title", Render<Bip39ResultsView>(p => p.Add(x => x.Bip39ResultsFooterTitle, footer)).Markup);
+            Assert.DoesNotContain("Footer title", Render<Bip39ResultsView>(p => p.Add(x => x.Bip39ResultsFooterTitle, footer).Add(x => x.DisableFooter, true)).Markup);
+
+            var exporter = Render<QrCodeExporter>(p => p.Add(x => x.Payload, "raw payload").Add(x => x.ConvertToJson, false));
+            Assert.Equal("raw payload", exporter.FindComponent<QrCodeDisplay>().Instance.Payload);
+
+            var login = Render<VaultLoginView>(p => p.Add(x => x.Login, new NewLoginArgs() { Username = "alice" }));
+            login.Render(p => p.Add(x => x.Login, new NewLoginArgs() { Username = "bob" }));
+            Assert.Equal("bob", login.FindComponents<MudTextField<string>>().Single(x => x.Instance.Label == "Username").Instance.Text);
+
+            string bound = null;
+            var address = new Nano.Net.Account(new string('0', 64), 0, "ban").Address;
+            var title = Render<VaultItemTitleSelect>(p => p.Add(x => x.PublicId, address).Add(x => x.Type, Bip39Fast.RecoveryCore.VaultItemType.Banano_Address).Add(x => x.ValueChanged, value => bound = value));
+            await title.WaitForAssertionAsync(() => Assert.Equal(Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItemArgs.TitleOptions(address, Bip39Fast.RecoveryCore.VaultItemType.Banano_Address).First().Value, bound), TimeSpan.FromSeconds(60));
+
+            var highlight = Render<RegexHighlight>(p => p.Add(x => x.Text, "ban_1ab_cd").Add(x => x.Pattern, "(?=.*ab)(?=.*(cd))"));
+            Assert.Equal(2, highlight.FindAll("mark").Count);
+        }
+
+        [Fact]
+        public async Task ItemPasswordRemoved_TakesItsHint_AndKeepsItsDescription()
+        {
+            await Start();
+            var vault = app_data.State.Vaults.Active;
+            var description = DataFolder.Store(vault, new NewNoteArgs("Guarded", "x"), "long item password");
+            description.TextDescription = "shopping";
+            description.PasswordHint = "the usual";
+            var item = vault.GetItem(description, Renbelia.Allatec.Vault.Data.State.Recovery.VaultItemUnlock.VaultItemUnlockType.password, "long item password", true);
+            var info = Render<VaultItemInfo>(p => p.Add(x => x.Item, item).Add(x => x.Vault, vault).Add(x => x.Refresh, () => { }));
+            ClickButton(info, "Remove Password");
+            Assert.False(description.HasPassword);
+            Assert.Equal("shopping", description.TextDescription);
+            Assert.Null(description.PasswordHint);
+        }
+
+        [Fact]
+        public async Task QrImport_ThatFailsOrIsDeclined_SaysSo_AndScansAgain()
+        {
+            await Start();
+            var importer = Render<QrImporter>();
+            await importer.InvokeAsync(importer.Instance.Start);
+            Task Scan(string text) => importer.InvokeAsync(() => importer.FindComponent<BarcodeReader>().Instance.OnBarcodeReceived.InvokeAsync(new BarcodeReceivedEventArgs { BarcodeText = text }));
+
+            await Scan(QrExport.CreateExport("not an export").Single());
+            Assert.Contains("Error reading QR code", importer.Markup);
+            var note = new VaultItemDescription() { Name = "Scanned" };
+            var scanning = Scan(QrExport.CreateExport(Serializer.SerializeObject(new QrExportTop(new List<VaultItemDescription> { note }))).Single());
+            await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Cancel"), TimeSpan.FromSeconds(60));
+            await scanning;
+            Assert.Contains("Nothing was imported.", importer.Markup);
+            Assert.Empty(app_data.State.Vaults.Active.ViewItems());
+        }
+
+        [Fact]
+        public async Task VanityResults_AllTickedThenOneUnticked_ClearOnlyTheTickedOnes()
+        {
+            await Start();
+            var type = Bip39Fast.RecoveryCore.VaultItemType.Banano;
+            var search = Renbelia.Allatec.Vault.Shared.General.RegexEntry.IRegexSearch.FromName("Starts With", Renbelia.Allatec.Vault.Shared.General.RegexEntry.BaseRegexSearchSettings.Banano);
+            search.KeyPhrase = "1";
+            var query = new Renbelia.Allatec.Vault.Data.State.Vanity.Queries.VanityQuery { VanityRegex = search.GetRegex() };
+            var results = app_data.State.VanityResults[type];
+            results.TryAddGroup(query);
+            for (uint i = 0; i < 3; i++)
+            {
+                var result = Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewBananoAccountArgs.FromSeed(new string('0', 64), i);
+                result.Vanity = query;
+                results.Add(result, out _);
+            }
+            var dialog_service = Services.GetRequiredService<IDialogService>();
+            await dialogs.InvokeAsync(() => dialog_service.Show<VanityAccounts_Dialog>("Results", new DialogParameters()
+            {
+                ["Vanity"] = query, ["VaultItemType"] = type,
+                ["Delete"] = new Func<KeyValuePair<Renbelia.Allatec.Vault.Data.State.Vanity.Queries.VanityQuery, Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItemArgs>, bool>(x => results.Remove(x.Key, x.Value)),
+            }));
+            dialogs.FindAll("input[type=checkbox]")[0].Change(true);
+            dialogs.FindAll("input[type=checkbox]")[1].Change(false);
+            ClickButton(dialogs, "Clear Selected");
+            await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Confirm"), TimeSpan.FromSeconds(60));
+            await dialogs.WaitForAssertionAsync(() => Assert.Single(results.GetResults(query)), TimeSpan.FromSeconds(60));
+        }
+
+        [Fact]
+        public async Task Generator_WhoseLastSearchIsRemoved_Stops()
+        {
+            await Start();
+            var type = Bip39Fast.RecoveryCore.VaultItemType.Banano;
+            var search = Renbelia.Allatec.Vault.Shared.General.RegexEntry.IRegexSearch.FromName("Starts With", Renbelia.Allatec.Vault.Shared.General.RegexEntry.BaseRegexSearchSettings.Banano);
+            search.KeyPhrase = "zzzzzz";
+            var query = new Renbelia.Allatec.Vault.Data.State.Vanity.Queries.VanityQuery { VanityRegex = search.GetRegex() };
+            var state = app_data.State;
+            state.VanityResults[type].TryAddGroup(query);
+            state.VanityQueryRequests[type].TryAdd(query);
+            state.UpdateRunningVanityQueries();
+            state.Runtime.VanityGenerator.Start(Renbelia.Allatec.Vault.Data.State.Vanity.VanityGenSettings.ComputeMethod.cpu, type, state.Runtime.RunningVanities[type], state.VanityResults[type]);
+            Assert.True(SpinWait.SpinUntil(() => state.Runtime.VanityGenerator.IsRunning, TimeSpan.FromSeconds(60)));
+
+            var page = Render<Views.Generator>(p => p.Add(x => x.VaultItemType, type));
+            ClickButton(page, "Delete");
+            await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Remove"), TimeSpan.FromSeconds(60));
+            await page.WaitForAssertionAsync(() => Assert.False(state.Runtime.VanityGenerator.IsRunning), TimeSpan.FromSeconds(60));
         }
 
         [Fact]

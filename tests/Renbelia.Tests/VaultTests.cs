@@ -1,4 +1,8 @@
+using Newtonsoft.Json;
 using Renbelia.Allatec.Vault.Data.State.Recovery;
+using Renbelia.Allatec.Vault.Data.State.Vault;
+using Renbelia.Allatec.Vault.Shared.Data.State.Vault;
+using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.EncryptedFiles;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMethods;
 using Renbelia.Allatec.Vault.Shared.Utility;
@@ -123,6 +127,55 @@ namespace Renbelia.Tests
             Assert.True(DataFolder.ReadFile(target, target.ViewItems().Single()).SequenceEqual(content));
             target.MoveItem(target.ViewItems().Single(), third, state.KeyChain, true);
             Assert.Empty(target.Files.ViewFiles());
+        }
+
+        [Fact]
+        public async Task ItemStoredAgainAsAnotherObject_ReplacesIt_AndCopiesKeepTheirOwnData()
+        {
+            var state = await DataFolder.Load();
+            var vault = state.Vaults.Active;
+            var item = DataFolder.Store(vault, new NewNoteArgs("Note", "a"));
+            var loaded = JsonConvert.DeserializeObject<VaultItemDescription>(JsonConvert.SerializeObject(item));
+            vault.LoadFromVault(loaded, VaultItemUnlock.VaultItemUnlockType.password);
+            loaded.Name = "Renamed";
+            Assert.Equal(VaultStoreResponse.ResponseType.overwrote, vault.Store(loaded, null, true).Response);
+            Assert.Equal("Renamed", Assert.Single(vault.ViewItems()).Name);
+            Assert.Equal("Renamed", vault.GetFromId(item.Id).Name);
+
+            var questionnaire = new NewQuestionnaireArgs() { Values = new List<string> { "Pet?", "Rex" } };
+            questionnaire.Clone().Clear();
+            Assert.Equal(new[] { "Pet?", "Rex" }, questionnaire.Values);
+            var data = new VaultItemData(new List<string> { "not cloneable" });
+            Assert.Same(data.Data, data.Clone().Data);
+        }
+
+        [Fact]
+        public async Task FileImportedTwice_IsKeptUnderTwoIndexes()
+        {
+            var files = new EncryptedFileRegistry(Path.Combine(folder.Home, "files"));
+            var hmac = new byte[32];
+            await files.Add(new MemoryStream(new byte[] { 1, 2, 3 }), hmac);
+            var copy = Path.Combine(folder.Home, "copy");
+            File.Copy(files.GetEncryptedFilePath(hmac), copy);
+            files.Import(copy, false);
+            Assert.Equal(new long[] { 0, 1 }, files.ViewFiles().Select(x => x.Key));
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(folder.Home, "files")).Length);
+        }
+
+        [Fact]
+        public async Task DefaultVaultThatWasDeleted_LeavesTheFirstVaultActive()
+        {
+            var state = await DataFolder.Load();
+            var second = await state.Vaults.AddNewProfile("Second");
+            var third = await state.Vaults.AddNewProfile("Third");
+            state.Settings.DefaultProfile = third.Id;
+            state.SaveLauncherSettings();
+            await state.Vaults.DeleteProfile(third);
+            state.SaveAll();
+
+            state = await DataFolder.Load();
+            Assert.Equal(2, state.Vaults.Count);
+            Assert.Same(state.Vaults.First(), state.Vaults.Active);
         }
 
         [Fact]

@@ -799,14 +799,14 @@ public partial class VaultBrowser
     }
 
     /// <summary>
-    /// In compact view a row click on a folder changes Folder only; component references and
-    /// selection lists are not rebuilt here.
+    /// In compact view a row click on a folder opens it as the folder buttons do, so component
+    /// references and selection lists are rebuilt for it.
     /// </summary>
-    private void RowClick(TableRowClickEventArgs<VaultDropItem> row)
+    private async Task RowClick(TableRowClickEventArgs<VaultDropItem> row)
     {
         if (row.Item.IsFolder)
         {
-            Folder = row.Item.Folder.Item2;
+            await NavigateTo(row.Item.Folder.Item2);
         }
     }
 }

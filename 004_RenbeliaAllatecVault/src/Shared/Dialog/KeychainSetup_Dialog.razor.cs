@@ -79,8 +79,11 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
                 // actions switch to Close because is_done is now true.
                 carousel.MoveTo(1);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                // The failure is shown and Continue enabled again, so the user can retry.
+                sb.Add("Failed to set the key chain password: " + e.Message, Severity.Error);
+                processing = false;
             }
         }
 

@@ -19,7 +19,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
      * Dialog for viewing the saved results of a vanity query.
      */
 
-    public class VanityAccounts_Dialog : ComponentBase
+    public class VanityAccounts_Dialog : ComponentBase, IDisposable
     {
         [Inject]
         MudTheme theme { get; set; }
@@ -306,9 +306,13 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
             {
                 throw new Exception("Results were null");
             }
-            // The handler is attached here and never detached in this class, so it keeps firing
-            // for this component after the dialog closes.
+            // The handler is attached here and detached in Dispose, when the dialog closes.
             app_data.State.VanityResults[VaultItemType].OnAdd += RefreshEvent;
+        }
+
+        public void Dispose()
+        {
+            app_data.State.VanityResults[VaultItemType].OnAdd -= RefreshEvent;
         }
 
         // Check if a given vanity result is checked or not.
@@ -328,6 +332,8 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
         // Update the checked state of a vanity result
         void Check(NewVaultItemArgs item, bool value)
         {
+            // An unticked row means not everything is checked any more.
+            if (!value) { check_all = false; }
             Checked[item] = value;
         }
 

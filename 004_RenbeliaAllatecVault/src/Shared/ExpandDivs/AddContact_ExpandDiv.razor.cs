@@ -67,15 +67,13 @@ public partial class AddContact_ExpandDiv : ComponentBase
         }).Result;
 
         // A result that is not canceled means the dialog saved the contact. Only then is the
-        // parent notified and the panel closed.
+        // parent notified, the panel closed and the form cleared.
         if(!result.Canceled) 
         { 
             // saving to vault was successful.
             await ItemAdd();
+            ResetFields();
         }
-
-        // Runs on cancel as well, so a canceled save also clears the form.
-        ResetFields();
     }
 
     private void ResetFields()

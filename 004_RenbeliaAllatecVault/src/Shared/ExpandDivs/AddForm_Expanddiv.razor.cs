@@ -122,13 +122,12 @@ public class AddForm_ExpandDiv : ComponentBase {
 			  parameters
 			 ).Result;
 
-		// A confirmed save notifies the parent and collapses the panel; a cancelled dialog leaves
-		// the panel open.
+		// A confirmed save notifies the parent, collapses the panel and clears the entries and
+		// name; a cancelled dialog leaves the panel open with them.
 		if (!result!.Canceled) {
 			await ItemAdd();
+			ClearEdit();
 		}
-		// Runs on both outcomes, so a cancelled dialog also discards the user's entries and name.
-		ClearEdit();
 	}
 	private void ClearEdit() {
 		values!.Clear();

@@ -163,13 +163,12 @@ namespace Renbelia.Allatec.Vault.Shared.ExpandDivs
             }).Result;
 
             // A saved item closes the panel through ItemAdd, and ClearEdit then runs a second
-            // time; a cancelled dialog keeps the panel open with its fields reset.
+            // time; a cancelled dialog keeps the panel open with its fields.
             if (!dialog.Canceled)
             {
                 await ItemAdd();
+                ClearEdit();
             }
-
-            ClearEdit();
         }
 
         /// <summary>

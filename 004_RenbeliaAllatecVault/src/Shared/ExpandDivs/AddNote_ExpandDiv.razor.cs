@@ -135,13 +135,13 @@ namespace Renbelia.Allatec.Vault.Shared.ExpandDivs
                 ["NewAccount"] = node
             }).Result;
 
-            // After a save, ItemAdd closes the panel, and ClearEdit below then runs a second time.
+            // After a save, ItemAdd closes the panel, and ClearEdit then runs a second time; a
+            // cancelled dialog keeps what was typed.
             if (!dialog.Canceled)
             {
                 await ItemAdd();
+                ClearEdit();
             }
-
-            ClearEdit();
         }
 
         private void ClearEdit()

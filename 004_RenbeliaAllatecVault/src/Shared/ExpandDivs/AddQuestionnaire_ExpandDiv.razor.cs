@@ -126,9 +126,8 @@ namespace Renbelia.Allatec.Vault.Shared.ExpandDivs
         public async Task Close()
         {
             outer_carousel?.MoveTo(0);
-            // Unlike the other panels, ClearEdit here does not restore the title, so it stays null
-            // after Close.
-            title = null;
+            // The title goes back to its default, as the other panels' ClearEdit does.
+            title = "My Questionnaire";
             questionnaire = new NewQuestionnaireArgs();
             await div.Close();
             ClearEdit();
@@ -154,13 +153,12 @@ namespace Renbelia.Allatec.Vault.Shared.ExpandDivs
             }).Result;
 
             // A saved item closes the panel through ItemAdd; a cancelled dialog leaves the panel
-            // open.
+            // open with its answers.
             if (!dialog.Canceled)
             {
                 await ItemAdd();
+                ClearEdit();
             }
-
-            ClearEdit();
         }
 
         /// <summary>

@@ -251,17 +251,12 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         }
 
         /// <summary>
-        /// Counts queries across every item type in RunningVanities, not just the type in temp. If
-        /// the dictionary is empty the result is 0.
+        /// Counts the queries under temp, as the with and without results counts do, so the
+        /// three figures add up.
         /// </summary>
         private int GetSearchesCount()
         {
-            int count = 0;
-            foreach(KeyValuePair<Bip39Fast.RecoveryCore.VaultItemType, VanityQueryList> x in app_data.State.Runtime.RunningVanities)
-            {
-                count += x.Value.View().Count();
-            }
-            return count;
+            return app_data.State.GetAllVanityJobsAndResults(temp).Count;
         }
 
         /// <summary>
@@ -297,8 +292,7 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         /// </summary>
         private int GetSearchesWithResultsCount()
         {
-            // GetAllVanityJobsAndResults is scoped by temp. This can differ from GetSearchesCount,
-            // which sums over all types.
+            // GetAllVanityJobsAndResults is scoped by temp, as GetSearchesCount is.
             return app_data.State.GetAllVanityJobsAndResults(temp).Where(vj => vj.Value.Count() > 0).Count();
         }
 

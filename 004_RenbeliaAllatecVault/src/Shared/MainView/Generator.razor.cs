@@ -17,7 +17,7 @@ using System.Collections.Concurrent;
 
 namespace Renbelia.Allatec.Vault.Shared.MainView
 {
-    public class Generator : ComponentBase
+    public class Generator : ComponentBase, IDisposable
     {
         #region RegexEntry
         private JobResourceAllocation resource_allocation;
@@ -305,9 +305,15 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         protected override void OnInitialized()
         {
             RefreshJobs();
-            // The handler is attached to the results of the VaultItemType set at initialization.
-            // It refreshes the job list whenever the generator adds a match.
+            // The handler is attached to the results of the selected VaultItemType, moved when
+            // the type changes and detached in Dispose. It refreshes the job list whenever the
+            // generator adds a match.
             app_data.State.VanityResults[VaultItemType].OnAdd += FoundAddress;
+        }
+
+        public void Dispose()
+        {
+            app_data.State.VanityResults[VaultItemType].OnAdd -= FoundAddress;
         }
 
         private async Task OnItemTypeChange(string text)
@@ -320,7 +326,9 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
             if (VaultItemType == type)
                 return;
 
+            app_data.State.VanityResults[VaultItemType].OnAdd -= FoundAddress;
             VaultItemType = type;
+            app_data.State.VanityResults[VaultItemType].OnAdd += FoundAddress;
             // The running generator works on the previous type's queries and results, so it is
             // stopped before the list switches to the new type.
             app_data.State.Runtime.VanityGenerator.Stop();
@@ -431,13 +439,12 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         }
 
         /// <summary>
-        /// This can be raised from generator work rather than the renderer, so the re-render is
-        /// marshalled through InvokeAsync.
+        /// This can be raised from generator work rather than the renderer, so the refresh and
+        /// the re-render are marshalled through InvokeAsync.
         /// </summary>
         private void FoundAddress(object? sender, NewVaultItemArgs r)
         {
-            RefreshJobs();
-            InvokeAsync(StateHasChanged);
+            InvokeAsync(() => { RefreshJobs(); StateHasChanged(); });
         }
 
         /// <summary>
@@ -481,6 +488,15 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
             // The job list is rebuilt on the renderer's context before re-rendering, so the table
             // no longer shows the removed query.
             await InvokeAsync(RefreshJobs);
+            // A running generator takes up the changed query set, as after Add, or stops when no
+            // search is left.
+            if (app_data.State.Runtime.VanityGenerator.IsRunning)
+            {
+                if (jobs.Count == 0)
+                    app_data.State.Runtime.VanityGenerator.Stop();
+                else
+                    app_data.State.Runtime.VanityGenerator.Restart(app_data);
+            }
             await InvokeAsync(StateHasChanged);
         }
 

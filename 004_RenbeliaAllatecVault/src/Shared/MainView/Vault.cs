@@ -20,7 +20,7 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
     /// Vault screen: explains the vault, switches or creates vaults, opens the add-item panels and
     /// hosts the browser for the active vault's items.
     /// </summary>
-    public class Vault : ComponentBase
+    public class Vault : ComponentBase, IDisposable
     {
         [Inject]
         IDialogService dialog { get; set; }
@@ -201,6 +201,11 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
             }
             rh.RefreshRequested += StateHasChanged;
             base.OnInitialized();
+        }
+
+        public void Dispose()
+        {
+            rh.RefreshRequested -= StateHasChanged;
         }
 
         /// <summary>

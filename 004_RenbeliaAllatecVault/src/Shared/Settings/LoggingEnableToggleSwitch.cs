@@ -48,6 +48,7 @@ namespace Renbelia.Allatec.Vault.Shared.Settings
                 // takes effect without a restart.
                 StaticRuntime.IsLoggingEnabled = value;
                 app_data.State.SaveLauncherSettings();
+                OnToggle.InvokeAsync();
             }
         }
     }

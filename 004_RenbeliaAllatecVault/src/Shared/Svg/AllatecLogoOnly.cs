@@ -51,8 +51,8 @@ namespace Renbelia.Allatec.Vault.Shared.Svg
         {
             builder.AddMarkupContent(0, XmlHeader);
             builder.OpenElement(1, "svg");
-            builder.AddAttribute(2, "xmlns", "https://www.w3.org/2000/svg");
-            builder.AddAttribute(3, "xmlns:xlink", "https://www.w3.org/1999/xlink");
+            builder.AddAttribute(2, "xmlns", "http://www.w3.org/2000/svg");
+            builder.AddAttribute(3, "xmlns:xlink", "http://www.w3.org/1999/xlink");
             builder.AddAttribute(4, "version", "1.1");
             builder.AddAttribute(5, "width", Width);
             builder.AddAttribute(6, "height", Height);

@@ -16,7 +16,7 @@ namespace Renbelia.Allatec.Vault.Shared.Svg
         /// another SVG on the page using the same names can pick up these fills.
         /// </summary>
         private const string Logo =
-            "<svg version=\"1.1\" id=\"AllatecLogoBanano\" xmlns=\"https://www.w3.org/2000/svg\" xmlns:xlink=\"https://www.w3.org/1999/xlink\" x=\"0px\" y=\"0px\" viewBox=\"0 0 842.8 842.8\" style=\"enable-background:new 0 0 842.8 842.8;\" xml:space=\"preserve\">" +
+            "<svg version=\"1.1\" id=\"AllatecLogoBanano\" xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" x=\"0px\" y=\"0px\" viewBox=\"0 0 842.8 842.8\" style=\"enable-background:new 0 0 842.8 842.8;\" xml:space=\"preserve\">" +
             "<style type=\"text/css\">\r\n\t.st0{fill:#FFF93E;} \r\n\t.st1{fill:#FBDD11;} \r\n\t.st2{fill:#DCC100;} </style>\r\n" +
             "<g class=\"st0\"><polygon points=\"421.4,249.6 272.5,335.4 421.4,421.4 570.3,335.4\"></polygon> \r\n" +
             "\t<polygon points=\"421.4,10 65.1,215.7 195.1,290.7 421.4,160.1 647.7,290.7 777.7,215.7\"></polygon></g>\r\n" +

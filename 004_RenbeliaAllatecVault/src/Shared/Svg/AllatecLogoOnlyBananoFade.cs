@@ -56,8 +56,8 @@ namespace Renbelia.Allatec.Vault.Shared.Svg
             builder.OpenElement(1, "svg");
             builder.AddAttribute(2, "version", "1.1");
             builder.AddAttribute(3, "id", "AllatecLogoBananoFade");
-            builder.AddAttribute(4, "xmlns", "https://www.w3.org/2000/svg");
-            builder.AddAttribute(5, "xmlns:xlink", "https://www.w3.org/1999/xlink");
+            builder.AddAttribute(4, "xmlns", "http://www.w3.org/2000/svg");
+            builder.AddAttribute(5, "xmlns:xlink", "http://www.w3.org/1999/xlink");
             builder.AddAttribute(6, "x", "0px");
             builder.AddAttribute(7, "y", "0px");
             builder.AddAttribute(8, "viewBox", "0 0 842.8 842.8");

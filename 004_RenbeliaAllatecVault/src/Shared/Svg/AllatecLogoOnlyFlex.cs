@@ -48,8 +48,8 @@ namespace Renbelia.Allatec.Vault.Shared.Svg
             // Shares its id with other emblem markup, so duplicates can occur when more than one
             // emblem is on a page.
             builder.AddAttribute(3, "id", "AllatecLogoBanano");
-            builder.AddAttribute(4, "xmlns", "https://www.w3.org/2000/svg");
-            builder.AddAttribute(5, "xmlns:xlink", "https://www.w3.org/1999/xlink");
+            builder.AddAttribute(4, "xmlns", "http://www.w3.org/2000/svg");
+            builder.AddAttribute(5, "xmlns:xlink", "http://www.w3.org/1999/xlink");
             builder.AddAttribute(6, "x", "0px");
             builder.AddAttribute(7, "y", "0px");
             builder.AddAttribute(8, "viewBox", "0 0 842.8 842.8");

@@ -25,8 +25,8 @@ public class AllatecTextOnly : ComponentBase
     {
         __builder.AddMarkupContent(0, "\r\n<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"no\" ?>\r\n\r\n");
         __builder.OpenElement(1, "svg");
-        __builder.AddAttribute(2, "xmlns", "https://www.w3.org/2000/svg");
-        __builder.AddAttribute(3, "xmlns:xlink", "https://www.w3.org/1999/xlink");
+        __builder.AddAttribute(2, "xmlns", "http://www.w3.org/2000/svg");
+        __builder.AddAttribute(3, "xmlns:xlink", "http://www.w3.org/1999/xlink");
         __builder.AddAttribute(4, "version", "1.1");
         // Width and Height default to "100%", so the logo fills its container unless the caller
         // passes an explicit size.

@@ -14,8 +14,8 @@ public class VaultSvg : ComponentBase
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenElement(0, "svg");
-        __builder.AddAttribute(1, "xmlns", "https://www.w3.org/2000/svg");
-        __builder.AddAttribute(2, "xmlns:xlink", "https://www.w3.org/1999/xlink");
+        __builder.AddAttribute(1, "xmlns", "http://www.w3.org/2000/svg");
+        __builder.AddAttribute(2, "xmlns:xlink", "http://www.w3.org/1999/xlink");
         __builder.AddAttribute(3, "version", "1.1");
         __builder.AddAttribute(4, "width", "70");
         __builder.AddAttribute(5, "height", "70");

@@ -214,7 +214,7 @@ public partial class BigMudButton : ComponentBase
         // Text is overwritten locally before the parent is told; if the parent later rebinds the
         // Text parameter, its value wins on the next parameter set.
         Text = edit_text;
-        submitting = false;
+        submitting = true;
         // Leaving edit mode clears edit_text, which is why Text is assigned first.
         _EditMode = false;
 

@@ -28,8 +28,8 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
                 }
                 else
                 {
-                    // ConvertToJson is read at the moment Payload is set, so changing it later has
-                    // no effect until Payload changes.
+                    // ConvertToJson is read at the moment Payload is set; setting it afterwards
+                    // chunks the payload again.
                     qr_payloads = ConvertToJson ? QrExport.CreateExport(Payload, 1000) : new List<string> { Payload };
                 }
 
@@ -40,7 +40,18 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
         }
 
         [Parameter]
-        public bool ConvertToJson { get; set; } = true;
+        public bool ConvertToJson
+        {
+            get => convert_to_json; set
+            {
+                if (convert_to_json == value) { return; }
+                convert_to_json = value;
+                var payload = payload_backing;
+                payload_backing = null;
+                Payload = payload;
+            }
+        }
+        private bool convert_to_json = true;
 
         private List<string> qr_payloads;
         private string payload_backing;

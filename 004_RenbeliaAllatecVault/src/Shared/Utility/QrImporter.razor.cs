@@ -182,10 +182,10 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
 
                         var import = Serializer.DeserializeObject<QrExportTop>(combined);
 
-                        await HandleImport(import);
+                        var imported = await HandleImport(import);
 
                         error = null;
-                        status = "Completed successfully.";
+                        status = imported ? "Completed successfully." : "Nothing was imported.";
                         await InvokeAsync(StateHasChanged);
 
                         // Clears state after a finished import so the next sequence starts fresh
@@ -196,16 +196,19 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
             }
             catch (Exception)
             {
-                // Any failure in parsing, combining or importing lands here. Mode is not reset
-                // here, so a failure after busy is set keeps later codes ignored until Start or
-                // Stop.
+                // Any failure in parsing, combining or importing lands here. A failure after busy
+                // is set starts the set over, so the codes can be scanned again.
+                if (mode == Mode.busy) { Reset(); }
                 error = "Error reading QR code, try again.";
             }
 
             StateHasChanged();
         }
 
-        private async Task HandleImport(QrExportTop export)
+        /// <summary>
+        /// True when the items were imported; false when the user declined.
+        /// </summary>
+        private async Task<bool> HandleImport(QrExportTop export)
         {
 
             // A contained export carries its items in the QR data itself. Otherwise it only points
@@ -222,7 +225,7 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
                 { 
                     // A cancelled dialog clears scan state so the user can scan again.
                     Reset();
-                    return;
+                    return false;
                 }
                 
                 foreach(var item in export.Items)
@@ -239,6 +242,7 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
                         await OnCompletedImport.InvokeAsync();
                     }
                 });
+                return true;
             }
             else
             {
@@ -271,14 +275,18 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
                         int slot = -1;
                         do
                         {
-                            slot = get_free_slot();
+                            // The slot is found and filled under the lock the consumer takes to
+                            // free a slot and move on, so neither sees the other half done.
+                            lock (download_buffer)
+                            {
+                                slot = get_free_slot();
+                                if (slot != -1) { download_buffer[slot] = packet; }
+                            }
                             // A full buffer blocks the download callback until the consumer frees
                             // a slot.
                             if (slot == -1) { Thread.Sleep(30); }
                         }
                         while (slot == -1);
-
-                        download_buffer[slot] = packet;
                     }, export.TransferId);
 
 
@@ -286,14 +294,17 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
                 {
                     // Blocks until the packet at the read position arrives, so packets are
                     // consumed in buffer order.
-                    while (download_buffer[download_index] == null) { Thread.Sleep(30); }
-                    var packet = download_buffer[download_index];
+                    while (Volatile.Read(ref download_buffer[download_index]) == null) { Thread.Sleep(30); }
+                    lock (download_buffer)
+                    {
+                        var packet = download_buffer[download_index];
 
-                    // The slot is cleared before the read index moves, which frees it for the
-                    // producer.
-                    download_buffer[download_index] = null;
-                    download_index = (download_index + 1) % bs;
-                    return packet;
+                        // The slot is cleared before the read index moves, which frees it for the
+                        // producer.
+                        download_buffer[download_index] = null;
+                        download_index = (download_index + 1) % bs;
+                        return packet;
+                    }
                 };
 
                 Func<ImportSummary, Task<bool>> ask_import = async import =>
@@ -314,6 +325,7 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
                     ad.State.SaveAll();
                     snack_bar.Add("Imported from file.", Severity.Success);
                 }
+                return succ;
             }
         }
 

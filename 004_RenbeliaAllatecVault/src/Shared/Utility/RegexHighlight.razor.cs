@@ -133,9 +133,10 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
                 }
             }
 
-            // Removes the closing parenthesis of the last lookahead. TrimEnd also strips any
-            // trailing ')' that belongs to the term.
-            words[words.Length - 1] = words[words.Length - 1].TrimEnd(')');
+            // Removes the closing parenthesis of the last lookahead, and only that one, so a
+            // trailing ')' of the term stays.
+            if (words[words.Length - 1].EndsWith(')'))
+                words[words.Length - 1] = words[words.Length - 1][..^1];
 
             foreach(var word in words)
             {

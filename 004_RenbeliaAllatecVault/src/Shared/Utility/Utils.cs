@@ -19,9 +19,8 @@ public static class Utils
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
-                // On Windows an unescaped ampersand would end the shell command, so it is escaped
-                // with a caret.
-                url = url.Replace("&", "^&");
+                // Shell execute takes the URL as it is; no command line parses it, so nothing is
+                // escaped.
                 Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             }
             else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))

@@ -185,13 +185,16 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                 return false;
             }
 
-            // Reads from the active vault, not from a vault tied to the item.
-            var file_path = ad.State.Vaults.Active.Files.GetEncryptedFilePath(hmac);
-
-            using var input_stream = File.OpenRead(file_path);
-
+            // Closed at the end, once the progress timer is gone.
+            FileStream input_stream = null;
             try
             {
+                // Reads from the active vault, not from a vault tied to the item. A missing file
+                // fails here, with the message below.
+                var file_path = ad.State.Vaults.Active.Files.GetEncryptedFilePath(hmac);
+
+                input_stream = File.OpenRead(file_path);
+
                 bool canceled = false;
 
                 is_processing = true;
@@ -247,6 +250,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
             progress = 0;
             process_text = null;
             is_processing = false;
+            input_stream?.Dispose();
 
             return true;
         }

@@ -633,8 +633,8 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
             // Passing null clears the password through the same unlock entry that set it.
             Item!.Description!.Unlocks[VaultItemUnlock.VaultItemUnlockType.password]
                 .UpdatePassword(Item, null);
-            // TextDescription is cleared here. PasswordHint is not changed.
-            Item.Description.TextDescription = null;
+            // The hint goes with the password; the description stays.
+            Item.Description.PasswordHint = null;
 
 
             if (Item.Description.Unlocks.ContainsType(

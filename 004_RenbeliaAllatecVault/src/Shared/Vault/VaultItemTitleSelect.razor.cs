@@ -87,9 +87,10 @@ public class VaultItemTitleSelect : ComponentBase
                 // here guarantees on the first render.
                 select.Text = "Default";
                 select.Value = NewVaultItemArgs.TitlePreviewType.Default;
-                // Writes the backing field directly, so the parent is not notified of the default
-                // title.
+                // The parent is told of the default title, so its next render hands it back
+                // rather than an empty one.
                 value = first.Value;
+                ValueChanged.InvokeAsync(value);
                 // OnAfterRender does not re-render on its own, so a render is queued to show the
                 // default title in the caption.
                 InvokeAsync(StateHasChanged);

@@ -145,8 +145,8 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                 return;
             }
 
-            // The read-only view renders edit_login, not Login. Every mode change re-clones from
-            // Login, so the two hold the same values here.
+            // The read-only view renders edit_login, not Login. Every mode change and every new
+            // parameter set re-clones from Login, so the two hold the same values here.
             builder.OpenElement(42, "div");
 
             builder.OpenComponent<MudTextField<string>>(43);
@@ -190,6 +190,14 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
             // Login is EditorRequired, so it is expected to be set by now.
             edit_login = Login.Clone();
             base.OnInitialized();
+        }
+
+        protected override void OnParametersSet()
+        {
+            // The read-only view follows the Login the parent passes now, such as another item's;
+            // in edit mode the working copy keeps the edits in progress.
+            if (!IsEditMode && Login != null)
+                edit_login = Login.Clone();
         }
 
         public IEnumerable<string> Validate()

@@ -23,7 +23,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
     /// the other unlock methods on or off. Every branch reads app_data.State.Vaults.Active on each
     /// render, so choosing another vault in the combo box switches the whole panel.
     /// </summary>
-    public class VaultManagement : ComponentBase
+    public class VaultManagement : ComponentBase, IDisposable
     {
         [Inject] private NavigationManager nav { get; set; }
         [Inject] private IDialogService dialog { get; set; }
@@ -388,10 +388,19 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
             set
             {
                 // The setter cannot await, so the toggle is queued on the renderer's dispatcher.
-                // The switch updates when ToggleWH re-renders.
+                // The switch updates when ToggleWH re-renders, or with a message when it fails.
                 InvokeAsync(async () =>
                 {
-                    await ToggleWH(value);
+                    try
+                    {
+                        await ToggleWH(value);
+                    }
+                    catch (Exception e)
+                    {
+                        wht_enabled = true;
+                        snack_bar.Add("Failed to change the Windows Hello unlock: " + e.Message, Severity.Error);
+                        StateHasChanged();
+                    }
                 });
             }
         }
@@ -420,7 +429,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                 else
                 {
                     // The dialog flow runs on the dispatcher and is kept in add_keychain_task. An
-                    // exception thrown inside it surfaces only through that task.
+                    // exception thrown inside it is shown as a message once the task fails.
                     add_keychain_task = InvokeAsync(async () =>
                     {
                         // A vault on the default password has nothing to store, and the switch is
@@ -468,15 +477,26 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                         app_data.State.SaveAll();
                         StateHasChanged();
                     });
+                    add_keychain_task.ContinueWith(t => InvokeAsync(() =>
+                    {
+                        snack_bar.Add("Failed to add the vault to the key chain: " + t.Exception!.InnerException!.Message, Severity.Error);
+                        StateHasChanged();
+                    }), TaskContinuationOptions.OnlyOnFaulted);
                 }
             }
         }
 
         protected override void OnInitialized()
         {
-            // Lets other components force this panel to re-render through RefreshHelper.
+            // Lets other components force this panel to re-render through RefreshHelper, until
+            // it is disposed.
             rh.RefreshRequested += StateHasChanged;
             base.OnInitialized();
+        }
+
+        public void Dispose()
+        {
+            rh.RefreshRequested -= StateHasChanged;
         }
         
 
@@ -633,11 +653,21 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
             disable_busy = true;
             await InvokeAsync(StateHasChanged);
             // LoadAllPrivate runs off the UI thread, so the spinner stays responsive during
-            // decryption.
-            await Task.Run(() =>
+            // decryption. A failure, such as a damaged vault file, ends the spinner with a message.
+            try
             {
-                app_data.State.Vaults.Active.LoadAllPrivate(login, password); 
-            });
+                await Task.Run(() =>
+                {
+                    app_data.State.Vaults.Active.LoadAllPrivate(login, password); 
+                });
+            }
+            catch (Exception e)
+            {
+                disable_busy = false;
+                snack_bar.Add("Failed to load vault: " + e.Message, Severity.Error);
+                await InvokeAsync(StateHasChanged);
+                return;
+            }
             disable_busy = false;
             snack_bar.Add("Unlocked vault.", Severity.Success);
             await InvokeAsync(StateHasChanged);

@@ -107,9 +107,9 @@ public partial class VaultRowCompact : ComponentBase
             // new name when it is saved.
             Item.VaultItem.Item2.Name = edit_name_text;
             var item = Vault.GetItem(Item.VaultItem.Item2);
-            // The edit writes to the "Password" entry, while the row displays the first entry
-            // flagged ShowAsMainValue.
-            item.Values["Password"].Data = edit_value_text;
+            // The edit writes to the entry the row displays, the first one flagged
+            // ShowAsMainValue ("Password" where none is).
+            item.Values[item.GetFirstDataWithFlag(VaultItemDataFlags.ShowAsMainValue)?.Key ?? "Password"].Data = edit_value_text;
             Vault.UpdateItem(item);
 
 

@@ -102,15 +102,13 @@ namespace Renbelia.Allatec.Vault.Utility.Regex
             {
                 if (combined is null)
                 {
-                    // Clone already copies the searches, so adding them again lists the first
-                    // entry's searches twice.
+                    // Clone already copies the searches, so they are not added again here.
                     combined = res.Clone();
                     combined.Method = "Combine(" + res.Method;
                     combined.Regex = "(?=" + res.Regex + ")";
                     combined.EtaDigitCount = res.EtaDigitCount;
                     combined.EtaBase = res.EtaBase;
                     combined.RequirementsDescription = res.RequirementsDescription + ",";
-                    combined.Searches.AddRange(res.Searches);
 
                     continue;
                 }

@@ -110,9 +110,9 @@ namespace Renbelia.Allatec.Vault.Data.State.Profiles
             // If multiple profiles.
             else if (!string.IsNullOrEmpty(settings?.DefaultProfile))
             {
-                // Get throws if the saved id no longer exists. With no saved default, Active falls
+                // A saved id that no longer exists, like no saved default, leaves Active to fall
                 // back to the first profile through its getter.
-                Active = Get(settings.DefaultProfile);
+                Active = this.FirstOrDefault(x => x.Id == settings.DefaultProfile);
             }
 
             return created_default;

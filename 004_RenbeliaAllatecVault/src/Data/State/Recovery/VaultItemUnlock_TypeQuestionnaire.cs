@@ -65,7 +65,8 @@ namespace Renbelia.Allatec.Vault.Data.State.Recovery
                     if (!answers_only)
                     {
                         // The count includes the question itself, so a duplicate is reported only
-                        // once a second match with the same text is found.
+                        // once a second match with the same text is found, and only for a later
+                        // question, so each pair is reported once.
                         int found = 0;
                         int j = 0;
                         foreach (QuestionnaireQuestion q in Questions)
@@ -75,7 +76,7 @@ namespace Renbelia.Allatec.Vault.Data.State.Recovery
                             {
                                 found++;
                                 
-                                if (found > 1)
+                                if (found > 1 && j > i)
                                 {
                                     yield return $"Duplicate questions are not allowed: #{i} and #{j}.";
                                 }

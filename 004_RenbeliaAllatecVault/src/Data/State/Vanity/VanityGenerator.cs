@@ -81,8 +81,9 @@ namespace Renbelia.Allatec.Vault.Data.State.Vanity
                     // Initialize thread.
                     if (threads[i] == null)
                     {
-                        // Each task gets the next thread id from the shared counter.
-                        threads[i] = new(() => RunVanityCpu(queries, thread_id++, settings, uint.MaxValue));
+                        // Each task gets the next thread id from the shared counter, taken atomically
+                        // since the tasks start concurrently.
+                        threads[i] = new(() => RunVanityCpu(queries, Interlocked.Increment(ref thread_id) - 1, settings, uint.MaxValue));
                         threads[i].Start();
                     }
 

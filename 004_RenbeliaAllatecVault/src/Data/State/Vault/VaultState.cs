@@ -169,9 +169,9 @@ namespace Renbelia.Allatec.Vault.Data.State.Vault
                 }
                 else
                 {
-                    // The matching entry is removed before the Add below, so the vault holds the
-                    // item only once.
-                    _vault.Remove(item);
+                    // The entries with its Id are removed before the Add below, so the vault holds
+                    // the item only once, also when it was loaded as another object.
+                    _vault.RemoveAll(v => v.Id == item.Id);
                     overwrote = true;
                 }
             }

@@ -105,8 +105,7 @@ namespace Renbelia.Allatec.Vault.Shared.Utility.Bip39
                 {
                     Fields[i].SetValueImmutable(words[i]);
                 }
-                // items keeps empty entries that words drops, so the two arrays can disagree, and
-                // items may be shorter than the field index.
+                // items holds the same words here, so the edited field gets its own one.
                 args.Item.Override(items[args.Item.Index]);
                 return;
             }
@@ -136,8 +135,9 @@ namespace Renbelia.Allatec.Vault.Shared.Utility.Bip39
         }
         private static string[] ParseInput(string? value)
         {
-            // Collapses runs of spaces to one; a leading or trailing space still gives an empty
-            // first or last entry.
+            // Trims the ends and collapses runs of spaces to one, so no entry is empty unless the
+            // whole input is.
+            value = value.Trim();
             while (value.IndexOf("  ") != -1)
             {
                 value = value.Replace("  ", " ");

@@ -13,6 +13,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Bip39Recovery
     {
         [DataMember]
         private ConcurrentBag<Bip39RecoveryJobEntry> entries { get; set; } = new();
+        private readonly object entries_lock = new();
 
         /// <summary>
         /// Jobs are matched with ==, so a lookup finds an entry only for the same job as submitted.
@@ -39,7 +40,8 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Bip39Recovery
             }
 
             var result = new Bip39RecoveryJobEntry(job);
-            entries.Add(result);
+            // Taken with DeleteJob's lock, so the entry is not added to a bag being replaced.
+            lock (entries_lock) { entries.Add(result); }
             return result;
         }
 
@@ -101,7 +103,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Bip39Recovery
                 throw new ArgumentException("Given job does not exist in this collection.");
             }
 
-            lock (entries)
+            lock (entries_lock)
             {
                 // Rebuilds the bag without the job, since a ConcurrentBag cannot remove one chosen
                 // item.

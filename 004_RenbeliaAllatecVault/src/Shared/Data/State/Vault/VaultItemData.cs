@@ -57,7 +57,7 @@ public class VaultItemData : ICloneable
         var newItem = new VaultItemData();
         // Data is deep-copied only when it implements ICloneable; otherwise the same reference is
         // shared. Flags are always copied list by list.
-        newItem.Data = (Data as ICloneable)?.Clone() ?? newItem.Data;
+        newItem.Data = (Data as ICloneable)?.Clone() ?? Data;
         foreach (var flagList in Flags)
             newItem.Flags.Add(new List<string>(flagList));
         return newItem;

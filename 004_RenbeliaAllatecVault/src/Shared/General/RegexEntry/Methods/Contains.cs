@@ -59,9 +59,8 @@ public class Contains : IRegexSearch
         // Regex is not anchored at the end, so it matches anywhere after the start.
         desc.Regex = ".*" + KeyPhrase.Trim().ToLower();
         desc.EtaBase = Math.Pow(BasicSettings.CharacterCount, desc.InputText.Length);
-        // Rounds FreeRange down to a multiple of the phrase length, e.g. FreeRange 52 and phrase 5
-        // give 50; an empty phrase divides by zero.
-        desc.EtaDigitCount = BasicSettings.FreeRange - BasicSettings.FreeRange % desc.InputText.Length;
+        // The positions where the phrase fits, e.g. FreeRange 52 and phrase 5 give 48.
+        desc.EtaDigitCount = BasicSettings.FreeRange - desc.InputText.Length + 1;
         desc.RequirementsDescription = "contains " + desc.InputText;
         desc.Searches.Add(((IRegexSearch)this).Clone());
         return desc;

@@ -102,8 +102,8 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems
 		}
 
 		/// <summary>
-		/// Always returns Unknown_Failure; a successful parse of the text does not yet produce a
-		/// result.
+		/// Always returns Unknown_Failure, carrying the parse error where the text did not parse; a
+		/// successful parse of the text does not yet produce a result.
 		/// </summary>
 		public static LoadResponse<NewNanoAccountArgs> FromExport(string file_text)
 		{
@@ -114,7 +114,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems
 			}
 			catch (Exception ex)
 			{
-
+				return new LoadResponse<NewNanoAccountArgs>(LoadResponse.LoadResponseType.Unknown_Failure, null, ex);
 			}
 
 			return new LoadResponse<NewNanoAccountArgs>(LoadResponse.LoadResponseType.Unknown_Failure);

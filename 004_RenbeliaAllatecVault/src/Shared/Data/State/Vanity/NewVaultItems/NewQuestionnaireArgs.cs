@@ -79,8 +79,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems
 		}
 
 		/// <summary>
-		/// Values is shared, not copied, so Clear() or edits on the clone also change this
-		/// instance's list.
+		/// Values is copied, so Clear() or edits on the clone leave this instance's list as it is.
 		/// </summary>
 		public NewQuestionnaireArgs Clone()
 		{
@@ -88,7 +87,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems
 			{
 				Name = Name,
 				WebsiteUrl = WebsiteUrl,
-				Values = Values,
+				Values = new List<string>(Values),
 			};
 		}
 	}

@@ -124,13 +124,9 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.EncryptedF
             var hmac = AesThenHmacFiles.GetEncryptedHmac(path);
             file_hashes.Add(current_index, hmac);
             current_index++;
-            // Lookup by HMAC returns the first match; with duplicate HMACs this can be an earlier
-            // index rather than the one just added.
-            var kvp = file_hashes
-                .Where(x => x.Value.SequenceEqual(hmac))
-                .FirstOrDefault();
-
-            var dest_path = Path.Combine(root, kvp.Key.ToString());
+            // The file goes under the index just added, also when an earlier file has the same
+            // HMAC.
+            var dest_path = Path.Combine(root, (current_index - 1).ToString());
 
             if (move)
             {

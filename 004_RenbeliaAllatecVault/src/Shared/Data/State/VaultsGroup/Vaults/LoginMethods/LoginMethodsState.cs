@@ -130,7 +130,9 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMetho
         /// <param name="new_password">New password.</param>
         public void ChangePassword(VaultState vault, string new_password)
         {
-            // Throws if no password method exists, before any new mailbox is built.
+            // Throws if no password method exists or the vault is not loaded, before any new
+            // mailbox is built.
+            if (vault == null) { throw new Exception("Cannot add new method with an unloaded vault."); }
             RemoveLoginMethod(LoginMethodType.password);
             AddLoginMethod(LoginMethodType.password, new_password, vault);
         }
@@ -143,6 +145,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMetho
         {
             // The vault stays openable with the default password, so the method is never left
             // missing.
+            if (vault == null) { throw new Exception("Cannot add new method with an unloaded vault."); }
             RemoveLoginMethod(LoginMethodType.password);
             AddLoginMethod(
                 LoginMethodType.password, 
