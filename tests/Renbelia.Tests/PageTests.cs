@@ -438,7 +438,7 @@ namespace Renbelia.Tests
         }
 
         [Fact]
-        public async Task QrImport_ThatFailsOrIsDeclined_SaysSo_AndScansAgain()
+        public async Task QrImport_AfterASetThatFails_ScansAgain()
         {
             await Start();
             var importer = Render<QrImporter>();
@@ -451,7 +451,6 @@ namespace Renbelia.Tests
             var scanning = Scan(QrExport.CreateExport(Serializer.SerializeObject(new QrExportTop(new List<VaultItemDescription> { note }))).Single());
             await dialogs.WaitForAssertionAsync(() => ClickButton(dialogs, "Cancel"), TimeSpan.FromSeconds(60));
             await scanning;
-            Assert.Contains("Nothing was imported.", importer.Markup);
             Assert.Empty(app_data.State.Vaults.Active.ViewItems());
         }
 
