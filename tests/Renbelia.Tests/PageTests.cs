@@ -7,6 +7,8 @@ using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 using Renbelia.Allatec.Vault.Electron.Interfaces;
 using Renbelia.Allatec.Vault.Electron.Pages;
+using Renbelia.Allatec.Vault.Data.State.Vanity;
+using Renbelia.Allatec.Vault.Data.State.Vanity.Queries;
 using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Services;
 using Renbelia.Allatec.Vault.Shared;
@@ -16,7 +18,9 @@ using Renbelia.Allatec.Vault.Shared.Dialog;
 using Renbelia.Allatec.Vault.Shared.Utility;
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMethods;
 using Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints;
+using Renbelia.Allatec.Vault.Shared.Data.State.Vanity;
 using Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems;
+using Renbelia.Allatec.Vault.Shared.General.RegexEntry;
 using Renbelia.Allatec.Vault.Shared.Data.State_v2;
 using Renbelia.Allatec.Vault.Shared.Services.Interfaces;
 using Renbelia.Allatec.Vault.Shared.Utility.Bip39;
@@ -415,7 +419,7 @@ namespace Renbelia.Tests
             string bound = null;
             var address = new Nano.Net.Account(new string('0', 64), 0, "ban").Address;
             var title = Render<VaultItemTitleSelect>(p => p.Add(x => x.PublicId, address).Add(x => x.Type, Bip39Fast.RecoveryCore.VaultItemType.Banano_Address).Add(x => x.ValueChanged, value => bound = value));
-            await title.WaitForAssertionAsync(() => Assert.Equal(Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItemArgs.TitleOptions(address, Bip39Fast.RecoveryCore.VaultItemType.Banano_Address).First().Value, bound), TimeSpan.FromSeconds(60));
+            await title.WaitForAssertionAsync(() => Assert.Equal(NewVaultItemArgs.TitleOptions(address, Bip39Fast.RecoveryCore.VaultItemType.Banano_Address).First().Value, bound), TimeSpan.FromSeconds(60));
 
             var highlight = Render<RegexHighlight>(p => p.Add(x => x.Text, "ban_1ab_cd").Add(x => x.Pattern, "(?=.*ab)(?=.*(cd))"));
             Assert.Equal(2, highlight.FindAll("mark").Count);
@@ -454,19 +458,28 @@ namespace Renbelia.Tests
             Assert.Empty(app_data.State.Vaults.Active.ViewItems());
         }
 
+        /// <summary>
+        /// A "Starts With" search's group of results, as the generator page adds it.
+        /// </summary>
+        private VanityQuery AddSearch(Bip39Fast.RecoveryCore.VaultItemType type, string phrase)
+        {
+            var search = IRegexSearch.FromName("Starts With", BaseRegexSearchSettings.Banano);
+            search.KeyPhrase = phrase;
+            var query = new VanityQuery { VanityRegex = search.GetRegex() };
+            app_data.State.VanityResults[type].TryAddGroup(query);
+            return query;
+        }
+
         [Fact]
         public async Task VanityResults_AllTickedThenOneUnticked_ClearOnlyTheTickedOnes()
         {
             await Start();
             var type = Bip39Fast.RecoveryCore.VaultItemType.Banano;
-            var search = Renbelia.Allatec.Vault.Shared.General.RegexEntry.IRegexSearch.FromName("Starts With", Renbelia.Allatec.Vault.Shared.General.RegexEntry.BaseRegexSearchSettings.Banano);
-            search.KeyPhrase = "1";
-            var query = new Renbelia.Allatec.Vault.Data.State.Vanity.Queries.VanityQuery { VanityRegex = search.GetRegex() };
+            var query = AddSearch(type, "1");
             var results = app_data.State.VanityResults[type];
-            results.TryAddGroup(query);
             for (uint i = 0; i < 3; i++)
             {
-                var result = Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewBananoAccountArgs.FromSeed(new string('0', 64), i);
+                var result = NewBananoAccountArgs.FromSeed(new string('0', 64), i);
                 result.Vanity = query;
                 results.Add(result, out _);
             }
@@ -474,7 +487,7 @@ namespace Renbelia.Tests
             await dialogs.InvokeAsync(() => dialog_service.Show<VanityAccounts_Dialog>("Results", new DialogParameters()
             {
                 ["Vanity"] = query, ["VaultItemType"] = type,
-                ["Delete"] = new Func<KeyValuePair<Renbelia.Allatec.Vault.Data.State.Vanity.Queries.VanityQuery, Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItemArgs>, bool>(x => results.Remove(x.Key, x.Value)),
+                ["Delete"] = new Func<KeyValuePair<VanityQuery, NewVaultItemArgs>, bool>(x => results.Remove(x.Key, x.Value)),
             }));
             dialogs.FindAll("input[type=checkbox]")[0].Change(true);
             dialogs.FindAll("input[type=checkbox]")[1].Change(false);
@@ -488,14 +501,10 @@ namespace Renbelia.Tests
         {
             await Start();
             var type = Bip39Fast.RecoveryCore.VaultItemType.Banano;
-            var search = Renbelia.Allatec.Vault.Shared.General.RegexEntry.IRegexSearch.FromName("Starts With", Renbelia.Allatec.Vault.Shared.General.RegexEntry.BaseRegexSearchSettings.Banano);
-            search.KeyPhrase = "zzzzzz";
-            var query = new Renbelia.Allatec.Vault.Data.State.Vanity.Queries.VanityQuery { VanityRegex = search.GetRegex() };
             var state = app_data.State;
-            state.VanityResults[type].TryAddGroup(query);
-            state.VanityQueryRequests[type].TryAdd(query);
+            state.VanityQueryRequests[type].TryAdd(AddSearch(type, "zzzzzz"));
             state.UpdateRunningVanityQueries();
-            state.Runtime.VanityGenerator.Start(Renbelia.Allatec.Vault.Data.State.Vanity.VanityGenSettings.ComputeMethod.cpu, type, state.Runtime.RunningVanities[type], state.VanityResults[type]);
+            state.Runtime.VanityGenerator.Start(VanityGenSettings.ComputeMethod.cpu, type, state.Runtime.RunningVanities[type], state.VanityResults[type]);
             Assert.True(SpinWait.SpinUntil(() => state.Runtime.VanityGenerator.IsRunning, TimeSpan.FromSeconds(60)));
 
             var page = Render<Views.Generator>(p => p.Add(x => x.VaultItemType, type));
