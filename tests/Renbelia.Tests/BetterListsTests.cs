@@ -49,14 +49,14 @@ namespace Renbelia.Tests
         }
 
         [Fact]
-        public void ManagedStream_WriteThatFillsTheRing_IsReadBack()
+        public async Task ManagedStream_WriteThatFillsTheRing_IsReadBack()
         {
             var stream = new ManagedStream(65536);
             var data = System.Security.Cryptography.RandomNumberGenerator.GetBytes(65536);
             stream.Write(data);
             var read = new byte[65536];
             var reader = Task.Run(() => stream.Read(read, 0, read.Length));
-            Assert.True(reader.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Same(reader, await Task.WhenAny(reader, Task.Delay(TimeSpan.FromSeconds(10))));
             Assert.Equal(data, read);
         }
 
