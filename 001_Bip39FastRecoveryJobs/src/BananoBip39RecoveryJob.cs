@@ -26,8 +26,7 @@ namespace Bip39Fast.RecoveryJobs
             // The address must carry the "ban" prefix and pass validation before its public key is
             // extracted; any other address throws rather than producing a job that can never
             // match.
-            if (Utils.IsAddressValid(this.Settings.ExpectedOutput, "ban")) { }
-            else { throw new ArgumentException("Settings.ExpectedOutput is not a valid BAN address.", nameof(settings)); }
+            if (!Utils.IsAddressValid(this.Settings.ExpectedOutput, "ban")) { throw new ArgumentException("Settings.ExpectedOutput is not a valid BAN address.", nameof(settings)); }
             this.ExpectedPublicKey = Utils.PublicKeyFromAddress(this.Settings.ExpectedOutput);
         }
         public override bool IsMatch(int[] mnemonic, uint? index)
@@ -41,7 +40,7 @@ namespace Bip39Fast.RecoveryJobs
             var key = Utils.DerivePrivateKey(Bip39.MnemonicToEntropy(mnemonic), Utils.GetIndexBytes(trueIndex));
 
             var pub = Utils.PublicKeyFromPrivateKey(key);
-            return BananoBip39RecoveryJob.ByteArraysMatch(pub, this.ExpectedPublicKey);
+            return ByteArraysMatch(pub, this.ExpectedPublicKey);
         }
         public override void FinalizeResult(Bip39RecoveryResultArgs args)
         {

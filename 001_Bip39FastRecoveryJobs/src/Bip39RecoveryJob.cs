@@ -108,7 +108,7 @@ namespace Bip39Fast.RecoveryJobs
 			}
         }
     }
-    internal class Bip39RecoveryJobConverter : DefaultContractResolver
+    internal class Bip39RecoveryJobContractResolver : DefaultContractResolver
     {
         protected override JsonConverter ResolveContractConverter(Type objectType)
         {
@@ -120,7 +120,7 @@ namespace Bip39Fast.RecoveryJobs
     }
     internal class BaseConverter : JsonConverter
     {
-        private static JsonSerializerSettings SpecifiedSubclassConversion = new JsonSerializerSettings { ContractResolver = new Bip39RecoveryJobConverter() };
+        private static JsonSerializerSettings SpecifiedSubclassConversion = new JsonSerializerSettings { ContractResolver = new Bip39RecoveryJobContractResolver() };
 
         public override bool CanConvert(Type objectType) => objectType == typeof(Bip39RecoveryJob);
         /// <summary>

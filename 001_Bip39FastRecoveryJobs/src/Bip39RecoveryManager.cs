@@ -17,14 +17,14 @@ namespace Bip39Fast.RecoveryJobs
         }
         public int? Threads { get; set; }
         public Bip39RecoveryJob? RunningJob => this.job;
-        public bool IsRunning => this.task is not null && !this!.task.IsCompleted;
+        public bool IsRunning => this.task is not null && !this.task.IsCompleted;
         public bool HasJob => this.job is not null;
         public Task<Bip39RecoveryResultArgs>? Result => this.task;
         /// <summary>
         /// Reading Status writes the current processed count into the tracker's active entry as a
         /// side effect.
         /// </summary>
-        public Bip39RecoveryStatusCallbackArgs Status => this.job is not null ? this!.job.tracker.SetTotalChecksMade(this!.job!.ProcessedCount) : Bip39RecoveryStatusCallbackArgs.Starting;
+        public Bip39RecoveryStatusCallbackArgs Status => this.job is not null ? this.job.tracker.SetTotalChecksMade(this.job.ProcessedCount) : Bip39RecoveryStatusCallbackArgs.Starting;
         public bool IsJobRunning(Bip39RecoveryJob job)
         {
             return object.ReferenceEquals(this.job, job) && this.IsRunning;

@@ -59,7 +59,7 @@ namespace Bip39Fast.RecoveryJobs
 		{
 			// Identity depends only on this random 64-byte identifier, so copies that deserialize
 			// with the same identifier compare equal and separate instances never do.
-			if (special_id is null) { byte[] bytes = new byte[64]; Bip39RecoveryStatusCallbackArgs.rng.GetBytes(bytes); this.identifier = Convert.ToBase64String(bytes); }
+			if (special_id is null) { byte[] bytes = new byte[64]; rng.GetBytes(bytes); this.identifier = Convert.ToBase64String(bytes); }
 			else { this.identifier = special_id; }
 			this.CurrentMethod = current_method;
 			this.Status = status;
@@ -101,7 +101,7 @@ namespace Bip39Fast.RecoveryJobs
 			sb.Append('(');
 			if (this.CurrentMethod == CurrentMethodType.user_defined_unsure_words_sweep) { sb.Append($"depth of {this.Depth} "); }
             if (this.IndexCount is BigInteger icount) { sb.Append($"on over {icount} indices"); }
-            if (this.StartingIndex is BigInteger statidx) { sb.Append($", {(this.EndingIndex is BigInteger endidx ? $"{statidx}-{endidx}" : $"starting at {statidx}")}"); }
+            if (this.StartingIndex is BigInteger startidx) { sb.Append($", {(this.EndingIndex is BigInteger endidx ? $"{startidx}-{endidx}" : $"starting at {startidx}")}"); }
             sb.Append(')');
 			sb.Append("...");
             if (show_progress)
