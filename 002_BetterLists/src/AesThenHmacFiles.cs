@@ -117,8 +117,8 @@ namespace BetterLists
                 // leaveOpen keeps plain_buffer readable after the CryptoStream chain is disposed.
                 try
                 {
-                    using (var ocs = new CryptoStream(plain_buffer, hmac, CryptoStreamMode.Write, true))
-                    using (var decrypt_stream = new CryptoStream(ocs, aes.CreateDecryptor(), CryptoStreamMode.Write))
+                    using (var mac_crypto_stream = new CryptoStream(plain_buffer, hmac, CryptoStreamMode.Write, true))
+                    using (var decrypt_stream = new CryptoStream(mac_crypto_stream, aes.CreateDecryptor(), CryptoStreamMode.Write))
                     {
                         await input_stream.CopyToAsync(decrypt_stream);
                     }

@@ -61,30 +61,30 @@ namespace BetterLists
 
             foreach (var target in targets)
             {
-                string t = target.Location;
+                string location = target.Location;
 
-                if (!File.Exists(t)) { resps.Add(new LoadResponse(LoadResponse.LoadResponseType.doesnt_exist, t, null)); continue; }
+                if (!File.Exists(location)) { resps.Add(new LoadResponse(LoadResponse.LoadResponseType.doesnt_exist, location, null)); continue; }
 
                 string? challenge = null;
                 LoadItem? data;
                 try
                 {
-                    data = Serializer.DeserializeObject<LoadItem>(File.ReadAllText(t), null);
+                    data = Serializer.DeserializeObject<LoadItem>(File.ReadAllText(location), null);
                     // challenge stays null when reading or deserializing throws, so
                     // InitialChallenge is null in that response.
                     challenge = data.Challenge;
                 }
                 catch(Exception ex)
                 {
-                    resps.Add(new LoadResponse(LoadResponse.LoadResponseType.couldnt_access, t, ex) { InitialChallenge = challenge }); continue;
+                    resps.Add(new LoadResponse(LoadResponse.LoadResponseType.couldnt_access, location, ex) { InitialChallenge = challenge }); continue;
                 }
                 // Decrypted returning null marks a failed decryption, which is reported without an
                 // exception.
                 var load_item = data.IsEncrypted ? data.Decrypted(target.Password) : data;
-                if (load_item == null) { resps.Add(new LoadResponse(LoadResponse.LoadResponseType.failed_to_decrypt, t, null) { InitialChallenge = challenge }); continue; }
+                if (load_item == null) { resps.Add(new LoadResponse(LoadResponse.LoadResponseType.failed_to_decrypt, location, null) { InitialChallenge = challenge }); continue; }
 
                 // loaded_xml means read and decrypted but not yet converted to a concrete type.
-                resps.Add(new LoadResponse(LoadResponse.LoadResponseType.loaded_xml, t, null) { Item = load_item, InitialChallenge = challenge });
+                resps.Add(new LoadResponse(LoadResponse.LoadResponseType.loaded_xml, location, null) { Item = load_item, InitialChallenge = challenge });
             }
 
             return resps;

@@ -10,10 +10,6 @@ namespace BetterLists
         weakest = 1,
         standard = 10000,
         strong = 1000000,
-        stronger = 50000000,
-        Fast = weakest,
-        Medium = standard,
-        medium = standard,
-        Secure = strong
+        stronger = 50000000
     }
 }

@@ -60,7 +60,7 @@ namespace BetterLists
 
         public static string GetChallenge(string password, EncryptionIterationLevel iterations)
         {
-            return AESThenHMAC.SimpleEncryptWithPassword(LoadItem.CHALLENGE_ANSWER, password, iterations);
+            return AESThenHMAC.SimpleEncryptWithPassword(CHALLENGE_ANSWER, password, iterations);
         }
 
         /// <summary>
@@ -69,12 +69,12 @@ namespace BetterLists
         /// </summary>
         public bool PasswordMatches(string password)
         {
-            return AESThenHMAC.SimpleDecryptWithPassword(Challenge, password, Iterations) == LoadItem.CHALLENGE_ANSWER;
+            return AESThenHMAC.SimpleDecryptWithPassword(Challenge, password, Iterations) == CHALLENGE_ANSWER;
         }
 
         public static bool PasswordMatches(string challenge, string password, EncryptionIterationLevel iterations)
         {
-            return AESThenHMAC.SimpleDecryptWithPassword(challenge, password, iterations) == LoadItem.CHALLENGE_ANSWER;
+            return AESThenHMAC.SimpleDecryptWithPassword(challenge, password, iterations) == CHALLENGE_ANSWER;
         }
 
         /// <summary>

@@ -46,19 +46,7 @@ namespace BetterLists
             /// <summary>
             /// The list is already loaded.
             /// </summary>
-            already_loaded,
-            FileNotFound = doesnt_exist,
-            not_found = doesnt_exist,
-            None = doesnt_exist,
-            Empty = doesnt_exist,
-            EncryptionMismatch = doesnt_exist,
-            NewFile = created_new,
-            newly_generated = created_new,
-            Initialized = created_new,
-            EmptyStateCreated = created_new,
-            Empty_But_Success = created_new,
-            UnknownImportType = failed_to_parse,
-            Unknown_Failure = failed_to_parse,
+            already_loaded
         }
 
         /// <summary>
@@ -140,7 +128,6 @@ namespace BetterLists
             : base(response, file, ex)
         {
             // Result is left at default(T); only code that produces the typed outcome assigns it.
-            ;
         }
     }
 }

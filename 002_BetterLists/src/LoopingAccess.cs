@@ -48,10 +48,10 @@ namespace BetterLists
                 // The range is resolved against the length, but positions past the end wrap. With
                 // length 5, range 3..7 returns elements 3, 4, 0, 1.
                 var offL = GetOffsetAndLength(range, backing.Length);
-                var array = new T[offL.Item2];
+                var array = new T[offL.Length];
 
                 int j = 0;
-                for (int i = offL.Item1; i < offL.Item1 + offL.Item2; i++)
+                for (int i = offL.Offset; i < offL.Offset + offL.Length; i++)
                 {
                     array[j++] = this[i];
                 }

@@ -20,8 +20,7 @@ namespace BetterLists
         public enum ModeType
         {
             send,
-            recieve,
-            upload_download = recieve
+            recieve
         }
 
         public readonly int port;
@@ -162,16 +161,16 @@ namespace BetterLists
 
                 // Program is suspended while waiting for an incoming connection.  
                 using Socket handler = listener.Accept();
-                byte[] recieve = new byte[buffer_size];
+                byte[] buffer = new byte[buffer_size];
                 // The id may arrive in several segments.
                 for (int got = 0, read; got < 32; got += read)
                 {
-                    if ((read = handler.Receive(recieve, got, 32 - got, SocketFlags.None)) == 0)
+                    if ((read = handler.Receive(buffer, got, 32 - got, SocketFlags.None)) == 0)
                         throw new Exception("Connection closed before the transfer ID was received.");
                 }
 
                 // The first 32 bytes must equal the id, which matches the size CreateID produces.
-                if (!recieve[Range.EndAt(32)].SequenceEqual(transfer_id))
+                if (!buffer[Range.EndAt(32)].SequenceEqual(transfer_id))
                 {
                     throw new Exception("Transfer ID does not match.");
                 }
@@ -193,29 +192,24 @@ namespace BetterLists
                     var to_transfer = to_complete > (buffer_size - 4) ? (buffer_size - 4) : (int)to_complete;
 
                     // BitConverter uses machine byte order, so both ends must share it.
-                    BitConverter.GetBytes(to_transfer).CopyTo(recieve, 0);
-                    payload.CopyTo(recieve, 4);
+                    BitConverter.GetBytes(to_transfer).CopyTo(buffer, 0);
+                    payload.CopyTo(buffer, 4);
 
                     // Always sends the full buffer_size so the receiver can read fixed blocks.
-                    handler.Send(recieve);
+                    handler.Send(buffer);
                     completed += to_transfer;
 
                     this.payload_sent = true;
                 }
 
                 //Couldn't find a better way to indicate we're done (aside from - the client SHOULD know if we're done from the provided length)
-                Array.Clear(recieve, 0, recieve.Length);
+                Array.Clear(buffer, 0, buffer.Length);
                 // A block with a zero header ends the transfer; the receiver's loop stops when it
                 // reads length 0.
-                handler.Send(recieve);
+                handler.Send(buffer);
 
                 handler.Shutdown(SocketShutdown.Both);
                 handler.Close();
-            }
-            catch (Exception)
-            {
-                // Ends the server task as faulted, so StartServer and Flush report the failure.
-                throw;
             }
             finally
             {
@@ -282,15 +276,12 @@ namespace BetterLists
 
         public static string GetLocalIPAddress()
         {
-            string address;
             using Socket socket = new(AddressFamily.InterNetwork, SocketType.Dgram, 0);
 
             // Connecting a UDP socket sends no packet; it only picks the local interface that
             // routes outward, towards ALLATEC_VAULT_LAN_ROUTE_ADDRESS where that is set.
             socket.Connect(Environment.GetEnvironmentVariable("ALLATEC_VAULT_LAN_ROUTE_ADDRESS") ?? "8.8.8.8", 65530);
-            address = ((IPEndPoint)socket.LocalEndPoint)!.Address.ToString();
-
-            return address;
+            return ((IPEndPoint)socket.LocalEndPoint)!.Address.ToString();
         }
 
         public static byte[] CreateID()

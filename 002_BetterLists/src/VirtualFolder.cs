@@ -286,7 +286,7 @@ namespace BetterLists
         /// same folder, and null when this folder is not under base_folder.
         /// </summary>
         public List<VirtualFolder<T>> GetFolderPath(VirtualFolder<T> base_folder)
-        => VirtualFolder<T>.GetFolderPath(base_folder, this.Id);
+        => GetFolderPath(base_folder, this.Id);
 
         private static List<VirtualFolder<T>> GetFolderPath(VirtualFolder<T> base_folder, string search_id)
         {
@@ -331,7 +331,7 @@ namespace BetterLists
         /// at all.
         /// </summary>
         public VirtualFolder<T> GetParentFolder(VirtualFolder<T> base_folder)
-        => VirtualFolder<T>.GetParentFolder(base_folder, this.Id);
+        => GetParentFolder(base_folder, this.Id);
 
         private static VirtualFolder<T> GetParentFolder(VirtualFolder<T> base_folder, string search_id)
         {

@@ -66,8 +66,8 @@ namespace BetterLists.Mail
 
             EncryptedItem = EncryptedJson.GetEncrypted(new KeyValuePair<TKey, LoadItem>(desc, li), EncryptionIterationLevel.standard, enc_key);
 
-            using var private_key = RSA.Create(public_key);
-            RSAEncryptedAESKey = private_key.Encrypt(aes_key, RSAEncryptionPadding.Pkcs1);
+            using var rsa = RSA.Create(public_key);
+            RSAEncryptedAESKey = rsa.Encrypt(aes_key, RSAEncryptionPadding.Pkcs1);
         }
 
         /// <summary>

@@ -67,11 +67,11 @@ namespace BetterLists.Mail
             // reports true.
             password = password ?? DEFAULT_PASSWORD;
 
-            using RSA encrypt = RSA.Create();
-            encrypted_private_key = AESThenHMAC.SimpleEncryptWithPassword(encrypt.ExportRSAPrivateKey(),
+            using RSA rsa = RSA.Create();
+            encrypted_private_key = AESThenHMAC.SimpleEncryptWithPassword(rsa.ExportRSAPrivateKey(),
                                                                             password,
                                                                             EncryptionIterationLevel.standard);
-            public_key = encrypt.ExportParameters(false);
+            public_key = rsa.ExportParameters(false);
             mail_box = new List<AsymmetricMail<TKey>>();
             // Iterations has already been set to standard by its initializer before this line
             // runs.
@@ -139,8 +139,7 @@ namespace BetterLists.Mail
             }
 
             var private_key = AESThenHMAC.SimpleDecryptWithPassword(encrypted_private_key, password, EncryptionIterationLevel.standard);
-            var items = item.Open(private_key);
-            return items;
+            return item.Open(private_key);
         }
 
         public KeyValuePair<TKey, LoadItem> OpenItem(TKey index, string password) => OpenItem(MailFromId(index), password ?? DEFAULT_PASSWORD);

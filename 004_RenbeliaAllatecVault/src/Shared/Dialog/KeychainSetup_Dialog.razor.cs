@@ -71,7 +71,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
                 rp.AddRestorePoint(Data.State_v2.PVState.DataFolder, "Created on keychain password set.");
 
                 global::Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints.RestorePointsLoader.Save(
-                    rp, Data.State_v2.PVState.DataFolder, BetterLists.EncryptionIterationLevel.Secure);
+                    rp, Data.State_v2.PVState.DataFolder, BetterLists.EncryptionIterationLevel.strong);
 
                 is_done = true;
 

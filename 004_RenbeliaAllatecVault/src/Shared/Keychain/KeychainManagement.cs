@@ -250,7 +250,7 @@ __builder.CloseComponent();
         ad.State.SaveAll();
         // Restore points are saved separately from ad.State.SaveAll, so both saves are needed to
         // keep the stored data consistent with the new password.
-        Data.State.RestorePoints.RestorePointsLoader.Save(rp, Data.State_v2.PVState.DataFolder, BetterLists.EncryptionIterationLevel.Medium);
+        Data.State.RestorePoints.RestorePointsLoader.Save(rp, Data.State_v2.PVState.DataFolder, BetterLists.EncryptionIterationLevel.standard);
         
         // The dialog has no close button, no Escape key and no backdrop click, and awaiting Result
         // blocks until the user dismisses it on purpose. This gives them the chance to see the new

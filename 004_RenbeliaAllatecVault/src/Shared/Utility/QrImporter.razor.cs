@@ -253,7 +253,7 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
                 int download_index = 0;
 
                 new SocketDataTransfer(58970,
-                    SocketDataTransfer.ModeType.upload_download, 256 * 256)
+                    SocketDataTransfer.ModeType.recieve, 256 * 256)
                     .DownloadFromServer(export.HostUrl, packet => { 
                         
                         int get_free_slot()

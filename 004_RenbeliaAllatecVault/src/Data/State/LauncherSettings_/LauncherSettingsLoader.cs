@@ -13,12 +13,12 @@ namespace Renbelia.Allatec.Vault.Data.State.LauncherSettings_
         public static LoadResponse<LauncherSettings> Load(string folder)
         {
             // A missing file is not an error: it becomes a new settings object at version 1 marked
-            // NewFile.
+            // created_new.
             var response = EncryptedJson.TryLoad<LauncherSettings>(Path.Combine(folder, SETTINGS_FILE_NAME));
-            if (response.Response == LoadResponse.LoadResponseType.FileNotFound)
+            if (response.Response == LoadResponse.LoadResponseType.doesnt_exist)
             {
                 response.Result = new LauncherSettings(1);
-                response.Response = LoadResponse.LoadResponseType.NewFile;
+                response.Response = LoadResponse.LoadResponseType.created_new;
             }
             // Migrations run only when something was loaded; a failed load returns with a null
             // result.

@@ -15,14 +15,14 @@ namespace Renbelia.Allatec.Vault.Data.State.PublicProfileSettings_
         public static LoadResponse<PublicVaultInfo> Load(string folder)
         {
             var loaded = EncryptedJson.TryLoad<PublicVaultInfo>(Path.Combine(folder, SETTINGS_FILE_NAME), null);
-            // A missing file yields defaults in memory flagged newly_generated. Nothing is written
+            // A missing file yields defaults in memory flagged created_new. Nothing is written
             // here, so the caller must Save to persist them.
-            if (loaded.Response == LoadResponse.LoadResponseType.not_found)
+            if (loaded.Response == LoadResponse.LoadResponseType.doesnt_exist)
             {
                 // If the file did not exist, save it with the default values to prevent another load miss.
                 // (setting invalid loads to defaults.)
                 loaded.Result = new PublicVaultInfo();
-                loaded.Response = LoadResponse.LoadResponseType.newly_generated;
+                loaded.Response = LoadResponse.LoadResponseType.created_new;
             }
             return loaded;
         }

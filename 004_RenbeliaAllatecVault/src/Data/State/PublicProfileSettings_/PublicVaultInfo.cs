@@ -14,7 +14,7 @@ namespace Renbelia.Allatec.Vault.Data.State.PublicProfileSettings_
         public string? KeychainUnlockId { get; set; }
 
         [DataMember]
-        public EncryptionIterationLevel EncryptionLevel { get; set; } = EncryptionIterationLevel.medium;
+        public EncryptionIterationLevel EncryptionLevel { get; set; } = EncryptionIterationLevel.standard;
 
         /// <summary>
         /// Set in UTC at construction; deserialization overwrites it with the stored value.

@@ -22,14 +22,14 @@ namespace Renbelia.Allatec.Vault.Data.State.Vanity.Queries
         {
             var loaded = EncryptedJson.TryLoad<Dictionary<VaultItemType, VanityQueryList>>(
                 Path.Combine(folder, SETTINGS_FILE_NAME), password);
-            // A missing file yields an empty dictionary in memory flagged newly_generated. Nothing
+            // A missing file yields an empty dictionary in memory flagged created_new. Nothing
             // is written here.
-            if (loaded.Response == LoadResponse.LoadResponseType.not_found)
+            if (loaded.Response == LoadResponse.LoadResponseType.doesnt_exist)
             {
                 // If the file did not exist, save it with the default values to prevent another load miss.
                 // (setting invalid loads to defaults.)
                 loaded.Result = new();
-                loaded.Response = LoadResponse.LoadResponseType.newly_generated;
+                loaded.Response = LoadResponse.LoadResponseType.created_new;
             }
             return loaded;
         }

@@ -17,7 +17,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.ApiCache
         }
 
         /// <summary>
-        /// When encryption does not match, returns an empty cache instead of failing, so the cache
+        /// When there is no file, returns an empty cache instead of failing, so the cache
         /// simply refills.
         /// </summary>
         public static LoadResponse<ApiCacheState> Load(string folder)
@@ -26,11 +26,11 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.ApiCache
 
             var test = EncryptedJson.TryLoad<ApiCacheState>(file);
 
-            // Means it resets to empty settings when encryption is different
-            if (test.Response == LoadResponse.LoadResponseType.EncryptionMismatch)
+            // A missing file starts with an empty cache
+            if (test.Response == LoadResponse.LoadResponseType.doesnt_exist)
             {
                 test.Result = new ApiCacheState();
-                test.Response = LoadResponse.LoadResponseType.EmptyStateCreated;
+                test.Response = LoadResponse.LoadResponseType.created_new;
             }
 
             return test;

@@ -17,8 +17,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Bip39Recovery
         }
 
         /// <summary>
-        /// Returns the stored jobs, but swaps in an empty collection when the file's encryption
-        /// does not match password.
+        /// Returns the stored jobs, or an empty collection when there is no file yet.
         /// </summary>
         public static LoadResponse<Bip39RecoveryJobs> Load(string folder, string password=null)
         {
@@ -26,13 +25,12 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Bip39Recovery
 
             var test = EncryptedJson.TryLoad<Bip39RecoveryJobs>(file, password);
 
-            // Means it resets to empty settings when encryption is different
-            if (test.Response == LoadResponse.LoadResponseType.EncryptionMismatch)
+            // A missing file starts with no jobs
+            if (test.Response == LoadResponse.LoadResponseType.doesnt_exist)
             {
-                // Any jobs saved under other encryption are dropped here, and are overwritten on
-                // the next Save.
+                // The empty collection is written on the next Save.
                 test.Result = new Bip39RecoveryJobs();
-                test.Response = LoadResponse.LoadResponseType.EmptyStateCreated;
+                test.Response = LoadResponse.LoadResponseType.created_new;
             }
 
             return test;

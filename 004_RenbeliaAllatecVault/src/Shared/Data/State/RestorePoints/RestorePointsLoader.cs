@@ -22,10 +22,10 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints
 		{
 			var response = EncryptedJson.TryLoad<RestorePointsState>(Path.Combine(folder, RESTORE_POINTS_FILE_NAME));
 
-			if (response.Response == LoadResponse.LoadResponseType.Empty)
+			if (response.Response == LoadResponse.LoadResponseType.doesnt_exist)
 			{
 				response.Result = new();
-				response.Response = LoadResponse.LoadResponseType.Empty_But_Success;
+				response.Response = LoadResponse.LoadResponseType.created_new;
 			}
 
 			return response;

@@ -94,7 +94,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity
         }
 
         /// <summary>
-        /// Any parse result is discarded; this always returns UnknownImportType with no text and no
+        /// Any parse result is discarded; this always returns failed_to_parse with no text and no
         /// exception.
         /// </summary>
         public static LoadResponse<NewBananoAccountArgs> FromExport(string file_text)
@@ -107,7 +107,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity
             { 
             }       
 
-            return new LoadResponse<NewBananoAccountArgs>(LoadResponse.LoadResponseType.UnknownImportType, (string)null, (Exception)null);
+            return new LoadResponse<NewBananoAccountArgs>(LoadResponse.LoadResponseType.failed_to_parse);
         }
 
         /// <summary>

@@ -102,7 +102,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems
 		}
 
 		/// <summary>
-		/// Always returns Unknown_Failure, carrying the parse error where the text did not parse; a
+		/// Always returns failed_to_parse, carrying the parse error where the text did not parse; a
 		/// successful parse of the text does not yet produce a result.
 		/// </summary>
 		public static LoadResponse<NewNanoAccountArgs> FromExport(string file_text)
@@ -114,10 +114,10 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity.NewVaultItems
 			}
 			catch (Exception ex)
 			{
-				return new LoadResponse<NewNanoAccountArgs>(LoadResponse.LoadResponseType.Unknown_Failure, null, ex);
+				return new LoadResponse<NewNanoAccountArgs>(LoadResponse.LoadResponseType.failed_to_parse, null, ex);
 			}
 
-			return new LoadResponse<NewNanoAccountArgs>(LoadResponse.LoadResponseType.Unknown_Failure);
+			return new LoadResponse<NewNanoAccountArgs>(LoadResponse.LoadResponseType.failed_to_parse);
 		}
 
 		/// <summary>

@@ -48,7 +48,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMetho
         public static byte[] SaveToBytes(LoginMethodsState state)
         {
             // Wrapped at Fast iteration level with a null password argument.
-            var item = new LoadItem(state, EncryptionIterationLevel.Fast, null);
+            var item = new LoadItem(state, EncryptionIterationLevel.weakest, null);
             var str = Serializer.SerializeObject(item);
             return Encoding.UTF8.GetBytes(str);
         }
@@ -60,11 +60,11 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMetho
         {
             // Loaded with a null password, as with LoadFromBytes.
             var result = EncryptedJson.TryLoad<LoginMethodsState>(Path.Combine(folder, SETTINGS_FILE_NAME), null);
-            // A missing file gives an empty state marked Initialized instead of an error.
-            if (result.Response == LoadResponse.LoadResponseType.None)
+            // A missing file gives an empty state marked created_new instead of an error.
+            if (result.Response == LoadResponse.LoadResponseType.doesnt_exist)
             {
                 result.Result = new LoginMethodsState();
-                result.Response = LoadResponse.LoadResponseType.Initialized;
+                result.Response = LoadResponse.LoadResponseType.created_new;
             }
             return result;
         }

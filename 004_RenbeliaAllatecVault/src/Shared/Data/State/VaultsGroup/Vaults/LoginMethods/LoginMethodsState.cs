@@ -68,7 +68,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMetho
                     item.Id, 
                     new LoadItem(
                         item, 
-                        EncryptionIterationLevel.Fast, 
+                        EncryptionIterationLevel.weakest, 
                         null
                     )
                 );
@@ -160,7 +160,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMetho
         public void AddItem(VaultItemDescription item)
         {
             // One LoadItem is shared across all mailboxes, each encrypting under its own password.
-            var load_item = new LoadItem(item, EncryptionIterationLevel.Fast, null);
+            var load_item = new LoadItem(item, EncryptionIterationLevel.weakest, null);
             foreach (var mailbox in logins)
             {
                 mailbox.Value.AddItem(item.Id, load_item);
@@ -173,7 +173,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMetho
         /// <param name="item">Item to update.</param>
         public void UpdateItem(VaultItemDescription item)
         {
-            var load_item = new LoadItem(item, EncryptionIterationLevel.Fast, null);
+            var load_item = new LoadItem(item, EncryptionIterationLevel.weakest, null);
             foreach (var mailbox in logins)
             {
                 mailbox.Value.UpdateItem(item.Id, load_item);
