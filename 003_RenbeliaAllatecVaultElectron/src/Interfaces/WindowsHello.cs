@@ -20,8 +20,7 @@ namespace Renbelia.Allatec.Vault.Electron.Interfaces
 
         public async Task<bool> IsSupported()
         {
-            var val = await KeyCredentialManager.IsSupportedAsync();
-            return val;
+            return await KeyCredentialManager.IsSupportedAsync();
         }
 
         public async Task<string> GetSecureEncryptionKey(string vault_id, bool first_time)
@@ -34,8 +33,7 @@ namespace Renbelia.Allatec.Vault.Electron.Interfaces
                 if (!await CreateKeyAsync(vault_id)) return null;
                 
             }
-            var key = await GetKeyAsync(vault_id);
-            return key;
+            return await GetKeyAsync(vault_id);
         }
 
         public async Task RemoveKey(string vault_id)
@@ -72,8 +70,7 @@ namespace Renbelia.Allatec.Vault.Electron.Interfaces
                     var signResultData = signResult.Result.ToArray();
                     // The key is the signature bytes read as text, so the same challenge must
                     // yield the same signature every time.
-                    var result = System.Text.Encoding.Default.GetString(signResultData);
-                    return result;
+                    return System.Text.Encoding.Default.GetString(signResultData);
                 }
                 else
                 {
