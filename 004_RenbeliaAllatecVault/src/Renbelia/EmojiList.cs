@@ -20,12 +20,12 @@ public static class EmojiList
 
 public class EmojiTabCollection : IEnumerable<Emoji>
 {
-  public string Representitive { get; }
+  public string Representative { get; }
   private readonly List<Emoji> emoji;
 
-  public EmojiTabCollection(string representitive, string emoji_list)
+  public EmojiTabCollection(string representative, string emoji_list)
   {
-    Representitive = representitive;
+    Representative = representative;
     emoji = emoji_list.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(x => new Emoji(x)).ToList();
   }
 

@@ -32,7 +32,7 @@ public static class StringExtensions
   /// Changes only the first character and leaves the rest in its case. Empty input comes back
   /// unchanged.
   /// </summary>
-  public static string UpercaseFirstLetter(this string s)
+  public static string UppercaseFirstLetter(this string s)
   {
     if (s.Length == 0)
       return s;

@@ -305,13 +305,13 @@ public partial class VaultBrowser
         {
             // paste
 
-            var catagory = Vault.GetFolderCategory(Folder);
+            var category = Vault.GetFolderCategory(Folder);
 
             // Folders take precedence: when the clipboard holds folders, items in it are not
             // offered for paste.
             if (vc.ContainsFolders)
             {
-                var targets = vc.GetPasteFolderTargets(Vault.FileSystem, Folder, catagory);
+                var targets = vc.GetPasteFolderTargets(Vault.FileSystem, Folder, category);
 
                 if (targets.Any())
                     items.Add(new ContextMenuItem()
@@ -339,7 +339,7 @@ public partial class VaultBrowser
             }
             else
             {
-                var targets = vc.GetPasteItemTargets(Vault.FileSystem, Folder, catagory);
+                var targets = vc.GetPasteItemTargets(Vault.FileSystem, Folder, category);
 
                 if (targets.Any())
                     items.Add(new ContextMenuItem()

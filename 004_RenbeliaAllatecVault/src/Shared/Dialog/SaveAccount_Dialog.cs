@@ -98,7 +98,7 @@ public class SaveAccount_Dialog : ComponentBase
             }
 
             content.OpenComponent<TextEntryPlus<string>>(16);
-            content.AddAttribute(17, "EmojiAsAdormnent", true);
+            content.AddAttribute(17, "EmojiAsAdornment", true);
             // An item name is mandatory only in keychain mode, matching the name check in Submit.
             content.AddAttribute(18, "HelperText", !KeychainMode ? "Optional" : "Required");
             content.AddAttribute(19, "Label", "Item Name");
@@ -110,7 +110,7 @@ public class SaveAccount_Dialog : ComponentBase
             if (!KeychainMode)
             {
                 content.OpenComponent<TextEntryPlus<string>>(23);
-                content.AddAttribute(24, "EmojiAsAdormnent", true);
+                content.AddAttribute(24, "EmojiAsAdornment", true);
                 content.AddAttribute(25, "HelperText", "Optional");
                 content.AddAttribute(26, "Label", "Enter a Password (Recommended)");
                 content.AddAttribute(27, "Disabled", disabled);
@@ -120,7 +120,7 @@ public class SaveAccount_Dialog : ComponentBase
                 content.CloseComponent();
 
                 content.OpenComponent<TextEntryPlus<string>>(32);
-                content.AddAttribute(33, "EmojiAsAdormnent", true);
+                content.AddAttribute(33, "EmojiAsAdornment", true);
                 content.AddAttribute(34, "HelperText", "Re-Enter");
                 content.AddAttribute(35, "Label", "Confirm Password");
                 content.AddAttribute(36, "Disabled", disabled);
@@ -138,7 +138,7 @@ public class SaveAccount_Dialog : ComponentBase
                 content.CloseComponent();
 
                 content.OpenComponent<TextEntryPlus<string>>(49);
-                content.AddAttribute(50, "EmojiAsAdormnent", true);
+                content.AddAttribute(50, "EmojiAsAdornment", true);
                 content.AddAttribute(51, "HelperText", "Optional");
                 content.AddAttribute(52, "Label", "Password Hint");
                 content.AddAttribute(53, "Disabled", disabled);
@@ -150,7 +150,7 @@ public class SaveAccount_Dialog : ComponentBase
             else if (NewAccount is NewKeyChainKeyArgs)
             {
                 content.OpenComponent<TextEntryPlus<string>>(57);
-                content.AddAttribute(58, "EmojiAsAdormnent", true);
+                content.AddAttribute(58, "EmojiAsAdornment", true);
                 content.AddAttribute(59, "HelperText", "Required");
                 content.AddAttribute(60, "Label", "Keychain Password");
                 content.AddAttribute(61, "Disabled", disabled);
@@ -160,7 +160,7 @@ public class SaveAccount_Dialog : ComponentBase
             }
 
             content.OpenComponent<TextEntryPlus<string>>(64);
-            content.AddAttribute(65, "EmojiAsAdormnent", true);
+            content.AddAttribute(65, "EmojiAsAdornment", true);
             content.AddAttribute(66, "HelperText", "Optional");
             content.AddAttribute(67, "Label", "Description");
             content.AddAttribute(68, "Lines", 3);

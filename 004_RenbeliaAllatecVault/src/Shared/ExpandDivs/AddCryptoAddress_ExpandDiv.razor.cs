@@ -30,7 +30,7 @@ public class AddCryptoAddress_ExpandDiv : ComponentBase {
 	private MudCarousel<object>? outer_carousel;
 	private MudCarousel<object>? inner_carousel;
 	private CryptoSeedEntrySlide? seed_entry;
-	private MnemonicEntrySlide? mnenomic_entry;
+	private MnemonicEntrySlide? mnemonic_entry;
 
 	[Parameter]
 	public EventCallback OnItemAdd { get; set; }
@@ -127,7 +127,7 @@ public class AddCryptoAddress_ExpandDiv : ComponentBase {
 							inner.AddAttribute(66, "ChildContent", (RenderFragment)(mnemonic => {
 								mnemonic.OpenComponent<MnemonicEntrySlide>(67);
 								mnemonic.AddAttribute(68, "OnSubmit", EventCallback.Factory.Create(this, ItemAdd));
-								mnemonic.AddComponentReferenceCapture(69, value => mnenomic_entry = (MnemonicEntrySlide)value);
+								mnemonic.AddComponentReferenceCapture(69, value => mnemonic_entry = (MnemonicEntrySlide)value);
 								mnemonic.CloseComponent();
 							}));
 							inner.CloseComponent();
@@ -188,7 +188,7 @@ public class AddCryptoAddress_ExpandDiv : ComponentBase {
 		// Clearing both entry slides here means a cancelled or finished entry never reappears on
 		// the next Open.
 		seed_entry?.Reset();
-		mnenomic_entry?.Reset();
+		mnemonic_entry?.Reset();
 		await div!.Close();
 	}
 }

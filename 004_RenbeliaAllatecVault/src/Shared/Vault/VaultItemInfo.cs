@@ -472,13 +472,13 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                 ret = storage.GetBytesReadable();
             }
 
-            if (vid.HasFlag(VaultItemDataFlags.ShowAsMnemonic(VaultItemDataFlags.MnenomicFormat.bip_39_FLAG)))
+            if (vid.HasFlag(VaultItemDataFlags.ShowAsMnemonic(VaultItemDataFlags.MnemonicFormat.bip_39_FLAG)))
             {
                 // The mnemonic flag's second entry names the format. Enum.Parse throws on an
                 // unknown name, and only bip_39_FLAG is converted.
-                if (Enum.Parse<VaultItemDataFlags.MnenomicFormat>(
-                        vid.GetFlag(VaultItemDataFlags.ShowAsMnemonic(VaultItemDataFlags.MnenomicFormat.bip_39_FLAG))![1])
-                    == VaultItemDataFlags.MnenomicFormat.bip_39_FLAG)
+                if (Enum.Parse<VaultItemDataFlags.MnemonicFormat>(
+                        vid.GetFlag(VaultItemDataFlags.ShowAsMnemonic(VaultItemDataFlags.MnemonicFormat.bip_39_FLAG))![1])
+                    == VaultItemDataFlags.MnemonicFormat.bip_39_FLAG)
                 {
                     BIP39 bip39 = new BIP39();
                     // EntropyToMnemonic treats the text as entropy, so the stored value must be in

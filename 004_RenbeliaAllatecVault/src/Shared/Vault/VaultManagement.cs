@@ -46,7 +46,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
         /// Cleared while an OS key request runs, so the keychain and Windows Hello unlock buttons
         /// cannot start a second unlock.
         /// </summary>
-        bool wht_enabled = true;
+        bool windows_hello_toggle_enabled = true;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -170,7 +170,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                         {
                             content.OpenComponent<MudButton>(69);
                             content.AddAttribute(70, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, UnlockWithKeychain));
-                            content.AddAttribute(71, "Disabled", !wht_enabled || disable_busy);
+                            content.AddAttribute(71, "Disabled", !windows_hello_toggle_enabled || disable_busy);
                             content.AddAttribute(72, "Color", Color.Primary);
                             content.AddAttribute(73, "ChildContent", (RenderFragment)(text => text.AddContent(74, "Unlock With Keychain")));
                             content.CloseComponent();
@@ -181,7 +181,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                         {
                             content.OpenComponent<MudButton>(75);
                             content.AddAttribute(76, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, UnlockWithWindowsHello));
-                            content.AddAttribute(77, "Disabled", !wht_enabled || disable_busy);
+                            content.AddAttribute(77, "Disabled", !windows_hello_toggle_enabled || disable_busy);
                             content.AddAttribute(78, "Color", Color.Primary);
                             content.AddAttribute(79, "ChildContent", (RenderFragment)(text => text.AddContent(80, "Unlock With Windows Hello")));
                             content.CloseComponent();
@@ -327,7 +327,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
         /// Adds or removes the os_key login method so that it matches the requested value, then
         /// saves all state either way.
         /// </summary>
-        private async Task ToggleWH(bool value)
+        private async Task ToggleWindowsHello(bool value)
         {
             var vault = app_data.State.Vaults.Active;
             // A request matching the current state does nothing, so re-rendering the switch never
@@ -335,7 +335,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
             if (value == vault.HasLoginMethod(LoginMethodsState.LoginMethodType.os_key)) return;
             if (value)
             {
-                wht_enabled = false;
+                windows_hello_toggle_enabled = false;
                 await  InvokeAsync(StateHasChanged);
                 // Enabling passes true for the second argument, while unlocking passes false.
                 var secret = await windows_hello.GetSecureEncryptionKey(vault.Id, true);
@@ -346,19 +346,19 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                     vault.AddLoginMethod(LoginMethodsState.LoginMethodType.os_key,secret);
                 }
                 app_data.State.SaveAll();
-                wht_enabled = true;
+                windows_hello_toggle_enabled = true;
                 await  InvokeAsync(StateHasChanged);
             }
             else
             {
-                wht_enabled = false;
+                windows_hello_toggle_enabled = false;
                 await  InvokeAsync(StateHasChanged);
                 // The OS-side key is removed before the login method, and both happen before the
                 // save.
                 await windows_hello.RemoveKey(vault.Id);
                 vault.RemoveLoginMethod(LoginMethodsState.LoginMethodType.os_key);
                 app_data.State.SaveAll();
-                wht_enabled = true;
+                windows_hello_toggle_enabled = true;
                 await  InvokeAsync(StateHasChanged);
             }
         }
@@ -388,16 +388,16 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
             set
             {
                 // The setter cannot await, so the toggle is queued on the renderer's dispatcher.
-                // The switch updates when ToggleWH re-renders, or with a message when it fails.
+                // The switch updates when ToggleWindowsHello re-renders, or with a message when it fails.
                 InvokeAsync(async () =>
                 {
                     try
                     {
-                        await ToggleWH(value);
+                        await ToggleWindowsHello(value);
                     }
                     catch (Exception e)
                     {
-                        wht_enabled = true;
+                        windows_hello_toggle_enabled = true;
                         snack_bar.Add("Failed to change the Windows Hello unlock: " + e.Message, Severity.Error);
                         StateHasChanged();
                     }

@@ -99,7 +99,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                 }
         }
 
-        #region Compontent Parameters
+        #region Component Parameters
         [Parameter, EditorRequired]
         public KeyValuePair<string, VaultItemData> context { get; set; }
 

@@ -71,7 +71,7 @@ public class VaultItemData : ICloneable
 
 public static class VaultItemDataFlags
 {
-    public enum MnenomicFormat
+    public enum MnemonicFormat
     {
         bip_39_FLAG,
     }
@@ -93,7 +93,7 @@ public static class VaultItemDataFlags
         => new string[] { "UseToolTip_FLAG",
             text
             };
-    public static string[] ShowAsMnemonic(MnenomicFormat format = MnenomicFormat.bip_39_FLAG)
+    public static string[] ShowAsMnemonic(MnemonicFormat format = MnemonicFormat.bip_39_FLAG)
     => new string[] { "ShowAsMnemonic_FLAG",
             format.ToString()
     };

@@ -9,11 +9,11 @@ public partial class TextEntryPlus<T>
     [Inject] MudTheme Theme { get; set; }
 
 
-    [Parameter]public bool EmojiAsAdormnent { get; set; }
+    [Parameter]public bool EmojiAsAdornment { get; set; }
     bool emoji_menu_open = false;
     protected override void OnInitialized()
     {
-        if(EmojiAsAdormnent)
+        if(EmojiAsAdornment)
         {
             Adornment = Adornment.End;
             AdornmentIcon = Icons.Material.Outlined.EmojiEmotions;
