@@ -13,9 +13,8 @@ namespace Renbelia.Allatec.Vault.Shared
     /// </summary>
     public class _Imports : ComponentBase
     {
-        protected override void BuildRenderTree(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
         {
         }
-#pragma warning restore 1998
     }
 }

@@ -1,4 +1,6 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 using Renbelia.Allatec.Vault.Services;
 using Renbelia.Allatec.Vault.Utility;
 using MudBlazor;
@@ -25,151 +27,108 @@ public class KeychainManagement : ComponentBase
     /// </summary>
     private bool disable_busy = false;
     
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-__builder.OpenComponent<MudBlazor.MudCard>(0);
-__builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-__builder2.OpenComponent<MudBlazor.MudCardHeader>(2);
-__builder2.AddAttribute(3, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-__builder3.OpenComponent<MudBlazor.MudText>(4);
-__builder3.AddAttribute(5, "Typo", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(MudBlazor.Typo.h5));
-__builder3.AddAttribute(6, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
-__builder4.AddContent(7, "Keychain Management");
-}
-));
-__builder3.CloseComponent();
-}
-));
-__builder2.CloseComponent();
-__builder2.AddMarkupContent(8, "\r\n    ");
-__builder2.OpenComponent<MudBlazor.MudCardContent>(9);
-__builder2.AddAttribute(10, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-__builder3.OpenComponent<TextEntryPlus<string>>(11);
-__builder3.AddAttribute(12, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
-                   disable_busy
-));
-__builder3.AddAttribute(13, "Label", "Enter Current Keychain Password");
-// Enter in any of the three fields submits the same way as the Set Password button, so these
-// checks still run first.
-__builder3.AddAttribute(14, "OnKeyDown", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.KeyboardEventArgs>(this, (e) =>
-                                               global::Renbelia.Allatec.Vault.Utility.EventHelper.InvokeIfEnter(e, () => { InvokeAsync(SetPassword); })
-)));
-__builder3.AddAttribute(15, "Text", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
-                          current_password
-));
-__builder3.AddAttribute(16, "TextChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => current_password = __value, 
-                                                                       current_password
-))));
-__builder3.CloseComponent();
-__builder3.AddMarkupContent(17, "\r\n        ");
-__builder3.OpenComponent<TextEntryPlus<string>>(18);
-__builder3.AddAttribute(19, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
-                   disable_busy
-));
-__builder3.AddAttribute(20, "Label", "Enter New Keychain Password");
-__builder3.AddAttribute(21, "OnKeyDown", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.KeyboardEventArgs>(this, (e) =>
-                                               global::Renbelia.Allatec.Vault.Utility.EventHelper.InvokeIfEnter(e, () => { InvokeAsync(SetPassword); })
-)));
-__builder3.AddAttribute(22, "Text", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
-                          new_password_1
-));
-__builder3.AddAttribute(23, "TextChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => new_password_1 = __value, 
-                                                                       new_password_1
-))));
-__builder3.CloseComponent();
-__builder3.AddMarkupContent(24, "\r\n        ");
-__builder3.OpenComponent<TextEntryPlus<string>>(25);
-__builder3.AddAttribute(26, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
-                   disable_busy
-));
-__builder3.AddAttribute(27, "Label", "Re-enter New Keychain Password");
-__builder3.AddAttribute(28, "OnKeyDown", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.KeyboardEventArgs>(this, (e) =>
-                                               global::Renbelia.Allatec.Vault.Utility.EventHelper.InvokeIfEnter(e, () => { InvokeAsync(SetPassword); })
-)));
-__builder3.AddAttribute(29, "Text", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
-                          new_password_2
-));
-__builder3.AddAttribute(30, "TextChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => new_password_2 = __value, 
-                                                                       new_password_2
-))));
-__builder3.CloseComponent();
-__builder3.AddMarkupContent(31, "\r\n        ");
-__builder3.OpenComponent<MudBlazor.MudButton>(32);
-__builder3.AddAttribute(33, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
-             disable_busy
-));
-__builder3.AddAttribute(34, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(MudBlazor.Color.Primary));
-__builder3.AddAttribute(35, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, 
-                                                         GeneratePassword
-)));
-__builder3.AddAttribute(36, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
-                                                                                 __builder4.AddContent(37, "Generate Password");
-}
-));
-__builder3.CloseComponent();
-__builder3.AddMarkupContent(38, "\r\n        ");
-__builder3.OpenComponent<MudBlazor.MudStack>(39);
-__builder3.AddAttribute(40, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
-__builder4.OpenComponent<MudBlazor.MudText>(41);
-__builder4.AddAttribute(42, "Typo", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(MudBlazor.Typo.button));
-__builder4.AddAttribute(43, "Style", "display: flex; gap: 5px; align-items: center;");
-__builder4.AddAttribute(44, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
-__builder5.OpenComponent<MudBlazor.MudIcon>(45);
-__builder5.AddAttribute(46, "Icon", "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M12 2C6.48 2 2 6.48 2 12s4.48 10 10 10 10-4.48 10-10S17.52 2 12 2zm0 18c-4.41 0-8-3.59-8-8s3.59-8 8-8 8 3.59 8 8-3.59 8-8 8zm4.59-12.42L10 14.17l-2.59-2.58L6 13l4 4 8-8z\"/>");
-// Re-evaluated on every render, so the match indicator follows each keystroke through the
-// TextChanged callbacks.
-__builder5.AddAttribute(47, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(PasswordsMatch ? MudBlazor.Color.Success : MudBlazor.Color.Dark));
-__builder5.CloseComponent();
-                                                                                                                                  __builder5.AddContent(48, "Passwords must match");
-}
-));
-__builder4.CloseComponent();
-__builder4.AddMarkupContent(49, "\r\n            ");
-__builder4.OpenComponent<MudBlazor.MudText>(50);
-__builder4.AddAttribute(51, "Typo", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(MudBlazor.Typo.button));
-__builder4.AddAttribute(52, "Style", "display: flex; gap: 5px; align-items: center;");
-__builder4.AddAttribute(53, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
-__builder5.OpenComponent<MudBlazor.MudIcon>(54);
-__builder5.AddAttribute(55, "Icon", "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M12 2C6.48 2 2 6.48 2 12s4.48 10 10 10 10-4.48 10-10S17.52 2 12 2zm0 18c-4.41 0-8-3.59-8-8s3.59-8 8-8 8 3.59 8 8-3.59 8-8 8zm4.59-12.42L10 14.17l-2.59-2.58L6 13l4 4 8-8z\"/>");
-// Only the first entry is measured here. PasswordIsAcceptable also requires a match, so checking
-// the first entry is enough.
-__builder5.AddAttribute(56, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(new_password_1.Length >= 15 ? MudBlazor.Color.Success : MudBlazor.Color.Dark));
-__builder5.CloseComponent();
-                                                                                                                                      __builder5.AddContent(57, 
-                                               new_password_1.Length
-                                    );
-__builder5.AddContent(58, "/15 characters");
-}
-));
-__builder4.CloseComponent();
-}
-));
-__builder3.CloseComponent();
-}
-));
-__builder2.CloseComponent();
-__builder2.AddMarkupContent(59, "\r\n    ");
-__builder2.OpenComponent<MudBlazor.MudCardActions>(60);
-__builder2.AddAttribute(61, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-__builder3.OpenComponent<MudBlazor.MudButton>(62);
-__builder3.AddAttribute(63, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
-                 disable_busy
-));
-__builder3.AddAttribute(64, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(MudBlazor.Color.Primary));
-__builder3.AddAttribute(65, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, 
-                                                           SetPassword
-)));
-__builder3.AddAttribute(66, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
-                                                                   __builder4.AddContent(67, "Set Password");
-}
-));
-__builder3.CloseComponent();
-}
-));
-__builder2.CloseComponent();
-}
-));
-__builder.CloseComponent();
+        builder.OpenComponent<MudCard>(0);
+        builder.AddAttribute(1, "ChildContent", (RenderFragment)(card =>
+        {
+            card.OpenComponent<MudCardHeader>(2);
+            card.AddAttribute(3, "ChildContent", (RenderFragment)(header =>
+            {
+                header.OpenComponent<MudText>(4);
+                header.AddAttribute(5, "Typo", Typo.h5);
+                header.AddAttribute(6, "ChildContent", (RenderFragment)(text => text.AddContent(7, "Keychain Management")));
+                header.CloseComponent();
+            }));
+            card.CloseComponent();
+            card.AddMarkupContent(8, "\r\n    ");
+            card.OpenComponent<MudCardContent>(9);
+            card.AddAttribute(10, "ChildContent", (RenderFragment)(content =>
+            {
+                content.OpenComponent<TextEntryPlus<string>>(11);
+                content.AddAttribute(12, "Disabled", disable_busy);
+                content.AddAttribute(13, "Label", "Enter Current Keychain Password");
+                // Enter in any of the three fields submits the same way as the Set Password
+                // button, so these checks still run first.
+                content.AddAttribute(14, "OnKeyDown", EventCallback.Factory.Create<KeyboardEventArgs>(this, e => EventHelper.InvokeIfEnter(e, () => { InvokeAsync(SetPassword); })));
+                content.AddAttribute(15, "Text", current_password);
+                content.AddAttribute(16, "TextChanged", EventCallback.Factory.Create<string>(this, value => current_password = value));
+                content.CloseComponent();
+                content.AddMarkupContent(17, "\r\n        ");
+                content.OpenComponent<TextEntryPlus<string>>(18);
+                content.AddAttribute(19, "Disabled", disable_busy);
+                content.AddAttribute(20, "Label", "Enter New Keychain Password");
+                content.AddAttribute(21, "OnKeyDown", EventCallback.Factory.Create<KeyboardEventArgs>(this, e => EventHelper.InvokeIfEnter(e, () => { InvokeAsync(SetPassword); })));
+                content.AddAttribute(22, "Text", new_password_1);
+                content.AddAttribute(23, "TextChanged", EventCallback.Factory.Create<string>(this, value => new_password_1 = value));
+                content.CloseComponent();
+                content.AddMarkupContent(24, "\r\n        ");
+                content.OpenComponent<TextEntryPlus<string>>(25);
+                content.AddAttribute(26, "Disabled", disable_busy);
+                content.AddAttribute(27, "Label", "Re-enter New Keychain Password");
+                content.AddAttribute(28, "OnKeyDown", EventCallback.Factory.Create<KeyboardEventArgs>(this, e => EventHelper.InvokeIfEnter(e, () => { InvokeAsync(SetPassword); })));
+                content.AddAttribute(29, "Text", new_password_2);
+                content.AddAttribute(30, "TextChanged", EventCallback.Factory.Create<string>(this, value => new_password_2 = value));
+                content.CloseComponent();
+                content.AddMarkupContent(31, "\r\n        ");
+                content.OpenComponent<MudButton>(32);
+                content.AddAttribute(33, "Disabled", disable_busy);
+                content.AddAttribute(34, "Color", Color.Primary);
+                content.AddAttribute(35, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, GeneratePassword));
+                content.AddAttribute(36, "ChildContent", (RenderFragment)(text => text.AddContent(37, "Generate Password")));
+                content.CloseComponent();
+                content.AddMarkupContent(38, "\r\n        ");
+                content.OpenComponent<MudStack>(39);
+                content.AddAttribute(40, "ChildContent", (RenderFragment)(stack =>
+                {
+                    stack.OpenComponent<MudText>(41);
+                    stack.AddAttribute(42, "Typo", Typo.button);
+                    stack.AddAttribute(43, "Style", "display: flex; gap: 5px; align-items: center;");
+                    stack.AddAttribute(44, "ChildContent", (RenderFragment)(text =>
+                    {
+                        text.OpenComponent<MudIcon>(45);
+                        text.AddAttribute(46, "Icon", "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M12 2C6.48 2 2 6.48 2 12s4.48 10 10 10 10-4.48 10-10S17.52 2 12 2zm0 18c-4.41 0-8-3.59-8-8s3.59-8 8-8 8 3.59 8 8-3.59 8-8 8zm4.59-12.42L10 14.17l-2.59-2.58L6 13l4 4 8-8z\"/>");
+                        // Re-evaluated on every render, so the match indicator follows each
+                        // keystroke through the TextChanged callbacks.
+                        text.AddAttribute(47, "Color", PasswordsMatch ? Color.Success : Color.Dark);
+                        text.CloseComponent();
+                        text.AddContent(48, "Passwords must match");
+                    }));
+                    stack.CloseComponent();
+                    stack.AddMarkupContent(49, "\r\n            ");
+                    stack.OpenComponent<MudText>(50);
+                    stack.AddAttribute(51, "Typo", Typo.button);
+                    stack.AddAttribute(52, "Style", "display: flex; gap: 5px; align-items: center;");
+                    stack.AddAttribute(53, "ChildContent", (RenderFragment)(text =>
+                    {
+                        text.OpenComponent<MudIcon>(54);
+                        text.AddAttribute(55, "Icon", "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M12 2C6.48 2 2 6.48 2 12s4.48 10 10 10 10-4.48 10-10S17.52 2 12 2zm0 18c-4.41 0-8-3.59-8-8s3.59-8 8-8 8 3.59 8 8-3.59 8-8 8zm4.59-12.42L10 14.17l-2.59-2.58L6 13l4 4 8-8z\"/>");
+                        // Only the first entry is measured here. PasswordIsAcceptable also
+                        // requires a match, so checking the first entry is enough.
+                        text.AddAttribute(56, "Color", new_password_1.Length >= 15 ? Color.Success : Color.Dark);
+                        text.CloseComponent();
+                        text.AddContent(57, new_password_1.Length);
+                        text.AddContent(58, "/15 characters");
+                    }));
+                    stack.CloseComponent();
+                }));
+                content.CloseComponent();
+            }));
+            card.CloseComponent();
+            card.AddMarkupContent(59, "\r\n    ");
+            card.OpenComponent<MudCardActions>(60);
+            card.AddAttribute(61, "ChildContent", (RenderFragment)(actions =>
+            {
+                actions.OpenComponent<MudButton>(62);
+                actions.AddAttribute(63, "Disabled", disable_busy);
+                actions.AddAttribute(64, "Color", Color.Primary);
+                actions.AddAttribute(65, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SetPassword));
+                actions.AddAttribute(66, "ChildContent", (RenderFragment)(text => text.AddContent(67, "Set Password")));
+                actions.CloseComponent();
+            }));
+            card.CloseComponent();
+        }));
+        builder.CloseComponent();
     }
 
 

@@ -1,6 +1,7 @@
 using Renbelia.Allatec.Vault.Services;
 using Renbelia.Allatec.Vault.Shared.Data.Static;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using System;
@@ -22,16 +23,16 @@ namespace Renbelia.Allatec.Vault.Shared.Settings
         [Parameter]
         public EventCallback OnToggle { get; set; } = default!;
 
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<global::MudBlazor.MudSwitch<global::System.Boolean>>(0);
-            __builder.AddAttribute(1, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Color>((global::MudBlazor.Color)(global::MudBlazor.Color.Primary)));
-            __builder.AddAttribute(2, "UnCheckedColor", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Color>((global::MudBlazor.Color)(global::MudBlazor.Color.Dark)));
-            __builder.AddAttribute(3, "Label", "Enable Logging");
-            __builder.AddAttribute(4, "Style", Style);
-            __builder.AddAttribute(5, "Value", logging_toggle);
-            __builder.AddAttribute(6, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.Boolean>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => logging_toggle = __value, logging_toggle)));
-            __builder.CloseComponent();
+            builder.OpenComponent<MudSwitch<bool>>(0);
+            builder.AddAttribute(1, "Color", Color.Primary);
+            builder.AddAttribute(2, "UnCheckedColor", Color.Dark);
+            builder.AddAttribute(3, "Label", "Enable Logging");
+            builder.AddAttribute(4, "Style", Style);
+            builder.AddAttribute(5, "Value", logging_toggle);
+            builder.AddAttribute(6, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => logging_toggle = value));
+            builder.CloseComponent();
         }
         private bool logging_toggle {
             get {

@@ -1,5 +1,6 @@
 using Renbelia.Allatec.Vault.Services;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using System;
@@ -30,20 +31,17 @@ namespace Renbelia.Allatec.Vault.Shared.Settings
             }
         }
 
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<global::MudBlazor.MudSwitch<global::System.Boolean>>(0);
-            __builder.AddAttribute(1, "Color", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Color>((global::MudBlazor.Color)(global::MudBlazor.Color.Primary)));
-            __builder.AddAttribute(2, "UnCheckedColor", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::MudBlazor.Color>((global::MudBlazor.Color)(global::MudBlazor.Color.Dark)));
-            __builder.AddAttribute(3, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Boolean>(Checked));
-            __builder.AddAttribute(4, "ValueChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::System.Boolean>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.Boolean>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Checked = __value, Checked))));
+            builder.OpenComponent<MudSwitch<bool>>(0);
+            builder.AddAttribute(1, "Color", Color.Primary);
+            builder.AddAttribute(2, "UnCheckedColor", Color.Dark);
+            builder.AddAttribute(3, "Value", Checked);
+            builder.AddAttribute(4, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => Checked = value));
             // The label is passed as ChildContent rather than through the Label parameter that the
             // logging switch uses.
-            __builder.AddAttribute(5, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-                __builder2.AddContent(6, "Allow External Connections");
-            }
-            ));
-            __builder.CloseComponent();
+            builder.AddAttribute(5, "ChildContent", (RenderFragment)(label => label.AddContent(6, "Allow External Connections")));
+            builder.CloseComponent();
         }
     }
 }

@@ -18,36 +18,36 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
         /// The sequence numbers passed to the builder must stay fixed per call site, because Blazor
         /// diffs renders by them. Renumbering one branch without the others can mismatch frames.
         /// </summary>
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             if (!context.Value.HasFlag(VaultItemDataFlags.ShowAsMonKey))
             {
-                __builder.OpenComponent<MudTooltip>(0);
+                builder.OpenComponent<MudTooltip>(0);
                 // The tooltip text is element 1 of the ShowToolTip flag's payload. Without that
                 // flag an empty string is passed, so a tooltip is still rendered but shows
                 // nothing.
-                __builder.AddAttribute(1, "Text", context.Value.HasFlag(VaultItemDataFlags.ShowToolTip())
-                    ? (string)context.Value.GetFlag(VaultItemDataFlags.ShowToolTip())[1]
+                builder.AddAttribute(1, "Text", context.Value.HasFlag(VaultItemDataFlags.ShowToolTip())
+                    ? context.Value.GetFlag(VaultItemDataFlags.ShowToolTip())[1]
                     : "");
-                __builder.AddAttribute(2, "ChildContent", (RenderFragment)(__builder2 =>
+                builder.AddAttribute(2, "ChildContent", (RenderFragment)(tooltip =>
                 {
-                    __builder2.OpenComponent<MudStack>(3);
-                    __builder2.AddAttribute(4, "Row", true);
-                    __builder2.AddAttribute(5, "AlignItems", AlignItems.Center);
-                    __builder2.AddAttribute(6, "Spacing", 1);
-                    __builder2.AddAttribute(7, "ChildContent", (RenderFragment)(__builder3 =>
+                    tooltip.OpenComponent<MudStack>(3);
+                    tooltip.AddAttribute(4, "Row", true);
+                    tooltip.AddAttribute(5, "AlignItems", AlignItems.Center);
+                    tooltip.AddAttribute(6, "Spacing", 1);
+                    tooltip.AddAttribute(7, "ChildContent", (RenderFragment)(stack =>
                     {
-                        __builder3.OpenComponent<MudText>(8);
-                                __builder3.AddAttribute(9, "Color", Color.Info);
-                                __builder3.AddAttribute(10, "ChildContent", (RenderFragment)(__builder4 =>
+                        stack.OpenComponent<MudText>(8);
+                        stack.AddAttribute(9, "Color", Color.Info);
+                        stack.AddAttribute(10, "ChildContent", (RenderFragment)(text =>
                         {
-                            __builder4.AddContent(11, context.Key);
+                            text.AddContent(11, context.Key);
                         }));
-                                __builder3.CloseComponent();
+                        stack.CloseComponent();
                     }));
-                    __builder2.CloseComponent();
+                    tooltip.CloseComponent();
                 }));
-                __builder.CloseComponent();
+                builder.CloseComponent();
             }
         }
 

@@ -17,27 +17,27 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
     /// </summary>
     public class VidImage : ComponentBase
     {
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             if (context.Value.HasFlag(VaultItemDataFlags.ShowAsMonKey))
             {
-                __builder.OpenComponent<MudTooltip>(0);
+                builder.OpenComponent<MudTooltip>(0);
                 // As in VidField, the tooltip text comes from element 1 of the ShowToolTip flag
                 // payload, falling back to an empty string when the flag is absent.
-                __builder.AddAttribute(1, "Text", context.Value.HasFlag(VaultItemDataFlags.ShowToolTip())
-                    ? (string)context.Value.GetFlag(VaultItemDataFlags.ShowToolTip())[1]
+                builder.AddAttribute(1, "Text", context.Value.HasFlag(VaultItemDataFlags.ShowToolTip())
+                    ? context.Value.GetFlag(VaultItemDataFlags.ShowToolTip())[1]
                     : "");
-                __builder.AddAttribute(2, "ChildContent", (RenderFragment)(__builder2 =>
+                builder.AddAttribute(2, "ChildContent", (RenderFragment)(tooltip =>
                 {
-                    __builder2.OpenComponent<MonKeyView>(3);
+                    tooltip.OpenComponent<MonKeyView>(3);
                     // The entry's Data is turned into the address with ToString(). A null Data
                     // throws here rather than rendering an empty avatar.
-                    __builder2.AddAttribute(4, "Address", context.Value.Data.ToString());
+                    tooltip.AddAttribute(4, "Address", context.Value.Data.ToString());
                     // The fixed 158px square keeps the avatar from stretching with its container.
-                    __builder2.AddAttribute(5, "Style", "width: 158px; height: 158px;");
-                    __builder2.CloseComponent();
+                    tooltip.AddAttribute(5, "Style", "width: 158px; height: 158px;");
+                    tooltip.CloseComponent();
                 }));
-                __builder.CloseComponent();
+                builder.CloseComponent();
             }
         }
 

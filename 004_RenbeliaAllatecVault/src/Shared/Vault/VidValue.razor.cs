@@ -21,80 +21,80 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
     /// </summary>
     public class VidValue : ComponentBase
     {
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
                 if (!context.Value.HasFlag(VaultItemDataFlags.ShowAsMonKey))
                 {
                     if (context.Value.HasFlag(VaultItemDataFlags.ShowAsMudText))
                     {
-                        __builder.OpenComponent<MudBlazor.MudText>(0);
-                        __builder.AddAttribute(1, "Style", context.Value.HasFlag(VaultItemDataFlags.UseCodeFont) ? "font-family: OverpassMono; display: inline-block;" : "display: inline-block;");
-                        __builder.AddAttribute(2, "ChildContent", (RenderFragment)(__builder2 => {
-                            __builder2.AddContent(3, GetDataText(context.Value, false)); 
+                        builder.OpenComponent<MudText>(0);
+                        builder.AddAttribute(1, "Style", context.Value.HasFlag(VaultItemDataFlags.UseCodeFont) ? "font-family: OverpassMono; display: inline-block;" : "display: inline-block;");
+                        builder.AddAttribute(2, "ChildContent", (RenderFragment)(text => {
+                            text.AddContent(3, GetDataText(context.Value, false)); 
                         }));
-                        __builder.CloseComponent();
+                        builder.CloseComponent();
                     }
                     else if (context.Value.HasFlag(VaultItemDataFlags.EditPreview))
                     {
-                        __builder.OpenComponent<VaultItemTitleSelect>(4);
+                        builder.OpenComponent<VaultItemTitleSelect>(4);
                         // This branch reads the sibling "Address" entry from Item and the type
                         // from Settings, not from context. Both must exist, and the type flag's
                         // element 1 must name a VaultItemType, or Enum.Parse throws during render.
-                        __builder.AddAttribute(5, "PublicId", (string)Item.Values["Address"].Data);
-                        __builder.AddAttribute(6, "Type", Enum.Parse<VaultItemType>(Settings.GetFlag(VaultItemDataFlags.VaultItemDataType(0))[1]));
-                        __builder.AddAttribute(7, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, PreviewChanged));
-                        __builder.CloseComponent();
+                        builder.AddAttribute(5, "PublicId", (string)Item.Values["Address"].Data);
+                        builder.AddAttribute(6, "Type", Enum.Parse<VaultItemType>(Settings.GetFlag(VaultItemDataFlags.VaultItemDataType(0))[1]));
+                        builder.AddAttribute(7, "ValueChanged", EventCallback.Factory.Create<string>(this, PreviewChanged));
+                        builder.CloseComponent();
                     }
                     else if (context.Value.HasFlag(VaultItemDataFlags.MultilineEditable(5)))
                     {
-                        __builder.OpenComponent<VaultNoteView>(8);
-                        __builder.AddAttribute(9, "Note", (string)Item.Values["Content"].Data);
-                        __builder.AddAttribute(10, "OnEditCommit", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, SetContent));
-                        __builder.CloseComponent();
+                        builder.OpenComponent<VaultNoteView>(8);
+                        builder.AddAttribute(9, "Note", (string)Item.Values["Content"].Data);
+                        builder.AddAttribute(10, "OnEditCommit", EventCallback.Factory.Create<string>(this, SetContent));
+                        builder.CloseComponent();
                     }
                     else if (context.Value.HasFlag(VaultItemDataFlags.FormatContactJSON))
                     {
-                        __builder.OpenComponent<VaultContactView>(11);
+                        builder.OpenComponent<VaultContactView>(11);
                         // Contact, login and questionnaire data are stored as JSON strings and
                         // deserialised on every render. Malformed or missing JSON throws, or
                         // passes null to the view.
-                        __builder.AddAttribute(12, "Contact", JsonConvert.DeserializeObject<NewContactArgs>((string)Item.Values["Contact"].Data));
-                        __builder.AddAttribute(13, "OnEditCommit", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<NewContactArgs>(this, SaveContact));
-                        __builder.CloseComponent();
+                        builder.AddAttribute(12, "Contact", JsonConvert.DeserializeObject<NewContactArgs>((string)Item.Values["Contact"].Data));
+                        builder.AddAttribute(13, "OnEditCommit", EventCallback.Factory.Create<NewContactArgs>(this, SaveContact));
+                        builder.CloseComponent();
                     }
                     else if (context.Value.HasFlag(VaultItemDataFlags.FormatLoginJSON))
                     {
-                        __builder.OpenComponent<VaultLoginView>(14);
-                        __builder.AddAttribute(15, "Login", JsonConvert.DeserializeObject<NewLoginArgs>((string)Item.Values["Login"].Data));
-                        __builder.AddAttribute(16, "OnEditCommit", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<NewLoginArgs>(this, SaveLogin));
-                        __builder.CloseComponent();
+                        builder.OpenComponent<VaultLoginView>(14);
+                        builder.AddAttribute(15, "Login", JsonConvert.DeserializeObject<NewLoginArgs>((string)Item.Values["Login"].Data));
+                        builder.AddAttribute(16, "OnEditCommit", EventCallback.Factory.Create<NewLoginArgs>(this, SaveLogin));
+                        builder.CloseComponent();
                     }
                     else if (context.Value.HasFlag(VaultItemDataFlags.FormatQuestionnaireJSON))
                     {
-                        __builder.OpenComponent<VaultQuestionnaireView>(17);
-                        __builder.AddAttribute(18, "Questionnaire", JsonConvert.DeserializeObject<NewQuestionnaireArgs>((string)Item.Values["Questions"].Data));
-                        __builder.AddAttribute(19, "OnEditCommit", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<NewQuestionnaireArgs>(this, SaveQuestionnaire));
-                        __builder.CloseComponent();
+                        builder.OpenComponent<VaultQuestionnaireView>(17);
+                        builder.AddAttribute(18, "Questionnaire", JsonConvert.DeserializeObject<NewQuestionnaireArgs>((string)Item.Values["Questions"].Data));
+                        builder.AddAttribute(19, "OnEditCommit", EventCallback.Factory.Create<NewQuestionnaireArgs>(this, SaveQuestionnaire));
+                        builder.CloseComponent();
                     }
                     else if (context.Value.HasFlag(VaultItemDataFlags.KeyValueEntryGroup))
                     {
                         // Key-value groups are stored as a JArray, not a string. This cast fails
                         // if Data was saved as text; SetValues always writes a JArray.
                         JArray values = (JArray)Item.Values["Values"].Data;
-                        __builder.OpenComponent<VaultFormView>(20);
-                        __builder.AddAttribute(21, "KeyValues", values.Values<string>().Select(x => x).ToList());
-                        __builder.AddAttribute(22, "OnEditCommit", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<List<string>>(this, SetValues));
-                        __builder.CloseComponent();
+                        builder.OpenComponent<VaultFormView>(20);
+                        builder.AddAttribute(21, "KeyValues", values.Values<string>().Select(x => x).ToList());
+                        builder.AddAttribute(22, "OnEditCommit", EventCallback.Factory.Create<List<string>>(this, SetValues));
+                        builder.CloseComponent();
                     }
                     else
                     {
-                        __builder.OpenComponent<MudBlazor.MudTextField<string>>(23);
-                            __builder.AddAttribute(24, "Style", context.Value.HasFlag(VaultItemDataFlags.UseCodeFont) ? "font-family: OverpassMono; display: inline-block;" : "display: inline-block;");
+                        builder.OpenComponent<MudTextField<string>>(23);
+                            builder.AddAttribute(24, "Style", context.Value.HasFlag(VaultItemDataFlags.UseCodeFont) ? "font-family: OverpassMono; display: inline-block;" : "display: inline-block;");
                             // The fallback is read-only. The false argument is forwarded to
                             // GetDataText the same way as in the MudText branch.
-                            __builder.AddAttribute(25, "Text", GetDataText(context.Value, false));
-                            __builder.AddAttribute(26, "ReadOnly", true);
-                        __builder.CloseComponent();
+                            builder.AddAttribute(25, "Text", GetDataText(context.Value, false));
+                            builder.AddAttribute(26, "ReadOnly", true);
+                        builder.CloseComponent();
                     }
                 }
         }
