@@ -123,7 +123,7 @@ namespace Renbelia.Allatec.Vault.Data.State.Recovery
     /// Returning null for concrete subclasses stops BaseConverter from being applied to them again,
     /// which would otherwise re-enter ReadJson without end.
     /// </summary>
-    internal class VaultItemRecoveryConverter : DefaultContractResolver
+    internal class VaultItemRecoveryContractResolver : DefaultContractResolver
     {
         protected override JsonConverter ResolveContractConverter(Type objectType)
         {
@@ -141,7 +141,7 @@ namespace Renbelia.Allatec.Vault.Data.State.Recovery
         /// </summary>
         static JsonSerializerSettings SpecifiedSubclassConversion = new()
         {
-            ContractResolver = new VaultItemRecoveryConverter()
+            ContractResolver = new VaultItemRecoveryContractResolver()
         };
 
         /// <summary>

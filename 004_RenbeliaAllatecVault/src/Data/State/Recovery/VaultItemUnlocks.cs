@@ -48,7 +48,7 @@ namespace Renbelia.Allatec.Vault.Data.State.Recovery
         /// Matches the exact runtime type only, so subclasses of T are not found. First throws when
         /// there is no match.
         /// </summary>
-        public T Get<T>() where T : VaultItemUnlock => (T)(object)unlocks.Where(x => x.GetType() == typeof(T)).First();
+        public T Get<T>() where T : VaultItemUnlock => (T)unlocks.Where(x => x.GetType() == typeof(T)).First();
 
         public VaultItemUnlocks Clone()
         {

@@ -244,7 +244,7 @@ internal class BaseConverter : JsonConverter
     /// Uses a resolver that hides this converter on concrete types, so deserializing a subclass
     /// does not recurse back into ReadJson.
     /// </summary>
-    private static JsonSerializerSettings SpecifiedSubclassConversion = new JsonSerializerSettings() { ContractResolver = new RegexSearchConverter() };
+    private static JsonSerializerSettings SpecifiedSubclassConversion = new JsonSerializerSettings() { ContractResolver = new RegexSearchContractResolver() };
     public override bool CanConvert(Type objectType)
     {
         return (objectType == typeof(IRegexSearch));
@@ -294,7 +294,7 @@ internal class BaseConverter : JsonConverter
     }
 }
 
-internal class RegexSearchConverter : DefaultContractResolver
+internal class RegexSearchContractResolver : DefaultContractResolver
 {
     protected override JsonConverter ResolveContractConverter(Type objectType)
     {

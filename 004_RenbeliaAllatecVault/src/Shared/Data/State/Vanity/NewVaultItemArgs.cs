@@ -166,7 +166,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity
         /// Returns no converter for concrete result types so BaseConverter is not re-entered while
         /// deserializing the subclass, which would recurse.
         /// </summary>
-        internal class VanityGenResultsConverter : Newtonsoft.Json.Serialization.DefaultContractResolver
+        internal class VanityGenResultsContractResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
         {
             protected override JsonConverter ResolveContractConverter(Type objectType)
             {
@@ -178,7 +178,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.Vanity
 
         internal class BaseConverter : JsonConverter
         {
-            private static JsonSerializerSettings SpecifiedSubclassConversion = new Newtonsoft.Json.JsonSerializerSettings() { ContractResolver = new VanityGenResultsConverter() };
+            private static JsonSerializerSettings SpecifiedSubclassConversion = new Newtonsoft.Json.JsonSerializerSettings() { ContractResolver = new VanityGenResultsContractResolver() };
 
             public override bool CanConvert(Type objectType)
             {
