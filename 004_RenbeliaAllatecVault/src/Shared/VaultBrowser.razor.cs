@@ -606,8 +606,7 @@ public partial class VaultBrowser
     {
         get
         {
-            var selected = is_item_selected.Where(x => x.Value);
-            return selected.Any();
+            return is_item_selected.Where(x => x.Value).Any();
         }
     }
 

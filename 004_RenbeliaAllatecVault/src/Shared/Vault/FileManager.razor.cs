@@ -104,7 +104,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                                 // Multiplies before dividing to keep integer precision:
                                 // 250,000,000 of 500,000,000 bytes read gives 50. A zero-size file
                                 // stays at 0 to avoid dividing by zero.
-                                progress = args.File.Size > 0 ? (int)((long)(100 * input_stream.Position) / args.File.Size) : 0;
+                                progress = args.File.Size > 0 ? (int)(100 * input_stream.Position / args.File.Size) : 0;
 
                                 // Cancel works by closing the input stream, which makes the
                                 // running Add throw. CancelFlag ensures the stream is closed only
@@ -208,7 +208,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                     var previous = progress;
                     // The stored plaintext size is the divisor, while Position counts encrypted
                     // bytes read.
-                    progress = size > 0 ? (int)((long)(100 * input_stream.Position) / size) : 0;
+                    progress = size > 0 ? (int)(100 * input_stream.Position / size) : 0;
 
                     if (cancel == true)
                     {

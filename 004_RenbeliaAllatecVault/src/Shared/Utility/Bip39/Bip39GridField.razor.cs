@@ -62,7 +62,7 @@ namespace Renbelia.Allatec.Vault.Shared.Utility.Bip39
                 stackBuilder.OpenElement(15, "div");
                 stackBuilder.AddAttribute(16, "style", "position: relative;");
                 stackBuilder.OpenComponent<MudTextField<string>>(17);
-                stackBuilder.AddAttribute(18, "Validation", (object)new Func<string, string>(Validate));
+                stackBuilder.AddAttribute(18, "Validation", new Func<string, string>(Validate));
                 stackBuilder.AddAttribute(19, "Style", "width: 100%;");
                 stackBuilder.AddAttribute(20, "Label", (Index + 1).ToString());
                 // Text updates are not suppressed, so text pushed into the data from elsewhere,

@@ -37,8 +37,7 @@ namespace Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMetho
             // The bytes must be the UTF8 JSON of a LoadItem, matching what SaveToBytes produces.
             var str = Encoding.UTF8.GetString(bytes);
             var item = Serializer.DeserializeObject<LoadItem>(str);
-            var value = item.Get<LoginMethodsState>();
-            return value;
+            return item.Get<LoginMethodsState>();
         }
         /// <summary>
         /// Serializes a login method state to a byte array.
