@@ -1,4 +1,5 @@
 using MudBlazor;
+using Renbelia.Allatec.Vault.Shared.Data.Static.Internal;
 
 namespace Renbelia;
 
@@ -103,28 +104,28 @@ public static class RenbeliaMudPalettes
       // set below.
       Palette p = new MudTheme().PaletteLight;
 
-      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
-      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
+      p.TextPrimary = RenbeliaCommonColors.VeryDarkGray;
+      p.TextSecondary = RenbeliaCommonColors.AllatecBlueDark50;
 
-      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
-      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight20;
-      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
-      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark10;
-      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecCoralDark20;
-      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrangeDark10;
+      p.Primary = RenbeliaCommonColors.AllatecBlue;
+      p.Secondary = RenbeliaCommonColors.AllatecBlueLight20;
+      p.Tertiary = RenbeliaCommonColors.AllatecBlue;
+      p.Info = RenbeliaCommonColors.AllatecBlueDark10;
+      p.Error = RenbeliaCommonColors.AllatecCoralDark20;
+      p.Warning = RenbeliaCommonColors.SunOrangeDark10;
 
-      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
-      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
-      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BrightWhite;
+      p.Background = RenbeliaCommonColors.VeryLightGray10;
+      p.BackgroundGray = RenbeliaCommonColors.Gray;
+      p.Surface = RenbeliaCommonColors.BrightWhite;
 
-      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
-      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+      p.AppbarBackground = RenbeliaCommonColors.AllatecBlueDark50;
+      p.AppbarText = RenbeliaCommonColors.White;
 
-      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecGreen;
+      p.Success = RenbeliaCommonColors.AllatecGreen;
 
-      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
-      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark10;
-      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight10;
+      p.DrawerBackground = RenbeliaCommonColors.AllatecBlueDark50;
+      p.DrawerIcon = RenbeliaCommonColors.AllatecBlueDark10;
+      p.DrawerText = RenbeliaCommonColors.AllatecBlueLight10;
 
 
       return p;
@@ -152,28 +153,28 @@ public static class RenbeliaMudPalettes
       // Starts from MudBlazor's dark defaults, so unset colours match its own dark mode.
       Palette p = new MudTheme().PaletteDark;
 
-      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
-      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight30;
+      p.TextPrimary = RenbeliaCommonColors.White;
+      p.TextSecondary = RenbeliaCommonColors.AllatecBlueLight30;
 
-      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
-      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight20;
-      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
-      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight30;
-      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecRedLight10;
-      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrange;
+      p.Primary = RenbeliaCommonColors.AllatecBlue;
+      p.Secondary = RenbeliaCommonColors.AllatecBlueLight20;
+      p.Tertiary = RenbeliaCommonColors.AllatecBlue;
+      p.Info = RenbeliaCommonColors.AllatecBlueLight30;
+      p.Error = RenbeliaCommonColors.AllatecRedLight10;
+      p.Warning = RenbeliaCommonColors.SunOrange;
 
-      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
-      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
-      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
+      p.Background = RenbeliaCommonColors.VeryDarkGray;
+      p.BackgroundGray = RenbeliaCommonColors.DarkGray;
+      p.Surface = RenbeliaCommonColors.DarkGray;
 
-      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
-      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+      p.AppbarBackground = RenbeliaCommonColors.AllatecBlueDark50;
+      p.AppbarText = RenbeliaCommonColors.White;
 
-      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecGreenLight10;
+      p.Success = RenbeliaCommonColors.AllatecGreenLight10;
 
-      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark50;
-      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueDark10;
-      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlueLight10;
+      p.DrawerBackground = RenbeliaCommonColors.AllatecBlueDark50;
+      p.DrawerIcon = RenbeliaCommonColors.AllatecBlueDark10;
+      p.DrawerText = RenbeliaCommonColors.AllatecBlueLight10;
 
 
       return p;
@@ -199,30 +200,30 @@ public static class RenbeliaMudPalettes
     {
       Palette p = new MudTheme().PaletteLight;
 
-      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
-      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenDark20;
+      p.TextPrimary = RenbeliaCommonColors.VeryDarkGray;
+      p.TextSecondary = RenbeliaCommonColors.JungleGreenDark20;
 
-      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreen;
-      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellow;
-      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellow;
-      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
-      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecCoralDark10;
-      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrangeDark10;
+      p.Primary = RenbeliaCommonColors.JungleGreen;
+      p.Secondary = RenbeliaCommonColors.BananoYellow;
+      p.Tertiary = RenbeliaCommonColors.BananoYellow;
+      p.Info = RenbeliaCommonColors.AllatecBlue;
+      p.Error = RenbeliaCommonColors.AllatecCoralDark10;
+      p.Warning = RenbeliaCommonColors.SunOrangeDark10;
 
-      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
-      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
-      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BrightWhite;
+      p.Background = RenbeliaCommonColors.VeryLightGray10;
+      p.BackgroundGray = RenbeliaCommonColors.Gray;
+      p.Surface = RenbeliaCommonColors.BrightWhite;
 
-      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenDark20;
-      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+      p.AppbarBackground = RenbeliaCommonColors.JungleGreenDark20;
+      p.AppbarText = RenbeliaCommonColors.White;
 
-      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreen;
+      p.Success = RenbeliaCommonColors.JungleGreen;
 
-      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenDark20;
-      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellowDark10;
-      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellowLight10;
+      p.DrawerBackground = RenbeliaCommonColors.JungleGreenDark20;
+      p.DrawerIcon = RenbeliaCommonColors.BananoYellowDark10;
+      p.DrawerText = RenbeliaCommonColors.BananoYellowLight10;
       // Only this palette sets Dark; the others keep the value of their base palette.
-      p.Dark = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenDark30;
+      p.Dark = RenbeliaCommonColors.JungleGreenDark30;
 
       return p;
     }
@@ -247,28 +248,28 @@ public static class RenbeliaMudPalettes
     {
       Palette p = new MudTheme().PaletteDark;
 
-      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
-      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellowLight10;
+      p.TextPrimary = RenbeliaCommonColors.White;
+      p.TextSecondary = RenbeliaCommonColors.BananoYellowLight10;
 
-      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreen;
-      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreenLight10;
-      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellow;
-      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecBlue;
-      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.AllatecCoralDark10;
-      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.SunOrange;
+      p.Primary = RenbeliaCommonColors.JungleGreen;
+      p.Secondary = RenbeliaCommonColors.JungleGreenLight10;
+      p.Tertiary = RenbeliaCommonColors.BananoYellow;
+      p.Info = RenbeliaCommonColors.AllatecBlue;
+      p.Error = RenbeliaCommonColors.AllatecCoralDark10;
+      p.Warning = RenbeliaCommonColors.SunOrange;
 
-      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
-      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
-      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray10;
+      p.Background = RenbeliaCommonColors.VeryDarkGray;
+      p.BackgroundGray = RenbeliaCommonColors.DarkGray;
+      p.Surface = RenbeliaCommonColors.VeryDarkGray10;
 
-      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
-      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellow;
+      p.AppbarBackground = RenbeliaCommonColors.Black;
+      p.AppbarText = RenbeliaCommonColors.BananoYellow;
 
-      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.JungleGreen;
+      p.Success = RenbeliaCommonColors.JungleGreen;
 
-      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
-      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellowDark10;
-      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.BananoYellowLight10;
+      p.DrawerBackground = RenbeliaCommonColors.Black;
+      p.DrawerIcon = RenbeliaCommonColors.BananoYellowDark10;
+      p.DrawerText = RenbeliaCommonColors.BananoYellowLight10;
 
 
       return p;
@@ -296,27 +297,27 @@ public static class RenbeliaMudPalettes
       // overrides come after the conversion, so the conversion never touches them.
       Palette p = AllatecPalette.ToGreyscale();
 
-      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
-      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray;
-      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
+      p.Background = RenbeliaCommonColors.VeryLightGray10;
+      p.BackgroundGray = RenbeliaCommonColors.VeryLightGray;
+      p.Surface = RenbeliaCommonColors.White;
 
-      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
-      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray10;
+      p.TextPrimary = RenbeliaCommonColors.Black;
+      p.TextSecondary = RenbeliaCommonColors.VeryDarkGray10;
 
-      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
-      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
-      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
-      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray10;
-      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
-      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray10;
+      p.Primary = RenbeliaCommonColors.LightGray;
+      p.Secondary = RenbeliaCommonColors.Gray;
+      p.Tertiary = RenbeliaCommonColors.Gray;
+      p.Info = RenbeliaCommonColors.LightGray10;
+      p.Error = RenbeliaCommonColors.VeryDarkGray;
+      p.Warning = RenbeliaCommonColors.VeryDarkGray10;
 
-      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
-      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
-      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
-      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
-      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
+      p.AppbarBackground = RenbeliaCommonColors.Black10;
+      p.AppbarText = RenbeliaCommonColors.White;
+      p.DrawerBackground = RenbeliaCommonColors.Black10;
+      p.DrawerIcon = RenbeliaCommonColors.DarkGray;
+      p.DrawerText = RenbeliaCommonColors.LightGray;
 
-      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
+      p.Success = RenbeliaCommonColors.DarkGray;
 
       return p;
     }
@@ -342,31 +343,31 @@ public static class RenbeliaMudPalettes
       // Greyed from the Allatec dark palette, so colours not set below come from that palette.
       Palette p = AllatecPaletteDark.ToGreyscale();
 
-      p.Background = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
-      p.BackgroundGray = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black10;
-      p.Surface = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryDarkGray;
+      p.Background = RenbeliaCommonColors.Black10;
+      p.BackgroundGray = RenbeliaCommonColors.Black10;
+      p.Surface = RenbeliaCommonColors.VeryDarkGray;
 
-      p.TextPrimary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
-      p.TextSecondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray10;
+      p.TextPrimary = RenbeliaCommonColors.LightGray;
+      p.TextSecondary = RenbeliaCommonColors.VeryLightGray10;
 
-      p.Primary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray10;
-      p.Secondary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.VeryLightGray;
-      p.Tertiary = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
-      p.Info = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
-      p.Error = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray10;
-      p.Warning = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray10;
+      p.Primary = RenbeliaCommonColors.LightGray10;
+      p.Secondary = RenbeliaCommonColors.VeryLightGray;
+      p.Tertiary = RenbeliaCommonColors.Gray;
+      p.Info = RenbeliaCommonColors.LightGray;
+      p.Error = RenbeliaCommonColors.LightGray10;
+      p.Warning = RenbeliaCommonColors.LightGray10;
 
-      p.AppbarBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
-      p.AppbarText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.White;
-      p.DrawerBackground = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Black;
-      p.DrawerIcon = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.DarkGray;
-      p.DrawerText = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
+      p.AppbarBackground = RenbeliaCommonColors.Black;
+      p.AppbarText = RenbeliaCommonColors.White;
+      p.DrawerBackground = RenbeliaCommonColors.Black;
+      p.DrawerIcon = RenbeliaCommonColors.DarkGray;
+      p.DrawerText = RenbeliaCommonColors.LightGray;
 
-      p.Success = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray10;
+      p.Success = RenbeliaCommonColors.LightGray10;
 
       // Only this palette sets the action colours; the others keep those of their base palette.
-      p.ActionDisabled = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.Gray;
-      p.ActionDefault = Renbelia.Allatec.Vault.Shared.Data.Static.Internal.RenbeliaCommonColors.LightGray;
+      p.ActionDisabled = RenbeliaCommonColors.Gray;
+      p.ActionDefault = RenbeliaCommonColors.LightGray;
 
       return p;
     }

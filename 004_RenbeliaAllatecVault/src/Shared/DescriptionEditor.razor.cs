@@ -5,6 +5,8 @@ using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using System;
 using System.Threading.Tasks;
+using Renbelia.Allatec.Vault.Data.State;
+using Renbelia.Allatec.Vault.Data.State.Vault;
 
 namespace Renbelia.Allatec.Vault.Shared
 {
@@ -16,11 +18,11 @@ namespace Renbelia.Allatec.Vault.Shared
     {
         [Parameter]
         [EditorRequired]
-        public global::Renbelia.Allatec.Vault.Data.State.Vault.VaultItem Item { get; set; } = null!;
+        public VaultItem Item { get; set; } = null!;
 
         [Parameter]
         [EditorRequired]
-        public global::Renbelia.Allatec.Vault.Data.State.VaultProfile Vault { get; set; } = null!;
+        public VaultProfile Vault { get; set; } = null!;
 
         [Inject]
         private ISnackbar sb { get; set; } = null!;

@@ -5,6 +5,7 @@ using MudBlazor;
 using System.Threading.Tasks;
 using Renbelia.Allatec.Vault.Shared.Utility;
 using Renbelia.Allatec.Vault.Services;
+using Renbelia.Allatec.Vault.Data.State.Vault;
 
 namespace Renbelia.Allatec.Vault.Shared
 {
@@ -22,7 +23,7 @@ namespace Renbelia.Allatec.Vault.Shared
 
         [Parameter]
         [EditorRequired]
-        public global::Renbelia.Allatec.Vault.Data.State.Vault.VaultItem Item { get; set; } = null!;
+        public VaultItem Item { get; set; } = null!;
 
         [Inject]
         private ISnackbar snack_bar { get; set; } = null!;

@@ -2,6 +2,7 @@ using Renbelia.Allatec.Vault.Shared.Dialog;
 using Renbelia.Allatec.Vault.Shared.Utility;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
+using Renbelia.Allatec.Vault.Services;
 
 namespace Renbelia.Allatec.Vault.Shared.Cards;
 
@@ -54,5 +55,5 @@ public partial class FeatureCard
     [Inject]
     private IDialogService dialog_service { get; set; }
     [Inject]
-    private global::Renbelia.Allatec.Vault.Services.AppData app_data { get; set; }
+    private AppData app_data { get; set; }
 }

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
+using Renbelia.Allatec.Vault.Shared.Utility;
 
 namespace Renbelia.Allatec.Vault.Shared.Dialog
 {
@@ -16,7 +17,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
         /// Must be set, with a non-null Items collection, before the first render, or building the
         /// content throws.
         /// </summary>
-        [Parameter] public Renbelia.Allatec.Vault.Shared.Utility.ImportSummary Import { get; set; }
+        [Parameter] public ImportSummary Import { get; set; }
         /// <summary>
         /// Confirming returns true; the caller still holds the import summary, so nothing else
         /// travels back through the result.

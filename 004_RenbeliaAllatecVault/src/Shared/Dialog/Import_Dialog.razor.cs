@@ -144,7 +144,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
 			{
 				try
 				{
-					var json = JsonConvert.DeserializeObject<Renbelia.Allatec.Vault.Shared.Data.JsonModels.BananoVaultWallet.Root>(File.ReadAllText(filePath));
+					var json = JsonConvert.DeserializeObject<Root>(File.ReadAllText(filePath));
 					await ImportJson(json);
 				}
 				catch (Exception ex)
@@ -174,7 +174,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
 				// not base64, throws and ends in the catch.
 				int i = start.Length;
 				byte[] data = Convert.FromBase64String(a.Substring(i, a.Length - i));
-				var json = JsonConvert.DeserializeObject<Renbelia.Allatec.Vault.Shared.Data.JsonModels.BananoVaultWallet.Root>(Encoding.UTF8.GetString(data));
+				var json = JsonConvert.DeserializeObject<Root>(Encoding.UTF8.GetString(data));
 				await this.ImportJson(json);
 			}
 			catch (Exception exc)
@@ -192,7 +192,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
 					// not cancel the confirmation dialog.
 					var summary = await ad.State.Vaults.Active.ImportFromStream(rs, async (import) =>
 					{
-						return !(await this.dialog.Show<Renbelia.Allatec.Vault.Shared.Dialog.ConfirmImport_Dialog>("Confirm Import", new DialogParameters()
+						return !(await this.dialog.Show<ConfirmImport_Dialog>("Confirm Import", new DialogParameters()
 						{
 							["Import"] = import
 						}).Result).Canceled;
@@ -237,7 +237,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
 				// password prompt.
 				if (String.IsNullOrEmpty(seed) || seed.Length != 64)
 				{
-					var pw_result = await this.dialog.Show<Renbelia.Allatec.Vault.Shared.Dialog.Decrypt_Dialog>("Enter Banano Vault Password", new DialogParameters()
+					var pw_result = await this.dialog.Show<Decrypt_Dialog>("Enter Banano Vault Password", new DialogParameters()
 					{
 						["CustomValidation"] = new Func<string, Task<string>>(async password =>
 						{
@@ -283,7 +283,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
 					desc.Unlocks.Update(item);
 					summary.Items.Add(item.Description);
 				}
-				var imp = await this.dialog.Show<Renbelia.Allatec.Vault.Shared.Dialog.ConfirmImport_Dialog>("Import Keys from Banano Vault", new DialogParameters()
+				var imp = await this.dialog.Show<ConfirmImport_Dialog>("Import Keys from Banano Vault", new DialogParameters()
 				{
 					["Import"] = summary
 				}).Result;

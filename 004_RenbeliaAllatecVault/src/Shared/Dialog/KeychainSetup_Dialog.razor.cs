@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using MudBlazor;
 using TextCopy;
+using Renbelia.Allatec.Vault.Services;
 
 namespace Renbelia.Allatec.Vault.Shared.Dialog
 {
@@ -15,7 +16,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
         [Inject] RestorePointsState rp { get; set; }
         [Inject] ISnackbar sb { get; set; }
         [Inject] IJSRuntime js { get; set; }
-        [Inject] global::Renbelia.Allatec.Vault.Services.AppData ad { get; set; }
+        [Inject] AppData ad { get; set; }
 
         private const string CopyIcon = "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M16 1H4c-1.1 0-2 .9-2 2v14h2V3h12V1zm-1 4H8c-1.1 0-1.99.9-1.99 2L6 21c0 1.1.89 2 1.99 2H19c1.1 0 2-.9 2-2V11l-6-6zM8 21V7h6v5h5v9H8z\"/>";
         private const string CheckIcon = "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M12 2C6.48 2 2 6.48 2 12s4.48 10 10 10 10-4.48 10-10S17.52 2 12 2zm0 18c-4.41 0-8-3.59-8-8s3.59-8 8-8 8 3.59 8 8-3.59 8-8 8zm4.59-12.42L10 14.17l-2.59-2.58L6 13l4 4 8-8z\"/>";
@@ -70,7 +71,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
                 rp.Initialize(password_1);
                 rp.AddRestorePoint(Data.State_v2.PVState.DataFolder, "Created on keychain password set.");
 
-                global::Renbelia.Allatec.Vault.Shared.Data.State.RestorePoints.RestorePointsLoader.Save(
+                RestorePointsLoader.Save(
                     rp, Data.State_v2.PVState.DataFolder, BetterLists.EncryptionIterationLevel.strong);
 
                 is_done = true;

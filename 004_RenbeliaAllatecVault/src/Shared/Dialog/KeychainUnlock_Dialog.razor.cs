@@ -1,6 +1,7 @@
 using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.LoginMethods;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
+using Renbelia.Allatec.Vault.Services;
 
 namespace Renbelia.Allatec.Vault.Shared.Dialog
 {
@@ -14,7 +15,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
         [Parameter] public int ItemCount { get; set; }
 
         [Inject] ISnackbar sb { get; set; }
-        [Inject] global::Renbelia.Allatec.Vault.Services.AppData ad { get; set; }
+        [Inject] AppData ad { get; set; }
 
 
 

@@ -17,6 +17,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
+using Renbelia.Allatec.Vault.Services;
 
 namespace Renbelia.Allatec.Vault.Shared.Dialog;
 
@@ -28,7 +29,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog;
 public class SaveAccount_Dialog : ComponentBase
 {
     [Inject]
-    global::Renbelia.Allatec.Vault.Services.AppData app_data { get; set; }
+    AppData app_data { get; set; }
     [Inject] ISnackbar snack_bar { get; set; }
     VaultSelectionComboBox? selected_vault;
     string? title_preview;

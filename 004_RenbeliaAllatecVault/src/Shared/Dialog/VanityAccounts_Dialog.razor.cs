@@ -12,6 +12,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading.Tasks;
 using Renbelia.Allatec.Vault.Shared.Utility;
+using Renbelia.Allatec.Vault.Services;
 
 namespace Renbelia.Allatec.Vault.Shared.Dialog
 {
@@ -25,7 +26,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
         MudTheme theme { get; set; }
 
         [Inject]
-        private global::Renbelia.Allatec.Vault.Services.AppData app_data { get; set; }
+        private AppData app_data { get; set; }
 
         [Inject] 
         private ISnackbar snack_bar { get; set; }

@@ -14,6 +14,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using System.Collections.Concurrent;
+using Renbelia.Allatec.Vault.Services;
+using Renbelia.Allatec.Vault.Data.State.Vanity;
 
 namespace Renbelia.Allatec.Vault.Shared.MainView
 {
@@ -29,7 +31,7 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         [Parameter] public VaultItemType VaultItemType { get; set; }
 
         #region Blazor Properties
-        [Inject] private global::Renbelia.Allatec.Vault.Services.AppData app_data { get; set; }
+        [Inject] private AppData app_data { get; set; }
         [Inject] private ISnackbar snack_bar { get; set; }
         [Inject] private IDialogService dialogue_service { get; set; }
 
@@ -61,13 +63,13 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
 
             // The type selector is only shown when there is a real choice, meaning more than one
             // supported type.
-            if (Renbelia.Allatec.Vault.Data.State.Vanity.VanityGenerator.SupportedTypes.Length > 1)
+            if (VanityGenerator.SupportedTypes.Length > 1)
             {
                 builder.OpenComponent<MudSelect<VaultItemType>>(13);
                 builder.AddAttribute(14, "TextChanged", EventCallback.Factory.Create<string>(this, OnItemTypeChange));
                 builder.AddAttribute(15, "ChildContent", (RenderFragment)(options =>
                 {
-                    foreach (var supported_type in Renbelia.Allatec.Vault.Data.State.Vanity.VanityGenerator.SupportedTypes)
+                    foreach (var supported_type in VanityGenerator.SupportedTypes)
                     {
                         options.OpenComponent<MudSelectItem<VaultItemType>>(16);
                         options.AddAttribute(17, "Value", supported_type);
@@ -422,7 +424,7 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
             // The generator always runs on the CPU method. It works on the running queries of the
             // selected type and writes into that type's results, which raises OnAdd.
             app_data.State.Runtime.VanityGenerator.Start(
-                Renbelia.Allatec.Vault.Data.State.Vanity.VanityGenSettings.ComputeMethod.cpu,
+                VanityGenSettings.ComputeMethod.cpu,
                 this.VaultItemType,
                 app_data.State.Runtime.RunningVanities[this.VaultItemType],
                 app_data.State.VanityResults[this.VaultItemType]

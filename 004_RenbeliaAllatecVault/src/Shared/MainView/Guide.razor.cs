@@ -2,6 +2,7 @@ using Renbelia.Allatec.Vault.Shared.Dialog;
 using Renbelia.Allatec.Vault.Shared.Utility;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
+using Renbelia.Allatec.Vault.Services;
 
 namespace Renbelia.Allatec.Vault.Shared.MainView;
 
@@ -12,7 +13,7 @@ public partial class Guide : ComponentBase
         Inject]
     IDialogService dialog_service { get; set; }
     [Inject]
-    global::Renbelia.Allatec.Vault.Services.AppData app_data { get; set; }
+    AppData app_data { get; set; }
 
     /// <summary>
     /// Bound to the Discord link in the Breaker panel.

@@ -9,6 +9,7 @@ using System;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using System.Threading;
+using Renbelia.Allatec.Vault.Services;
 
 namespace Renbelia.Allatec.Vault.Shared.Utility
 {
@@ -37,7 +38,7 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
         private IDialogService dialog_service { get; set; }
 
         [Inject]
-        private global::Renbelia.Allatec.Vault.Services.AppData ad { get; set; }
+        private AppData ad { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {

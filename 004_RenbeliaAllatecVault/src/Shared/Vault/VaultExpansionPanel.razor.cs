@@ -325,7 +325,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
             // The item is saved through the profile and then the whole app state is written, so
             // the new name and preview persist immediately.
             var tmp_item = Profile.GetItem(this.Item,
-                                           global::Renbelia.Allatec.Vault.Data.State.Recovery.VaultItemUnlock.VaultItemUnlockType.password);
+                                           VaultItemUnlock.VaultItemUnlockType.password);
 
           
             Profile.UpdateItem(tmp_item);

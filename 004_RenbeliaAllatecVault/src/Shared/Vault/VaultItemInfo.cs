@@ -15,6 +15,7 @@ using Renbelia.Allatec.Vault.Data.State.Vault;
 using Renbelia.Allatec.Vault.Services;
 using System.Security.Cryptography;
 using dotnetstandard_bip39;
+using Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Recovery;
 
 namespace Renbelia.Allatec.Vault.Shared.Vault
 {
@@ -594,7 +595,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                     { Name = "Vault Item Unlock", Password = set_password }, 
                     this.Vault);
 
-                Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Recovery.KeyChainUnlock kcu =
+                KeyChainUnlock kcu =
                     new()
                     {
                         KeyChainId = keychain_item.Id,
@@ -604,10 +605,10 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                 // Any earlier KeyChainUnlock is removed first, so at most one keychain entry is
                 // attached per item. The keychain key it pointed to is not removed here.
                 if (Item!.Description!.Unlocks.ContainsType(
-                    typeof(Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Recovery.KeyChainUnlock)))
+                    typeof(KeyChainUnlock)))
                 {
                     Item.Description.Unlocks.RemoveType(
-                    typeof(Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Recovery.KeyChainUnlock));
+                    typeof(KeyChainUnlock));
                 }
 
                 Item.Description!.Unlocks.Add(kcu);
@@ -638,9 +639,9 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
 
 
             if (Item.Description.Unlocks.ContainsType(
-                    typeof(Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Recovery.KeyChainUnlock)))
+                    typeof(KeyChainUnlock)))
             {
-                var kcu = Item.Description.Unlocks.Get<Renbelia.Allatec.Vault.Shared.Data.State.VaultsGroup.Vaults.Recovery.KeyChainUnlock>();
+                var kcu = Item.Description.Unlocks.Get<KeyChainUnlock>();
 
                 // The linked keychain key is deleted along with the unlock entry, so no orphaned
                 // keychain password remains for this item.
