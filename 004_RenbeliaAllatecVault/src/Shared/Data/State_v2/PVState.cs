@@ -54,10 +54,10 @@ public class PVState
         
         // PopulateQueryRequests runs straight after loading so every VaultItemType has a list
         // before anything indexes by type.
-        VanityQueryRequests = VanityQueriesLoader.Load(PVState.DataFolder).Result;
+        VanityQueryRequests = VanityQueriesLoader.Load(DataFolder).Result;
         PopulateQueryRequests(VanityQueryRequests);
 
-        var vanity_results = VanityGenLoader.Load(PVState.DataFolder);
+        var vanity_results = VanityGenLoader.Load(DataFolder);
         // Running queries are rebuilt here from the loaded requests, replacing the copy built
         // during LoadProfiles, when VanityQueryRequests was still empty.
         UpdateRunningVanityQueries();
@@ -67,7 +67,7 @@ public class PVState
         if (vanity_results.Success)
             VaultProfile.PopulateVanityResults(VanityResults);
 
-        var bip39_results = Bip39RecoveryJobsLoader.Load(PVState.DataFolder);
+        var bip39_results = Bip39RecoveryJobsLoader.Load(DataFolder);
         Bip39Recovery = bip39_results.Result;
         
         Runtime.VanityBenchMark.InitBenchmark();
@@ -76,7 +76,7 @@ public class PVState
 
     public void SaveLauncherSettings()
     {
-        LauncherSettingsLoader.Save(this.Settings!, PVState.DataFolder);
+        LauncherSettingsLoader.Save(this.Settings!, DataFolder);
     }
     /// <summary>
     /// Settings must be non-null here, and Vaults and KeyChain must be loaded first, or saving
@@ -84,11 +84,11 @@ public class PVState
     /// </summary>
     public void SaveAll()
     {
-        LauncherSettingsLoader.Save(this.Settings!, PVState.DataFolder);
-        ApiCacheLoader.Save(this.ApiCache, PVState.DataFolder);
-        VanityQueriesLoader.Save(this.VanityQueryRequests,PVState.DataFolder);
-        VanityGenLoader.Save(PVState.DataFolder, this.VanityResults);
-        Bip39RecoveryJobsLoader.Save(PVState.DataFolder, this.Bip39Recovery);
+        LauncherSettingsLoader.Save(this.Settings!, DataFolder);
+        ApiCacheLoader.Save(this.ApiCache, DataFolder);
+        VanityQueriesLoader.Save(this.VanityQueryRequests,DataFolder);
+        VanityGenLoader.Save(DataFolder, this.VanityResults);
+        Bip39RecoveryJobsLoader.Save(DataFolder, this.Bip39Recovery);
         Vaults.SaveAll();
         KeyChain.Save();
     }
@@ -125,7 +125,7 @@ public class PVState
                 throw new Exception("Failed to load profiles.");
 
         // The keychain is stored as its own profile in the "keychain" subfolder of DataFolder.
-        KeyChain = await KeyChainState.Load(Path.Combine(PVState.DataFolder, "keychain"));
+        KeyChain = await KeyChainState.Load(Path.Combine(DataFolder, "keychain"));
         UpdateRunningVanityQueries();
     }
 
@@ -135,9 +135,9 @@ public class PVState
     /// </summary>
     public async Task ResetKeychain()
     {
-        if (Directory.Exists(Path.Combine(PVState.DataFolder, "keychain")))
-            Directory.Delete(Path.Combine(PVState.DataFolder, "keychain"), true);
-        KeyChain = await KeyChainState.Load(Path.Combine(PVState.DataFolder, "keychain"));
+        if (Directory.Exists(Path.Combine(DataFolder, "keychain")))
+            Directory.Delete(Path.Combine(DataFolder, "keychain"), true);
+        KeyChain = await KeyChainState.Load(Path.Combine(DataFolder, "keychain"));
         KeyChain.Profile.UpdateFileSystem();
     }
 

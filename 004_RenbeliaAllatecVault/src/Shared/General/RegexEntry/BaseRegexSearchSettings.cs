@@ -9,8 +9,7 @@ namespace Renbelia.Allatec.Vault.Shared.General.RegexEntry;
 /// Data-contract serialized settings describing the shape of the address a regex search targets.
 /// </summary>
 [DataContract]
-public class
-    BaseRegexSearchSettings : ICloneable
+public class BaseRegexSearchSettings : ICloneable
 {
     [DataMember]
     public string AllowedCharacters { get; set; }
