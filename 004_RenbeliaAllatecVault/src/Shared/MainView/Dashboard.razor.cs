@@ -53,7 +53,7 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         /// default VaultItemType value unless something outside this file sets it. The
         /// search-result counts and Start depend on it.
         /// </summary>
-        public VaultItemType temp;
+        public VaultItemType item_type;
 
         /// <summary>
         /// Sequence numbers must stay constant for each call site across renders, because Blazor
@@ -251,12 +251,12 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         }
 
         /// <summary>
-        /// Counts the queries under temp, as the with and without results counts do, so the
+        /// Counts the queries under item_type, as the with and without results counts do, so the
         /// three figures add up.
         /// </summary>
         private int GetSearchesCount()
         {
-            return app_data.State.GetAllVanityJobsAndResults(temp).Count;
+            return app_data.State.GetAllVanityJobsAndResults(item_type).Count;
         }
 
         /// <summary>
@@ -288,27 +288,27 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         /// <summary>
         /// Each entry pairs a query with its result collection, and a query counts as having
         /// results when that collection is non-empty. With and without results split the entries
-        /// under temp. For example, 5 queries where 2 have results give 2 and 3.
+        /// under item_type. For example, 5 queries where 2 have results give 2 and 3.
         /// </summary>
         private int GetSearchesWithResultsCount()
         {
-            // GetAllVanityJobsAndResults is scoped by temp, as GetSearchesCount is.
-            return app_data.State.GetAllVanityJobsAndResults(temp).Where(vj => vj.Value.Count() > 0).Count();
+            // GetAllVanityJobsAndResults is scoped by item_type, as GetSearchesCount is.
+            return app_data.State.GetAllVanityJobsAndResults(item_type).Where(vj => vj.Value.Count() > 0).Count();
         }
 
         private int GetSearchesWithoutResultsCount()
         {
-            return app_data.State.GetAllVanityJobsAndResults(temp).Where(vj => vj.Value.Count() == 0).Count();
+            return app_data.State.GetAllVanityJobsAndResults(item_type).Where(vj => vj.Value.Count() == 0).Count();
         }
 
         /// <summary>
-        /// Adds up the result counts of every query under temp. For example, queries with 0, 4 and
-        /// 1 results give 5. Zero queries give 0.
+        /// Adds up the result counts of every query under item_type. For example, queries with 0, 4
+        /// and 1 results give 5. Zero queries give 0.
         /// </summary>
         private int GetTotalSearchResultCount()
         {
             int count = 0;
-            foreach (KeyValuePair<VanityQuery, SurrogateDictionary<NewVaultItemArgs>> x in app_data.State.GetAllVanityJobsAndResults(temp))
+            foreach (KeyValuePair<VanityQuery, SurrogateDictionary<NewVaultItemArgs>> x in app_data.State.GetAllVanityJobsAndResults(item_type))
             {
                 count += x.Value.Count();
             }
@@ -317,12 +317,12 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
 
         /// <summary>
         /// Starts the generator on the CPU for Ethereum. It passes the query list and the result
-        /// store found under temp. Indexing RunningVanities[temp] throws KeyNotFoundException if
-        /// the dictionary has no entry for temp.
+        /// store found under item_type. Indexing RunningVanities[item_type] throws
+        /// KeyNotFoundException if the dictionary has no entry for item_type.
         /// </summary>
         void Start()
         {
-            app_data.State.Runtime.VanityGenerator.Start(VanityGenSettings.ComputeMethod.cpu, VaultItemType.Ethereum, app_data.State.Runtime.RunningVanities[temp], app_data.State.VanityResults[temp]);
+            app_data.State.Runtime.VanityGenerator.Start(VanityGenSettings.ComputeMethod.cpu, VaultItemType.Ethereum, app_data.State.Runtime.RunningVanities[item_type], app_data.State.VanityResults[item_type]);
             // Re-renders so the generator card picks up the new IsRunning state. This is called
             // directly rather than through InvokeAsync, so it must run on the renderer's context.
             StateHasChanged();
