@@ -167,13 +167,13 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
 			await this.barcode_div.Close();
 			try
 			{
-				string a = args.BarcodeText;
+				string text = args.BarcodeText;
 				string start = "https://vault.banano.cc/import-wallet#";
 				// The prefix itself is not checked. Only its length is skipped, and the rest is
 				// read as base64 of UTF-8 JSON. Text shorter than the prefix, or a tail that is
 				// not base64, throws and ends in the catch.
 				int i = start.Length;
-				byte[] data = Convert.FromBase64String(a.Substring(i, a.Length - i));
+				byte[] data = Convert.FromBase64String(text.Substring(i, text.Length - i));
 				var json = JsonConvert.DeserializeObject<Root>(Encoding.UTF8.GetString(data));
 				await this.ImportJson(json);
 			}
@@ -190,7 +190,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
 				{
 					// The callback gets the pending import and returns true only if the user did
 					// not cancel the confirmation dialog.
-					var summary = await ad.State.Vaults.Active.ImportFromStream(rs, async (import) =>
+					var imported = await ad.State.Vaults.Active.ImportFromStream(rs, async (import) =>
 					{
 						return !(await this.dialog.Show<ConfirmImport_Dialog>("Confirm Import", new DialogParameters()
 						{
@@ -198,7 +198,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
 						}).Result).Canceled;
 					});
 
-					if (summary)
+					if (imported)
 					{
 						// Saving happens only when the import reports success, so a declined
 						// import writes nothing.
@@ -243,8 +243,7 @@ namespace Renbelia.Allatec.Vault.Shared.Dialog
 						{
 							try
 							{
-								var sd = await js.InvokeAsync<string>("MyLib.Decrypt", import.seed, password);
-								seed = sd;
+								seed = await js.InvokeAsync<string>("MyLib.Decrypt", import.seed, password);
 								if (String.IsNullOrEmpty(seed) || seed.Length != 64)
 								{
 									return "Banano Vault password is incorrect. You must enter the same password used at the time you exported your private keys from Banano Vault.";

@@ -455,13 +455,13 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         /// </summary>
         private async Task ShowAccountsOverlay(VanityQuery vanity, SurrogateDictionary<NewVaultItemArgs> results)
         {
-            var maxWidth = new DialogOptions { FullScreen = true, CloseButton = false };
+            var options = new DialogOptions { FullScreen = true, CloseButton = false };
 
             var parameters = new DialogParameters {
                 {"Vanity", vanity},
                 {"Delete", new Func<KeyValuePair<VanityQuery, NewVaultItemArgs>, bool>(DeleteResult)}
             };
-            var result = dialogue_service.Show<VanityAccounts_Dialog>("Generated Results", parameters, maxWidth);
+            var result = dialogue_service.Show<VanityAccounts_Dialog>("Generated Results", parameters, options);
             var data = await result.Result;
 
             await InvokeAsync(StateHasChanged);
@@ -507,13 +507,13 @@ namespace Renbelia.Allatec.Vault.Shared.MainView
         /// </summary>
         private async Task ShowQueryInfoDialog(VanityQuery query)
         {
-            var maxWidth = new DialogOptions() { };
+            var options = new DialogOptions() { };
 
             var parameters = new DialogParameters {
                 {"Query", query}
             };
 
-            var result = dialogue_service.Show<VanityQueryInfo_Dialog>("Search Info", parameters, maxWidth);
+            var result = dialogue_service.Show<VanityQueryInfo_Dialog>("Search Info", parameters, options);
 
             var data = await result.Result;
         }

@@ -316,17 +316,16 @@ namespace Renbelia.Allatec.Vault.Shared.Utility
                             ["Import"] = import,
                         }).Result;
 
-                    // Reads Canceled, while the contained branch reads Cancelled.
                     return !response.Canceled;
                 };
 
-                var succ = await ad.State.Vaults.Active.ImportFromPackets(next_packet, ask_import);
-                if (succ)
+                var imported = await ad.State.Vaults.Active.ImportFromPackets(next_packet, ask_import);
+                if (imported)
                 {
                     ad.State.SaveAll();
                     snack_bar.Add("Imported from file.", Severity.Success);
                 }
-                return succ;
+                return imported;
             }
         }
 
