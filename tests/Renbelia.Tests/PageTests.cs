@@ -442,6 +442,20 @@ namespace Renbelia.Tests
         }
 
         [Fact]
+        public async Task CryptoKeyPreviewPicked_StaysWhenItsValuesAreDrawnAgain()
+        {
+            await Start();
+            var vault = app_data.State.Vaults.Active;
+            var description = DataFolder.Store(vault, NewBananoAccountArgs.FromSeed(new string('0', 64), 0));
+            var item = vault.GetItem(description);
+            var info = Render<VaultItemInfo>(p => p.Add(x => x.Item, item).Add(x => x.Vault, vault).Add(x => x.Refresh, () => { }));
+            info.Find(".mud-input-control.mud-select").Click();
+            popovers.FindAll(".mud-list-item").Single(x => x.TextContent.Trim() == "Masked").Click();
+            Render<VaultItemInfo>(p => p.Add(x => x.Item, item).Add(x => x.Vault, vault).Add(x => x.Refresh, () => { }));
+            Assert.Equal("********************************", (await DataFolder.Load()).Vaults.Active.ViewItems().Single().Preview);
+        }
+
+        [Fact]
         public async Task QrImport_AfterASetThatFails_ScansAgain()
         {
             await Start();

@@ -43,6 +43,7 @@ namespace Renbelia.Allatec.Vault.Shared.Vault
                         builder.AddAttribute(5, "PublicId", (string)Item.Values["Address"].Data);
                         builder.AddAttribute(6, "Type", Enum.Parse<VaultItemType>(Settings.GetFlag(VaultItemDataFlags.VaultItemDataType(0))[1]));
                         builder.AddAttribute(7, "ValueChanged", EventCallback.Factory.Create<string>(this, PreviewChanged));
+                        builder.AddAttribute(27, "Value", (string)context.Value.Data);
                         builder.CloseComponent();
                     }
                     else if (context.Value.HasFlag(VaultItemDataFlags.MultilineEditable(5)))
